@@ -2,9 +2,6 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 {
     using Brimerel.MethodEditor.Link;
     using System;
-    using Brimerel.Magellan.DataAccess;
-    using Brimerel.Magellan.Interface;
-    using Brimerel.Magellan.Link;
     using System.Drawing;
     using System.Collections.Generic;
 

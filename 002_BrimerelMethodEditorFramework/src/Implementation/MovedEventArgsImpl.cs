@@ -1,9 +1,6 @@
 namespace Brimerel.MethodEditor.Framework.Implementation
 {
     using Brimerel.MethodEditor.Link.Toolbox;
-    using Brimerel.Magellan.DataAccess;
-    using Brimerel.Magellan.Interface;
-    using Brimerel.Magellan.Link;
 
     public class MovedEventArgsImpl : MovedEventArgs
     {

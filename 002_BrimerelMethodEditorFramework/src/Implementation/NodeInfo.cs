@@ -2,9 +2,6 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 {
     using Brimerel.MethodEditor.Link.Management;
     using System;
-    using Brimerel.Magellan.DataAccess;
-    using Brimerel.Magellan.Interface;
-    using Brimerel.Magellan.Link;
     using System.ComponentModel;
     using System.Drawing;
     using System.Resources;

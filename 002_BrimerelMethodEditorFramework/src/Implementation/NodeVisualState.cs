@@ -1,9 +1,6 @@
 namespace Brimerel.MethodEditor.Framework.Implementation
 {
     using Brimerel.MethodEditor.Link;
-    using Brimerel.Magellan.DataAccess;
-    using Brimerel.Magellan.Interface;
-    using Brimerel.Magellan.Link;
 
     internal class NodeVisualState : INodeVisualState
     {

@@ -3,9 +3,6 @@ namespace Brimerel.MethodEditor.Framework.Implementation
     using Brimerel.MethodEditor.Link.Toolbox;
     using Brimerel.MethodEditor.Link.Data;
     using System;
-    using Brimerel.Magellan.DataAccess;
-    using Brimerel.Magellan.Interface;
-    using Brimerel.Magellan.Link;
     using System.Text;
 
     internal class NumberWithUnit : INumberWithUnit, IChanged, IEquatable<INumberWithUnit>

@@ -1,0 +1,14 @@
+using System;
+
+namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
+{
+    /// <summary>
+    /// A unit's name, how its name is matched, and its factor to the base unit.
+    /// </summary>
+    public interface IUnit
+    {
+        string Name { get; }
+        StringComparison NameComparer { get; }
+        decimal Value { get; }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+
+namespace Brimerel.MethodEditor.Link.Toolbox
+{
+    /// <summary>
+    /// A rectangle in the editor's coordinates.
+    /// </summary>
+    public interface IArea
+    {
+        event EventHandler<MovedEventArgs> Moved;
+        IPosition Start { get; set; }
+        IPosition Location { get; set; }
+        IPosition End { get; set; }
+        IRange RangeX { get; set; }
+        IRange RangeY { get; set; }
+        ISpan Span { get; set; }
+        decimal X { get; set; }
+        decimal Y { get; set; }
+        decimal Width { get; set; }
+        decimal Height { get; set; }
+        decimal Top { get; }
+        decimal Left { get; }
+        decimal Bottom { get; }
+        decimal Right { get; }
+        bool IsEmpty { get; }
+        IArea Clone();
+        void Inflate(decimal x, decimal y);
+        void Offset(decimal x, decimal y);
+        bool Contains(IPosition position);
+        bool Contains(IArea area);
+        bool IntersectsWith(IArea area);
+        System.Drawing.Rectangle ToRectangle();
+        System.Drawing.RectangleF ToRectangeF();
+    }
+}

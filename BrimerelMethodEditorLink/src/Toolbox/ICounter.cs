@@ -1,0 +1,10 @@
+namespace Brimerel.MethodEditor.Link.Toolbox
+{
+    /// <summary>
+    /// Hands out running numbers.
+    /// </summary>
+    public interface ICounter
+    {
+        int GetNext();
+    }
+}

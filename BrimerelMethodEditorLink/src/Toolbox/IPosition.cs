@@ -1,0 +1,14 @@
+namespace Brimerel.MethodEditor.Link.Toolbox
+{
+    /// <summary>
+    /// A point in the editor's coordinates.
+    /// </summary>
+    public interface IPosition
+    {
+        decimal X { get; set; }
+        decimal Y { get; set; }
+        IPosition Clone();
+        System.Drawing.Point Round();
+        System.Drawing.PointF ToPointF();
+    }
+}

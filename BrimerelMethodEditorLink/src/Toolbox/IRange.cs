@@ -1,0 +1,36 @@
+using System;
+
+namespace Brimerel.MethodEditor.Link.Toolbox
+{
+    /// <summary>
+    /// An interval from Start to End.
+    /// </summary>
+    public interface IRange
+    {
+        event EventHandler Changed;
+        decimal Start { get; set; }
+        decimal End { get; set; }
+        decimal Width { get; }
+        decimal Height { get; }
+        decimal Center { get; }
+        float StartF { get; }
+        float EndF { get; }
+        float WidthF { get; }
+        double StartD { get; }
+        double EndD { get; }
+        double WidthD { get; }
+        bool Exists { get; }
+        bool Contains(decimal value);
+        bool Contains(double value);
+        bool Encloses(decimal value);
+        IRange Intersection(IRange other);
+        IRange Union(IRange other);
+        bool IntersectsWith(IRange other);
+        IRange Reverse();
+        IRange Gap(IRange other);
+        void Inflate(decimal value);
+        void Set(IRange reference);
+        void Set(decimal start, decimal end);
+        void Set(double start, double end);
+    }
+}
