@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Brimerel.MethodEditor.Link;
-using Brimerel.Interfaces.InstrumentAccess_V1;
 
 
 namespace Brimerel.MethodEditor.Framework.Editor {

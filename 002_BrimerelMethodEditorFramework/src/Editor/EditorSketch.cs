@@ -9,6 +9,7 @@ using Brimerel.MethodEditor.Framework.Implementation.Nodes;
 using Brimerel.MethodEditor.Framework.Editor.Helper;
 using Brimerel.MethodEditor.Link.Toolbox;
 using System.ComponentModel;
+using Subframe = Brimerel.MethodEditor.Framework.Helper.Subframe;
 
 
 namespace Brimerel.MethodEditor.Framework.Editor
@@ -567,7 +568,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
                if(dropped == null)
                   {
                   string text = e.Data.GetData(DataFormats.UnicodeText) as string;
-                  dropped = SerializeToolbox.Deserialize(System.Text.Encoding.UTF8.GetBytes(text)) as IAction;
+                  dropped = Toolbox.SerializeToolbox.Deserialize(System.Text.Encoding.UTF8.GetBytes(text)) as IAction;
                   }
                }
             catch { }
@@ -635,7 +636,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
                if(dropped == null)
                   {
                   string text = e.Data.GetData(DataFormats.UnicodeText) as string;
-                  dropped = SerializeToolbox.Deserialize(System.Text.Encoding.UTF8.GetBytes(text)) as IAction;
+                  dropped = Toolbox.SerializeToolbox.Deserialize(System.Text.Encoding.UTF8.GetBytes(text)) as IAction;
                   }
                }
             catch { }

@@ -31,7 +31,6 @@ using Brimerel.MethodEditor.Framework.RetractableControls;
 using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists;
 using Brimerel.MethodEditor.Framework.RetractableControls.Gantt;
 using Brimerel.MethodEditor.Framework.Helper;
-using Brimerel.MethodEditor.Link.Management.Data;
 using Brimerel.MethodEditor.Framework.PropertyGrids;
 
 namespace Brimerel.MethodEditor.Framework.Editor {

@@ -9,6 +9,7 @@ using Brimerel.MethodEditor.Framework.Implementation.Tables;
 using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Views;
 using System.Collections;
 using System.Threading;
+using Polarity = Brimerel.MethodEditor.Link.Data.Polarity;
 
 namespace Brimerel.MethodEditor.Framework.Helper
 {

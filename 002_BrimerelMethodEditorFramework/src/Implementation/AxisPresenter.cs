@@ -26,8 +26,8 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 		/// The window and range this presenter last pushed to the model, so Model_Changed can tell
 		/// its own changes from outside ones.
 		/// </summary>
-		private Range m_expectedModelWindow = new Range(0, 0);
-		private Range m_expectedModelRange = new Range(0, 0);
+		private Range m_expectedModelWindow = new Range(0m, 0m);
+		private Range m_expectedModelRange = new Range(0m, 0m);
 
 		/// <summary>
 		/// Smallest data width per GUI unit; it limits how far zooming can go in.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Brimerel.MethodEditor.Framework.Editor.Build;
 using Brimerel.MethodEditor.Framework.Editor.Helper;
 
 namespace Brimerel.MethodEditor.Framework.Implementation

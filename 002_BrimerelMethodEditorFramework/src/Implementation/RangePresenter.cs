@@ -4,7 +4,6 @@ using System.Linq;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Link.Translation;
 
 namespace Brimerel.MethodEditor.Framework.Implementation
 {

@@ -126,7 +126,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             SetType(typeof(decimal?), "decimal?");
         }
 
-        public SerializationObject(String name, bool value, ISerializationAttributes attributes)
+        public SerializationObject(String name, bool value, ISerializationAttributes attributes = null)
             : this(name, value, attributes, TrueFalse)
         {
         }
@@ -162,7 +162,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
         /// Plain strings keep a null type code and, unlike the other constructors, add no
         /// FullInternalName attribute, which is what lets the dictionary accept them as strings.
         /// </summary>
-        public SerializationObject(String name, String value, ISerializationAttributes attributes)
+        public SerializationObject(String name, String value, ISerializationAttributes attributes = null)
         {
             m_name = name;
             m_value = value;

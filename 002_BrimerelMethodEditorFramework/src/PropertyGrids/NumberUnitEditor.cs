@@ -9,7 +9,6 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids {
     using Link.PropertyGrids;
     using Link.Toolbox;
     using Link.Toolbox.Serialization;
-    using Parts;
 
 
     internal class NumberUnitConverter : TypeConverter, INormalizeValue, ITestValue {
@@ -599,7 +598,6 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids {
     using Framework.Implementation;
     using Link.PropertyGrids;
     using Link.Toolbox;
-    using Parts;
 
     /// <summary>
     /// Provides a functionality to edit numbers with units.

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.ComponentModel.Design;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Framework.PropertyGrids.EditorsOld;
 using Brimerel.MethodEditor.Link;
 using System.Diagnostics;
 

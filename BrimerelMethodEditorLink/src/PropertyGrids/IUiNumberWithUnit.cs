@@ -1,3 +1,6 @@
+// IUiNumberWithUnit: a number with its unit as the user edits it, which makes more of its kind.
+using Brimerel.MethodEditor.Link.Toolbox;
+
 namespace Brimerel.MethodEditor.Link.PropertyGrids
 {
     /// <summary>
@@ -7,5 +10,10 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
     {
         decimal Number { get; set; }
         string Unit { get; set; }
+
+        /// <summary>
+        /// Makes an editable copy of a plain value with this one's unit definitions.
+        /// </summary>
+        IUiNumberWithUnit CreateFrom(INumberWithUnit value);
     }
 }

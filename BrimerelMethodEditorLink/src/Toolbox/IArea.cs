@@ -25,6 +25,7 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         bool IsEmpty { get; }
         IArea Clone();
         void Inflate(decimal x, decimal y);
+        void Inflate(double x, double y);
         void Offset(decimal x, decimal y);
         bool Contains(IPosition position);
         bool Contains(IArea area);

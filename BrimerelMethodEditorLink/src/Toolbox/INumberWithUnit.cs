@@ -8,6 +8,7 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         decimal Number { get; set; }
         string Unit { get; set; }
         void Set(INumberWithUnit reference);
+        void Set(Brimerel.MethodEditor.Link.PropertyGrids.IUiNumberWithUnit reference);
         void Set(decimal number, string unit);
     }
 }

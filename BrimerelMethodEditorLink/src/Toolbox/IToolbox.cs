@@ -1,3 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Brimerel.MethodEditor.Link.Data;
+using Brimerel.MethodEditor.Link.PropertyGrids;
+using Brimerel.MethodEditor.Link.Toolbox.Axis;
+using Brimerel.MethodEditor.Link.Toolbox.Serialization;
+
 namespace Brimerel.MethodEditor.Link.Toolbox
 {
     /// <summary>
@@ -5,6 +13,81 @@ namespace Brimerel.MethodEditor.Link.Toolbox
     /// </summary>
     public interface IToolbox
     {
+        /// <summary>
+        /// Raised when SelectionList is replaced by another list.
+        /// </summary>
+        event EventHandler SelectionListChanged;
+
         IInstrumentValues InstrumentValues { get; }
+        bool UiAvailable { get; }
+
+        /// <summary>
+        /// An example node of each type that can be deserialized, by its full internal name.
+        /// </summary>
+        Dictionary<string, INode> KnownTypes { get; }
+        ISerializeToolbox SerializeToolbox { get; }
+        IChromeleonToolbox Chromeleon { get; }
+        IPaintToolboxForms PaintToolbox { get; }
+
+        /// <summary>
+        /// The size of one node in the sketch; each call returns a new copy.
+        /// </summary>
+        ISpan ItemSize { get; }
+
+        /// <summary>
+        /// The selection whose properties the editor shows, with the formats of its caption:
+        /// {0} is the first item's text, {1} the count and {2} the first node's public name.
+        /// </summary>
+        ISignallingList<object> SelectionList { get; }
+        string SingleSelectionDescription { get; }
+        string MultipleSelectionDescription { get; }
+
+        IMethod GetMethod();
+
+        /// <summary>
+        /// Links child below parent: as a compound child when compound is true, as a child or leaf
+        /// when it is false, and as a compound child if the parent takes it so when it is null.
+        /// Returns false when the parent does not accept the child.
+        /// </summary>
+        bool EstablishLink(IActivityNode parent, INode child, bool? compound = null);
+
+        /// <summary>
+        /// Unlinks the node from its parent and disposes it.
+        /// </summary>
+        void Destroy(INode node);
+
+        INodeVisualState CreateVisualState(IActivityNode node);
+        IArea CreateArea(IPosition start, IPosition end);
+        IAxisModel CreateAxisModel(IRange guiVisible, IRange guiAccess, IRange dataVisible, IRange dataTotal);
+        IRowData CreateRow();
+
+        /// <summary>
+        /// The area with its position and size multiplied by scale.
+        /// </summary>
+        IArea Scale(IArea area, decimal scale);
+
+        /// <summary>
+        /// Lays the nodes out next to each other, starting at the core bounds, grows the core
+        /// bounds along the arrangement and returns the bounds of all nodes.
+        /// </summary>
+        IArea Layout<T>(IEnumerable<T> nodes, ref IArea coreBounds, ISpan gap, ISpan itemSize, Orientation orientation, Arrangement arrangement) where T : IActivityNode;
+
+        /// <summary>
+        /// The node of the subtree whose core bounds contain the position, or null.
+        /// </summary>
+        IActivityNode HitTest(IActivityNode node, IPosition position);
+
+        /// <summary>
+        /// The method's visible and total time ranges that all time views share.
+        /// </summary>
+        void GetMethodTimeCoreRanges(out IRange timeVisible, out IRange timeTotal);
+
+        /// <summary>
+        /// The replacements that stand for an unbounded maximum and an unbounded minimum: the
+        /// given names, then the standard names of infinity, each for the given value.
+        /// </summary>
+        void GetInfinityLists(decimal maximum, string[] maximumNames, decimal minimum, string[] minimumNames, out IList<IValueReplacement> maxima, out IList<IValueReplacement> minima);
+
+        void SetPrimaryWindowContent(ICloseRequestControl presenter, string title);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brimerel.MethodEditor.UserGroup.UI;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
 using System.Text;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Brimerel.MethodEditor.Framework.Implementation.ImageManager;
+using static Brimerel.MethodEditor.Framework.Implementation.ImageManager;
 using Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;

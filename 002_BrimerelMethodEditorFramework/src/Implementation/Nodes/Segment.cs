@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Linq;
 using Brimerel.MethodEditor.Framework.Editor;
-using Brimerel.MethodEditor.Framework.Implementation.Nodes.PropertyGridTypeConverter;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;

@@ -1,7 +1,5 @@
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
-using Brimerel.MethodEditor.Link.Command;
-using Brimerel.MethodEditor.Link.Module;
 
 namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 {

@@ -5,15 +5,11 @@ using System.Text;
 using System.Xml;
 using System.Windows.Input;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.CAL;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Axis;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Framework.Implementation.PropertyGridAdapter;
-using Brimerel.Schemas.MethodSchema.v200;
-using Brimerel.MethodEditor.Link.Toolbox.DataProcessing;
 
 namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 {
@@ -282,6 +278,20 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
         /// Provide fields from the data into the view.
         /// </summary>
         protected abstract void SyncToView();
+
+        /// <summary>
+        /// Makes the target list hold the source's items, in one delayed update; an equal list is left alone.
+        /// </summary>
+        protected static void Copy<T>(ISignallingList<T> target, ISignallingList<T> source)
+        {
+            if (System.Linq.Enumerable.SequenceEqual(target, source))
+                return;
+            using (target.GetDelayedUpdate())
+            {
+                target.Clear();
+                target.AddRange(source);
+            }
+        }
 
         /// <summary>
         /// Labels where the time should be printed - for TimedEvent (output) it shows, for Startup (input) doesn't show.

@@ -6,7 +6,6 @@ using System.Xml;
 using Brimerel.MethodEditor.Framework.Helper;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
-using Brimerel.MethodEditor.Link.Data.Cfr21;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 using Brimerel.MethodEditor.Link.View;

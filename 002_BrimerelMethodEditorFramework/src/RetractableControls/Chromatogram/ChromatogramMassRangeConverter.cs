@@ -4,12 +4,10 @@ using System.Globalization;
 using System.Text;
 using Brimerel.MethodEditor.Framework.Editor.Helper;
 using Brimerel.MethodEditor.Framework.PropertyGrids;
-using ME.DataProcessing.Loader;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using System.Drawing.Design;
 using Brimerel.MethodEditor.Framework.Implementation;
-using Brimerel.MethodEditor.Framework.Faults;
 
 
 namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram

@@ -490,9 +490,9 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram
 
 			m_rawfile = m_model.Loader;
 			m_rawfile.Finished += new EventHandler(Rawfile_Finished);
-			// Finished is awaited only while the loader is still Unselected. Otherwise the chart
+			// Finished is awaited only while the loader is still Loading. Otherwise the chart
 			// is updated at once.
-			if (m_rawfile.State != RawfileLoader.LoaderState.Unselected)
+			if (m_rawfile.State != RawfileLoader.LoaderState.Loading)
 			{
 				m_rawfile.Finished -= new EventHandler(Rawfile_Finished);
 				SettingsUpdatedAndRefresh(null);

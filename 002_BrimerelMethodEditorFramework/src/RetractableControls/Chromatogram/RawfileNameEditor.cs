@@ -6,7 +6,6 @@ using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using System.ComponentModel;
 using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists;
-using Brimerel.MethodEditor.Framework.Editor.PresenterViews;
 using Brimerel.MethodEditor.Framework.PropertyGrids;
 namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram
 {

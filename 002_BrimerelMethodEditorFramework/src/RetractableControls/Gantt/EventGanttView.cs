@@ -6,8 +6,6 @@ using System.ComponentModel;
 
 using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.Commands;
-using Brimerel.MethodEditor.Link.MassSpec;
 using Brimerel.MethodEditor.Link.Toolbox;
 
 namespace Brimerel.MethodEditor.Framework.RetractableControls.Gantt

@@ -8,7 +8,6 @@ using Brimerel.MethodEditor.Framework.Properties;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Image = Brimerel.MethodEditor.Framework.Implementation.Image;
 
 
 namespace Brimerel.MethodEditor.Framework.RetractableControls.Gantt

@@ -7,16 +7,11 @@ using System.Windows.Forms;
 using System.Drawing.Design;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
-using Brimerel.MethodEditor.Link.Forms;
-using Brimerel.MethodEditor.Link.Controls;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.MethodEditor.Framework.Controls;
 using Brimerel.MethodEditor.Framework.PropertyGrids;
 using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Framework.Implementation.Nodes;
-using Brimerel.MethodEditor.Framework.Lib;
-using Brimerel.MethodEditor.Framework.Implementation.task;
 
 namespace Brimerel.MethodEditor.Framework.RetractableControls.Tunefiles
 {

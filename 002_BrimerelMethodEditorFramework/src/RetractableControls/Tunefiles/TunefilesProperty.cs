@@ -5,7 +5,6 @@ using Brimerel.MethodEditor.Framework.PropertyGrids;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.MethodEditor.Link.Utilities;
 using System.Drawing.Design;
 using System.Collections.Generic;
 using Brimerel.MethodEditor.Framework.Implementation.Nodes;

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
-using Brimerel.MethodEditor.Link.Controls;
-using Brimerel.MethodEditor.Link.Forms;
 using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Framework.Properties;

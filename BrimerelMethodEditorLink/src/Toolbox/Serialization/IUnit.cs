@@ -5,10 +5,8 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
     /// <summary>
     /// A unit's name, how its name is matched, and its factor to the base unit.
     /// </summary>
-    public interface IUnit
+    public interface IUnit : IFactor
     {
-        string Name { get; }
         StringComparison NameComparer { get; }
-        decimal Value { get; }
     }
 }

@@ -7,7 +7,6 @@ using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 using Brimerel.MethodEditor.Link.Views;
-using IEnumerator = Brimerel.MethodEditor.Link.Views.IEnumerator;
 
 namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presenter
 {

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using Brimerel.MethodEditor.Framework.UiEditor.Core.DesignTimeSupport;
 using Brimerel.MethodEditor.Framework.Implementation.Tables;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.MethodEditor.Framework.Implementation.Tables.Interfaces;
 
 namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presenter
 {

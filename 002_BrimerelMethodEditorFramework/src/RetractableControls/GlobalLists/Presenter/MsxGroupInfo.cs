@@ -5,6 +5,7 @@ using System.Text;
 
 using Brimerel.Framework.Attributes;
 using Brimerel.MethodEditor.Framework.Implementation.Tables;
+using Brimerel.MethodEditor.Link;
 
 namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presenter
 {

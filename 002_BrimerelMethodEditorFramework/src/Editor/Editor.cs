@@ -1,0 +1,161 @@
+// Editor: one run of the method editor, from the instrument values to the user interface.
+using System;
+using System.Collections.Generic;
+using Brimerel.MethodEditor.Framework.Editor.Helper;
+using Brimerel.MethodEditor.Framework.Implementation;
+using Brimerel.MethodEditor.Framework.Implementation.Nodes;
+using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presenter;
+using Brimerel.MethodEditor.Link;
+using Brimerel.MethodEditor.Link.Management;
+using Brimerel.MethodEditor.Link.Toolbox;
+using Brimerel.MethodEditor.Link.View;
+using Brimerel.MethodEditor.Link.Views;
+
+namespace Brimerel.MethodEditor.Framework.Editor
+{
+	/// <summary>
+	/// Builds the toolbox and the method with its segment, timed switches and global lists, takes the
+	/// tools and templates of the plug-ins' factories and, when asked for, the user interface.
+	/// </summary>
+	internal class Editor : IDisposable
+	{
+		private Toolbox m_toolbox;
+		private Method m_method;
+		private Dictionary<EditorElements, IFrameworkElement> m_elements = new Dictionary<EditorElements, IFrameworkElement>();
+		private List<INodeInfo> m_templates = new List<INodeInfo>();
+		private List<INodeInfo> m_tools = new List<INodeInfo>();
+		private IEditorImplementation m_ui;
+
+		internal Editor(IInstrumentValues instrumentValues, bool uiAvailable)
+		{
+			m_toolbox = new Toolbox(instrumentValues, uiAvailable);
+			m_method = new Method(m_toolbox);
+			m_toolbox.SetMethod(m_method);
+			Register(m_method);
+			Segment segment = new Segment(m_toolbox);
+			Register(segment);
+			m_toolbox.EstablishLink(m_method, segment);
+
+			InstanceData data = m_toolbox.InstanceData;
+			Add(EditorElements.EventTunFile, new FrameworkElement<TimedSwitchTunefiles, ITunefilesView>(new TimedSwitchTunefiles(m_toolbox), null));
+			Add(EditorElements.EventSyringe, new FrameworkElement<TimedSwitchSyringePump, ISyringeView>(new TimedSwitchSyringePump(m_toolbox), null));
+			Add(EditorElements.EventSwitchCloser, new FrameworkElement<TimedSwitchContactClosure, ITimedSwitchView>(new TimedSwitchContactClosure(m_toolbox), null));
+			Add(EditorElements.EventCustom, new FrameworkElement<TimedSwitchValve, ITimedSwitchView>(new TimedSwitchValve(m_toolbox, 0), null));
+			Add(EditorElements.EventCustomB, new FrameworkElement<TimedSwitchValve, ITimedSwitchView>(new TimedSwitchValve(m_toolbox, 1), null));
+			Add(EditorElements.LockMassesList, new FrameworkElement<LockMassPresenter, ITableView>(new LockMassPresenter(m_toolbox, data), null));
+			Add(EditorElements.InclusionList, new FrameworkElement<InclusionListPresenter, ITableView>(new InclusionListPresenter(m_toolbox, data), null));
+			Add(EditorElements.ExclusionList, new FrameworkElement<ExclusionListPresenter, ITableView>(new ExclusionListPresenter(m_toolbox, data), null));
+			Add(EditorElements.NeutralLoss, new FrameworkElement<NeutralLossListPresenter, ITableView>(new NeutralLossListPresenter(m_toolbox, data), null));
+			Add(EditorElements.TagMasses, new FrameworkElement<TagsListPresenter, ITableView>(new TagsListPresenter(m_toolbox, data), null));
+		}
+
+		internal Toolbox Toolbox
+		{
+			get { return m_toolbox; }
+		}
+
+		internal IMethod Method
+		{
+			get { return m_method; }
+		}
+
+		internal List<INodeInfo> Templates
+		{
+			get { return m_templates; }
+		}
+
+		internal List<INodeInfo> Tools
+		{
+			get { return m_tools; }
+		}
+
+		/// <summary>
+		/// The user interface, null when the editor runs without one.
+		/// </summary>
+		internal System.Windows.Forms.Control Ui
+		{
+			get { return m_ui as System.Windows.Forms.Control; }
+		}
+
+		/// <summary>
+		/// Hands each factory of the host's providers the toolbox and sorts its nodes into templates and
+		/// tools; every node becomes a type that the serializer knows.
+		/// </summary>
+		internal void Prepare(SetupPreparationDelegate preparationDelegate)
+		{
+			IList<IFactoryProvider> providers = preparationDelegate == null ? null : preparationDelegate();
+			if (providers == null)
+			{
+				return;
+			}
+			foreach (IFactoryProvider provider in providers)
+			{
+				foreach (IFactory factory in provider.MethodEditorFactories)
+				{
+					factory.Toolbox = m_toolbox;
+					foreach (INodeInfo info in factory.GetNodes())
+					{
+						Register(info.Node);
+						if (info.Node is ITemplate)
+						{
+							m_templates.Add(info);
+						}
+						else
+						{
+							m_tools.Add(info);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Creates the user interface, places it under the native parent and sets it up with the
+		/// method's elements, templates and tools.
+		/// </summary>
+		internal void CreateUi(IntPtr parentHandle)
+		{
+			EditorUi ui = new EditorUi(m_toolbox, this);
+			m_ui = ui;
+			m_toolbox.SetEditorUi(ui);
+			ui.SetParent(parentHandle);
+			ui.SetupInitialize(m_elements);
+			ui.SetupFinished(m_templates, m_tools);
+		}
+
+		private void Add(EditorElements element, IFrameworkElement frameworkElement)
+		{
+			m_elements[element] = frameworkElement;
+			Register(frameworkElement.Presenter);
+			m_toolbox.EstablishLink(m_method, frameworkElement.Presenter);
+		}
+
+		private void Register(INode node)
+		{
+			if (node != null)
+			{
+				m_toolbox.KnownTypes[node.FullInternalName] = node;
+			}
+		}
+
+		public void Dispose()
+		{
+			IDisposable ui = m_ui as IDisposable;
+			m_ui = null;
+			if (ui != null)
+			{
+				ui.Dispose();
+			}
+			if (m_method != null)
+			{
+				m_method.Dispose();
+				m_method = null;
+			}
+			if (m_toolbox != null)
+			{
+				m_toolbox.Dispose();
+				m_toolbox = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,19 @@
+// EditorProperties: switches of the editor that an instrument turns on.
+using System;
+
+namespace Brimerel.MethodEditor.Link
+{
+    /// <summary>
+    /// Flags of IInstrumentValues.Properties. AllowChromatogramRealRange makes the chromatogram's
+    /// mass ranges be parsed and checked; ToolStripMask lets template groups be dropped onto the
+    /// templates; TemplateFolder (bit 8) shows the template folder box when a template is added.
+    /// </summary>
+    [Flags]
+    public enum EditorProperties
+    {
+        None = 0,
+        AllowChromatogramRealRange = 0x01,
+        ToolStripMask = 0x02,
+        TemplateFolder = 0x08
+    }
+}

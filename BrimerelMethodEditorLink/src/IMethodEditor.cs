@@ -1,0 +1,10 @@
+// IMethodEditor: the method editor that IFramework creates.
+namespace Brimerel.MethodEditor.Link
+{
+    /// <summary>
+    /// The method editor handed to the host.
+    /// </summary>
+    public interface IMethodEditor : IMethodEditorBase
+    {
+    }
+}
