@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Text;
 using Brimerel.MethodEditor.Framework.Editor;
 using Brimerel.MethodEditor.Framework.Implementation;
@@ -40,6 +42,28 @@ namespace MethodEditor.Tests.Framework
             Assert.True(readValve.Controlled);
             Assert.Equal(new[] { 1.5m, 4m }, readValve.SwitchPoints.ToArray());
             Assert.Equal(140000m, values.Resolution);
+        }
+    
+        [Fact]
+        public void AMethodForAnotherInstrumentOrWithAnUnknownElementIsRefused()
+        {
+            Editor editor = NewEditor(new TestInstrumentValues());
+            string xml = Encoding.UTF8.GetString(Serializer.Serialize(editor.Method, editor.Toolbox));
+
+            byte[] other = Encoding.UTF8.GetBytes(xml.Replace("TargetInstrument=\"TestInstrument\"", "TargetInstrument=\"Other\""));
+            var wrongInstrument = Assert.Throws<InvalidOperationException>(() => Serializer.Deserialize(other, editor.Toolbox));
+            Assert.Contains("Other", wrongInstrument.Message);
+
+            byte[] unknown = Encoding.UTF8.GetBytes(xml.Replace("Framework.TimedSwitchSyringePump", "Framework.Unknown"));
+            Assert.Throws<SerializationException>(() => Serializer.Deserialize(unknown, editor.Toolbox));
+        }
+
+        [Fact]
+        public void AHostInstantiatesItsEditorOnlyOnce()
+        {
+            var host = new EditorHost(new TestInstrumentValues());
+            host.Instantiate(null);
+            Assert.Throws<InvalidOperationException>(() => host.Instantiate(null));
         }
     }
 }
