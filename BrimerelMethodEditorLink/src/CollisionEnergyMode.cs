@@ -6,7 +6,7 @@ namespace Brimerel.MethodEditor.Link
     /// <summary>
     /// Flags for the collision energy kinds. The code names each kind in several ways: the
     /// normalized energy is Nce, Normalized and CollisionEnergy (XML type "NCE"), the absolute one
-    /// is Ce, Absolute, Unnormalized and StepCollisionEnergy (XML type "CE").
+    /// is Ce, Absolute, Unnormalized and StepCollisionEnergy (XML type "CE"). Hcd offers both.
     /// </summary>
     [Flags]
     public enum CollisionEnergyMode
@@ -17,6 +17,9 @@ namespace Brimerel.MethodEditor.Link
         CollisionEnergy = Nce,
         Absolute = Ce,
         Unnormalized = Ce,
-        StepCollisionEnergy = Ce
+        StepCollisionEnergy = Ce,
+
+        /// <summary>The HCD cell, which offers both kinds.</summary>
+        Hcd = Nce | Ce
     }
 }

@@ -28,6 +28,19 @@ namespace Brimerel.MethodEditor.Link
         headerText,
         imageText,
         parenthesesText,
-        keyword
+        keyword,
+        HintText,
+        Description,
+        BlockIdentifier,
+        TreeComponent,
+        Templatable,
+        Pooled,
+        ToString,
+
+        /// <summary>The short description under another name.</summary>
+        ShortDescription = Short,
+
+        /// <summary>The tooltip text under another name.</summary>
+        ToolTipText = Tooltip
     }
 }

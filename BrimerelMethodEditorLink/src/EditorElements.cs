@@ -5,7 +5,15 @@ namespace Brimerel.MethodEditor.Link
 {
     /// <summary>
     /// Flags for the parts of the editor. Summary (1), Method (2) and Events (4) are the bits of
-    /// the summary tab, the method pane and the selection pane.
+    /// the summary tab, the method pane and the selection pane. Bits 0-23 are the framework's
+    /// panes, views and timed switches. Each global list is one bit (30, 32, 34, 36, 38): its
+    /// button, its table and its help topic are the same flag; GlobalLists is all five, and
+    /// DataDependentScans is the inclusion list, the table that an instrument gets for its data
+    /// dependent scans. Bits 39-45 are instrument features that a plug-in sets in Visible and
+    /// tests with &amp;, each with its own bit; the free bits 24-29, 31, 33, 35, 37 and 46-57 are
+    /// left for more of them. The help topics that
+    /// only IInstrumentValues.RequestHelp tells apart, in one switch, are no flags: they are the
+    /// numbers 1, 2, ... in bits 58-63, which no flag uses and the framework never sends.
     /// </summary>
     [Flags]
     public enum EditorElements : long
@@ -34,21 +42,17 @@ namespace Brimerel.MethodEditor.Link
         EventSyringe = 1L << 21,
         EventCustom = 1L << 22,
         EventCustomB = 1L << 23,
-        LockMasses = 1L << 29,
         LockMassesList = 1L << 30,
-        TableInclude = 1L << 31,
         InclusionList = 1L << 32,
-        TableExclude = 1L << 33,
         ExclusionList = 1L << 34,
-        NeutralLossListContent = 1L << 35,
         NeutralLoss = 1L << 36,
-        MassTagListContent = 1L << 37,
         TagMasses = 1L << 38,
 
         /// <summary>The first timed switch valve is the divert valve.</summary>
         TimedSwitchValve = DivertValve,
         /// <summary>The second timed switch valve is the valve of the divert valve pair.</summary>
         TimedSwitchValve2 = DivertValvePair,
+        TuneFiles = Tunefile,
 
         /// <summary>The editor sets up the five global lists under these names; the button bar opens them
         /// under their list names.</summary>
@@ -56,6 +60,47 @@ namespace Brimerel.MethodEditor.Link
         GlobalVariables = InclusionList,
         GlobalMacroCommands = ExclusionList,
         GlobalMacroVariables = NeutralLoss,
-        EventUserLabel = TagMasses
+        EventUserLabel = TagMasses,
+
+        /// <summary>The tables of the global lists.</summary>
+        LockMasses = LockMassesList,
+        TableInclude = InclusionList,
+        TableExclude = ExclusionList,
+        NeutralLossListContent = NeutralLoss,
+        MassTagListContent = TagMasses,
+        PrecursorMasses = InclusionList,
+        NeutralLosses = NeutralLoss,
+        GlobalLists = LockMassesList | InclusionList | ExclusionList | NeutralLoss | TagMasses,
+
+        /// <summary>The table of precursor masses for data dependent scans, the inclusion list.</summary>
+        DataDependentScans = InclusionList,
+
+        FullScan = 1L << 39,
+        Rt = 1L << 40,
+        Fragmentation = 1L << 41,
+        Ncd = 1L << 42,
+        Stepped = 1L << 43,
+        SelectedIonMonitoring = 1L << 44,
+        Generic = 1L << 45,
+
+        Chromatogram = 1L << 58,
+        ExternalDiagram = 2L << 58,
+        ExternalDiagramA = 3L << 58,
+        ExternalDiagramPump = 4L << 58,
+        ExternalDiagramDetector = 5L << 58,
+        TriggerList = 6L << 58,
+        RunTime = 7L << 58,
+        ExperimentDescription = 8L << 58,
+        Revision = 9L << 58,
+        ScanEventGroups = 10L << 58,
+        ScanEvents = 11L << 58,
+        Methodseg = 12L << 58,
+        WorkflowTargetedMSMS = 13L << 58,
+        WorkflowShared = 14L << 58,
+        WorkflowFullMS = 15L << 58,
+        WorkflowDD = 16L << 58,
+        WorkflowSetups = 17L << 58,
+        CurrentTemplate = 18L << 58,
+        SystemTemplate = 19L << 58
     }
 }

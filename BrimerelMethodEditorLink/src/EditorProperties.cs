@@ -6,7 +6,8 @@ namespace Brimerel.MethodEditor.Link
     /// <summary>
     /// Flags of IInstrumentValues.Properties. AllowChromatogramRealRange makes the chromatogram's
     /// mass ranges be parsed and checked; ToolStripMask lets template groups be dropped onto the
-    /// templates; TemplateFolder (bit 8) shows the template folder box when a template is added.
+    /// templates; TemplateFolder (bit 8) shows the template folder box when a template is added;
+    /// AbsoluteCollisionEnergy lets collision energies be given in eV as well.
     /// </summary>
     [Flags]
     public enum EditorProperties
@@ -14,6 +15,7 @@ namespace Brimerel.MethodEditor.Link
         None = 0,
         AllowChromatogramRealRange = 0x01,
         ToolStripMask = 0x02,
+        AbsoluteCollisionEnergy = 0x04,
         TemplateFolder = 0x08
     }
 }

@@ -6,5 +6,9 @@ namespace Brimerel.MethodEditor.Link
     /// </summary>
     public interface IMethod : IAction
     {
+        /// <summary>
+        /// The first child of type T, or the default of T when there is none.
+        /// </summary>
+        T FindChild<T>();
     }
 }

@@ -9,6 +9,10 @@ namespace Brimerel.MethodEditor.Link
     /// </summary>
     public interface IPaintToolboxForms
     {
+        Font Small { get; }
+        float FramePenWidth { get; }
+        float FeedbackBorder { get; }
+
         Color Gamma(Color c, double value);
         decimal RadiusFor(IArea r);
 
@@ -18,5 +22,16 @@ namespace Brimerel.MethodEditor.Link
         IArea Center(IImageManager manager, IArea position);
 
         void Draw(string text, Font font, Graphics g, IArea layoutArea, decimal scale, Color color, StringAlignment halign, StringAlignment valign);
+
+        /// <summary>
+        /// Paints the rounded frame of a node in the look of its state, and leaves the region
+        /// without it.
+        /// </summary>
+        void Badge(Graphics g, IArea rect, Color border, Color interior, decimal scale, ActivityNodeState state, Region region);
+
+        /// <summary>
+        /// A framed icon of the given size that shows the text.
+        /// </summary>
+        Bitmap CreateStandardIcon(string text, ISpan outerSize, Color border, Color fill, Color textColor);
     }
 }

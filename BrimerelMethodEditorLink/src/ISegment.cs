@@ -9,6 +9,6 @@ namespace Brimerel.MethodEditor.Link
         /// <summary>
         /// The duration in minutes.
         /// </summary>
-        decimal Duration { get; }
+        decimal Duration { get; set; }
     }
 }

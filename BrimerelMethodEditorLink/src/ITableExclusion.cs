@@ -2,9 +2,9 @@
 namespace Brimerel.MethodEditor.Link
 {
     /// <summary>
-    /// Marks the exclusion list.
+    /// The exclusion list.
     /// </summary>
-    public interface ITableExclusion
+    public interface ITableExclusion : ITable, INode
     {
     }
 }

@@ -2,9 +2,9 @@
 namespace Brimerel.MethodEditor.Link
 {
     /// <summary>
-    /// Marks the inclusion list.
+    /// The inclusion list.
     /// </summary>
-    public interface ITableInclusion
+    public interface ITableInclusion : ITable, INode
     {
     }
 }

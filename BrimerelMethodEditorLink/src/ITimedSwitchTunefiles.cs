@@ -8,7 +8,7 @@ namespace Brimerel.MethodEditor.Link
     /// <summary>
     /// The tune files used along the method time and their view.
     /// </summary>
-    public interface ITimedSwitchTunefiles
+    public interface ITimedSwitchTunefiles : INode
     {
         event EventHandler Changed;
 

@@ -22,6 +22,11 @@ namespace Brimerel.MethodEditor.Link
         Xml = Header,
         Title = ExtHeaderUnit,
         ShortTitle = Cell,
+        /// <summary>The short name in the table.</summary>
+        Table = Cell,
+        /// <summary>The display name with its unit.</summary>
+        PerformanceIndicator = ExtHeaderUnit,
+        Tooltip = ToolTip,
         ShortUnit = CellUnit,
         Name = Caption,
         HeaderLink = Caption,

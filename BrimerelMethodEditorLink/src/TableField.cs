@@ -57,21 +57,26 @@ namespace Brimerel.MethodEditor.Link
         SpeciesField = Species,
 
         PolarityField = Polarity,
+        Field_PolText = Polarity,
 
         Start = TimeStart,
         StartTime = TimeStart,
         RetentionStart = TimeStart,
         RetentionTime = TimeStart,
+        Field_Time = TimeStart,
 
         End = TimeEnd,
         EndTime = TimeEnd,
         RetentionEnd = TimeEnd,
         DwellTime = TimeEnd,
+        /// <summary>The end of a row's time window.</summary>
+        Field_TimeWin = TimeEnd,
 
         Nce = CollisionEnergy,
         Energy = CollisionEnergy,
         Conditions = CollisionEnergy,
         NormalizedCollisionEnergy = CollisionEnergy,
+        Ce = CollisionEnergy,
 
         MsxGroup = MsxGroupId,
         GroupId = MsxGroupId,
@@ -79,6 +84,7 @@ namespace Brimerel.MethodEditor.Link
 
         Charge = ChargeState,
         ChargeField = ChargeState,
+        ChargeSet = ChargeState,
 
         SourceCID = SourceCid,
 

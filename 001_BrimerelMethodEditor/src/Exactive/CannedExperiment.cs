@@ -5,11 +5,8 @@ using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Link.Synchronization;
-using Brimerel.MethodEditor.Link.Notification;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.Management;
-using Brimerel.MethodEditor.Link.Toolbox.Configuration;
 using Brimerel.MethodEditor.Generic;
 
 namespace Brimerel.MethodEditor.Exactive

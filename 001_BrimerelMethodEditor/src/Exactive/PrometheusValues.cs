@@ -7,15 +7,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using Brimerel.Prometheus.Data;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.Configuration;
 using Brimerel.MethodEditor.Link.Management;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.MethodEditor.Link.Toolbox.Configuration;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Link.Notification;
-using Brimerel.MethodEditor.Link.Synchronization;
 using Brimerel.MethodEditor.Generic;
 
 namespace Brimerel.MethodEditor.Exactive

@@ -232,7 +232,7 @@ namespace Brimerel.MethodEditor.Generic
 			// new set does not Equal the stored one, using the invariant text form for both sides.
 			set
 			{
-				CollisionEnergies newEnergies = new CollisionEnergies(value);
+				CollisionEnergies newEnergies;
 
 				if (value == null)
 				{

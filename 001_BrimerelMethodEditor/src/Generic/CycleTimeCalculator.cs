@@ -368,7 +368,7 @@ namespace Brimerel.MethodEditor.Generic
                         }
                         // Without a mass device in the tune data nothing is calculated and the
                         // zeros stay.
-                        if ((tuneData.Present & DevicePresence.Mass) == DevicePresence.Mass)
+                        if ((tuneData.Present & Prometheus.TuneDataPresence.Mass) == Prometheus.TuneDataPresence.Mass)
                         {
                             //Update the CurrentCycleTimeInfo for Ranking
                             CurrentCycleTimeInfo = new CycleTimeCalculator.CycleTimeInfo(tuneData);

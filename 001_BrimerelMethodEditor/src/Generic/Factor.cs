@@ -1,6 +1,5 @@
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
-using Brimerel.MethodEditor.Link.IntermediateModel;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 
 namespace Brimerel.MethodEditor.Generic

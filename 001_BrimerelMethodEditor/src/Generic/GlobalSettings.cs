@@ -176,12 +176,12 @@ namespace Brimerel.MethodEditor.Generic
 			ChromPeakWidth = 0;
 
 			// changed to avoid null checks everywhere
-			LockMassTolerance = new NumberWithUnit(0, "default");
-			InclusionTolerance = new NumberWithUnit(0, "default");
-			ExclusionTolerance = new NumberWithUnit(0, "default");
-			NeutralLossTolerance = new NumberWithUnit(0, "default");
-			MassTagsTolerance = new NumberWithUnit(0, "default");
-			DynamicExclusionTolerance = new NumberWithUnit(0, "default");
+			LockMassTolerance = new NumberWithUnit(0m, "default");
+			InclusionTolerance = new NumberWithUnit(0m, "default");
+			ExclusionTolerance = new NumberWithUnit(0m, "default");
+			NeutralLossTolerance = new NumberWithUnit(0m, "default");
+			MassTagsTolerance = new NumberWithUnit(0m, "default");
+			DynamicExclusionTolerance = new NumberWithUnit(0m, "default");
 		}
 
 		/******************************************************************/
@@ -329,7 +329,7 @@ namespace Brimerel.MethodEditor.Generic
 				if (mode.DefaultValue.HasValue == false)
 				{
 					// value
-					value = values.RetrieveDecimal(mode.Name + "_Value", ref attr, null);
+					value = values.RetrieveDecimal(mode.Name + "_Value", out attr, null);
 					// A free value without a unit cannot be interpreted, so a missing or empty
 					// unit attribute aborts loading rather than guessing one.
 					if ((attr.ContainsKey("unit") == false) || string.IsNullOrEmpty(attr["unit"]))
@@ -400,7 +400,7 @@ namespace Brimerel.MethodEditor.Generic
 			}
 
 			if (IsRelevant(GlobalSettingsElements.LockMassInjection))
-				LockMassInjection = (LockMassInjection)(values.OptRetrieveOptInt(XmlNameLockMassInjection, ref attr, null) ?? 0);
+				LockMassInjection = (LockMassInjection)(values.OptRetrieveOptInt(XmlNameLockMassInjection, out attr, null) ?? 0);
 
 			if (IsRelevant(GlobalSettingsElements.MassTolerance))
 				m_massTolerance = values.OptRetrieveDecimal(XmlNameMassTolerance, out attr, //

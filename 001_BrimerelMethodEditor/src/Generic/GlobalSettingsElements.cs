@@ -8,6 +8,8 @@ namespace Brimerel.MethodEditor.Generic
 	[Flags]
 	public enum GlobalSettingsElements: long
 	{
+		None = 0L,
+
 		HonourLockMasses = 1L,
 
 		LockMassInjection = 2L,
@@ -26,6 +28,34 @@ namespace Brimerel.MethodEditor.Generic
 
 		MassTagsTolerance = 0x100L,
 
-		DynamicExclusionTolerance = 0x200L
+		DynamicExclusionTolerance = 0x200L,
+
+		/// <summary>
+		/// Maximum injection times; no global setting of this plug-in reads it.
+		/// </summary>
+		MaxInjectionTimes = 0x400L,
+
+		/// <summary>
+		/// The settings that full scans need: the lock masses.
+		/// </summary>
+		InFullScanLimited = HonourLockMasses | LockMassInjection | LockMassesTolerance,
+
+		/// <summary>
+		/// The settings that data-dependent scans need: the lock masses, the chromatographic peak
+		/// width, the mass tolerance and the tolerances of the lists and of dynamic exclusion.
+		/// </summary>
+		InDataDependentLimited = InFullScanLimited | ChromPeakWidth | MassTolerance | InclusionTolerance
+			| ExclusionTolerance | NeutralLossTolerance | MassTagsTolerance | DynamicExclusionTolerance,
+
+		/// <summary>
+		/// The settings that selected ion monitoring needs: the lock masses and the inclusion
+		/// tolerance.
+		/// </summary>
+		InSelectedIonMonitoringLimited = InFullScanLimited | InclusionTolerance,
+
+		/// <summary>
+		/// The settings that generic experiments need: all of them.
+		/// </summary>
+		InGenericLimited = InDataDependentLimited
 	}
 }

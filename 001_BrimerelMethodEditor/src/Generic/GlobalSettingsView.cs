@@ -5,14 +5,10 @@ using System.ComponentModel;
 using System.Xml.Schema;
 using System.ComponentModel;
 using Brimerel.MethodEditor.Generic.Editors;
-using Brimerel.MethodEditor.Generic.Equipment.IonFilterTemplateLibrary;
-using Brimerel.MethodEditor.Generic.Equipment.IonFilterTemplateLibrary.ColumnHeaderDescriptions;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Serialization_BaseSegmentQAFilter = Brimerel.MethodEditor.Generic.Equipment.IonFilterTemplateLibrary.Serialization.BaseSegmentQAFilter;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.TNG.MassSpecDevice.External.Filtering;
 using System.Reflection;
 
 namespace Brimerel.MethodEditor.Generic
@@ -283,7 +279,7 @@ namespace Brimerel.MethodEditor.Generic
                             new ValueReplacement("-", StringComparison.InvariantCulture, 0, true),
                             new ValueReplacement("0", StringComparison.InvariantCulture, 0, true)
                         }, null, "F")
-                }, new[] { "mmu", "ppm" }));
+                }), new[] { "mmu", "ppm" });
                     // Default tolerance per unit: ppm comes from the instrument values, mmu is
                     // 500. The cast requires the toolbox instrument values to implement
                     // IPrometheusInstrumentValues.

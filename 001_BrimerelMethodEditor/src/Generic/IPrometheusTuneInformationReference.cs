@@ -14,7 +14,7 @@ namespace Brimerel.MethodEditor.Generic
 		/// <summary>
 		/// Gets the present.
 		/// </summary>
-		TuneItems Present { get; }
+		Prometheus.TuneDataPresence Present { get; }
 
 		/// <summary>
 		/// Gets the type of the instrument.

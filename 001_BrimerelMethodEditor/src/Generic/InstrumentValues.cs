@@ -17,26 +17,15 @@ namespace Brimerel.MethodEditor.Generic
     using System.Windows.Forms;
     using System.Xml;
     using Brimerel.Exactive.Licensing;
-    using Brimerel.MethodEditor.Generic.Serializer;
     using Brimerel.MethodEditor.Link;
     using Brimerel.MethodEditor.Link.Data;
-    using Brimerel.MethodEditor.Link.Properties;
     using Brimerel.MethodEditor.Link.PropertyGrids;
     using Brimerel.MethodEditor.Link.Toolbox;
     using Brimerel.MethodEditor.Link.Toolbox.Serialization;
     using Brimerel.Prometheus;
-    using Brimerel.Prometheus.Client;
-    using Brimerel.Prometheus.Client.Actions;
-    using Brimerel.Prometheus.Client.Actions.Diagnostics;
-    using Brimerel.Prometheus.Client.Actions.TargetedMs;
-    using Brimerel.Prometheus.Client.Base;
-    using Brimerel.Prometheus.Client.Toolbox;
-    using Brimerel.Prometheus.Client.Workflows;
     using Brimerel.Prometheus.Cmd;
     using Brimerel.Prometheus.Data;
     using Brimerel.Prometheus.Data.Experiment;
-    using Brimerel.Prometheus.Data.Inspection;
-    using Brimerel.Prometheus.Data.Link;
     using Brimerel.Prometheus.Privileges;
 
     public abstract class InstrumentValues : Brimerel.MethodEditor.Link.Data.ICopyTo<Brimerel.MethodEditor.Generic.InstrumentValues>, Link.Data.ICombinedInstrumentValues, Link.IInstrumentValues, Brimerel.Prometheus.Data.IPrometheusInstrumentValues,
@@ -1633,9 +1622,11 @@ namespace Brimerel.MethodEditor.Generic
 
         public int MwInsteadOfMzDefault => 0;
 
-        public SpectrumDataType SpectrumDataTypeDefault => Prometheus.SpectrumDataType.Profile;
+        public SpectrumDataType SpectrumDataTypeDefault => SpectrumDataType.Profile;
 
         string Brimerel.Prometheus.Data.IPrometheusInstrumentValues.Dash => Brimerel.MethodEditor.Generic.InstrumentValues.Dash;
+
+        string Link.Data.ICombinedInstrumentValues.Dash => Brimerel.MethodEditor.Generic.InstrumentValues.Dash;
 
         public virtual decimal IsolationOffsetMaximum => MaxItValue1;
 
@@ -1892,14 +1883,14 @@ namespace Brimerel.MethodEditor.Generic
                     Brimerel.Prometheus.Data.ITuneDataInformation baseData = tunefiles[0].Reference as Brimerel.Prometheus.Data.ITuneDataInformation;
                     if (baseData == null)
                     {
-                        // path is reused here, so the illegal-character check below tests the base
-                        // tunefile's name, not this entry's.
-                        path = (tunefiles[0].Reference.Filename ?? "").Trim();
-                        if (File.Exists(path))
+                        // The base tunefile's name is kept apart from path, so the illegal-character
+                        // check below tests this entry's name.
+                        string basePath = (tunefiles[0].Reference.Filename ?? "").Trim();
+                        if (File.Exists(basePath))
                         {
                             try
                             {
-                                baseData = new Brimerel.Prometheus.Data.TuneFileData(path);
+                                baseData = new Brimerel.Prometheus.Data.TuneFileData(basePath);
                             }
                             catch
                             {
@@ -1952,7 +1943,7 @@ namespace Brimerel.MethodEditor.Generic
                 return "Filename not set";
             }
 
-            IPrometheusTuneInformationReference s = table.FirstOrDefault(n => n != null && n.Equals(tunefiles[index].Reference)) as Brimerel.Prometheus.Data.IPrometheusTuneInformationReference;
+            IPrometheusTuneInformationReference s = table.FirstOrDefault(n => n != null && n.Equals(tunefiles[index].Reference)) as IPrometheusTuneInformationReference;
             if (s != null)
             {
                 if ((s.Present & Brimerel.Prometheus.TuneDataPresence.File) == Brimerel.Prometheus.TuneDataPresence.Nothing)
@@ -1990,7 +1981,7 @@ namespace Brimerel.MethodEditor.Generic
 
                 if (index != 0)
                 {
-                    IPrometheusTuneInformationReference baseData = table.FirstOrDefault(n => n != null && n.Equals(tunefiles[0].Reference)) as Brimerel.Prometheus.Data.IPrometheusTuneInformationReference;
+                    IPrometheusTuneInformationReference baseData = table.FirstOrDefault(n => n != null && n.Equals(tunefiles[0].Reference)) as IPrometheusTuneInformationReference;
                     if (baseData != null)
                     {
                         if (baseData.Apci != s.Apci || baseData.Appi != s.Appi)
@@ -2082,7 +2073,7 @@ namespace Brimerel.MethodEditor.Generic
             }
             else
             {
-                IPrometheusTuneInformationReference s = this.SelectableTunefileReferences.FirstOrDefault(n => n != null && n.Equals(tunefile.Reference)) as Brimerel.Prometheus.Data.IPrometheusTuneInformationReference;
+                IPrometheusTuneInformationReference s = this.SelectableTunefileReferences.FirstOrDefault(n => n != null && n.Equals(tunefile.Reference)) as IPrometheusTuneInformationReference;
                 if (s != null)
                 {
                     if ((s.Present & Brimerel.Prometheus.TuneDataPresence.Protein) == Brimerel.Prometheus.TuneDataPresence.Nothing)
@@ -2137,7 +2128,7 @@ namespace Brimerel.MethodEditor.Generic
             }
             else
             {
-                IPrometheusTuneInformationReference s = this.SelectableTunefileReferences.FirstOrDefault(n => n != null && n.Equals(tunefile.Reference)) as Brimerel.Prometheus.Data.IPrometheusTuneInformationReference;
+                IPrometheusTuneInformationReference s = this.SelectableTunefileReferences.FirstOrDefault(n => n != null && n.Equals(tunefile.Reference)) as IPrometheusTuneInformationReference;
                 if (s != null)
                 {
                     if ((s.Present & Brimerel.Prometheus.TuneDataPresence.BioPharma) == Brimerel.Prometheus.TuneDataPresence.Nothing)

@@ -15,7 +15,6 @@ using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.Prometheus.Client;
 using Brimerel.Prometheus.Data;
 
 namespace Brimerel.MethodEditor.Generic
@@ -1041,10 +1040,10 @@ namespace Brimerel.MethodEditor.Generic
 		{
 			Guid = Guid.NewGuid();
 			m_toolbox = toolbox;
-			// When instrumentValues is null, the toolbox value is used for the data. However, the
-			// validation object receives the argument as passed.
+			// When instrumentValues is null, the toolbox value is used, for the data and for the
+			// validation object.
 			m_instrumentValues = (instrumentValues ?? ((InstrumentValues)toolbox.InstrumentValues));
-			m_validation = new MethodValidationInstrumentProperties(instrumentValues);
+			m_validation = new MethodValidationInstrumentProperties(InstrumentValues);
 			m_events = Toolbox.CreateDelayedUpdateAdapter(this);
 			m_children = Toolbox.CreateList<IAction>();
 			m_compoundChildren = Toolbox.CreateList<IAction>();
@@ -2531,10 +2530,10 @@ namespace Brimerel.MethodEditor.Generic
 				// leaves the current value unchanged.
 				switch (InstrumentValues.ParsePolarity(value7))
 				{
-				case InstrumentPolarity.Positive:
+				case (int)InstrumentPolarity.Positive:
 					Polarity = InstrumentPolarity.Positive;
 					break;
-				case InstrumentPolarity.Negative:
+				case (int)InstrumentPolarity.Negative:
 					Polarity = InstrumentPolarity.Negative;
 					break;
 				}
@@ -2673,7 +2672,7 @@ namespace Brimerel.MethodEditor.Generic
 						ChargeDetectionAlgorithm = ChargeDetectionAlgorithmType.APD;
 						break;
 					default:
-						throw new SerializationException("Element DD_multiple_charge_states is expected to be either \"classic\" or \"apd\".");
+						throw new SerializationException("Element Charge_Detection_Algorithm is expected to be either \"classic\" or \"apd\".");
 					}
 				}
 			}

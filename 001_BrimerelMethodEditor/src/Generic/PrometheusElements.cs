@@ -75,6 +75,11 @@ namespace Brimerel.MethodEditor.Generic
 		Loop_Count =0x1000,
 
 		/// <summary>
+		/// Loop Count, under the name the experiments use.
+		/// </summary>
+		LoopCount = Loop_Count,
+
+		/// <summary>
 		/// MSX Count
 		/// </summary>
 		MsxCount =0x2000,
@@ -161,6 +166,35 @@ namespace Brimerel.MethodEditor.Generic
 		/// <summary>
 		/// Highest bit in use; a new member takes the next power of two.
 		/// </summary>
-		DesolvationVoltage = 0x80000000000
+		DesolvationVoltage = 0x80000000000,
+
+		/// <summary>
+		/// Elements that revision 1 of the full scan does not store. They are of later instrument
+		/// generations and none of this plug-in's experiments sets them, so clearing them leaves
+		/// the stored elements as they are.
+		/// </summary>
+		AtLeastCFtTable = 0x100000000000,
+
+		/// <summary>
+		/// Data-dependent settings left out by revision 1 of the TopN full scan; of a later
+		/// generation and set by none of this plug-in's experiments.
+		/// </summary>
+		DdSettings = 0x200000000000,
+
+		/// <summary>
+		/// FAIMS compensation voltage; set by none of this plug-in's experiments.
+		/// </summary>
+		FaimsCv = 0x400000000000,
+
+		/// <summary>
+		/// Extended properties, not checked on load; set by none of this plug-in's experiments.
+		/// </summary>
+		ExtendedProperties = 0x800000000000,
+
+		/// <summary>
+		/// Choice between an MS1 and an MS2 trigger, not checked on load; set by none of this
+		/// plug-in's experiments.
+		/// </summary>
+		Choose_MS1_Or_MS2 = 0x1000000000000
 	}
 }

@@ -18,7 +18,13 @@ namespace Brimerel.MethodEditor.Generic
 	public enum ChargeDetectionAlgorithmType
 	{
 		Classic,
-		APD
+		APD,
+
+		/// <summary>
+		/// The preselection names of the two algorithms: None is Classic, Simple is APD.
+		/// </summary>
+		None = Classic,
+		Simple = APD
 	}
 
 	public enum PolaritySwitching

@@ -959,7 +959,7 @@ namespace Brimerel.MethodEditor.Generic
                         // With lower infinity the minimum names come from the toolbox, and only
                         // its lower list is kept. The upper infinity branch likewise keeps only
                         // the upper list.
-                        toolbox.GetInfinityLists(m_maximum, null, m_minimum, null, out m_minima, out dummy);
+                        toolbox.GetInfinityLists(m_maximum, null, m_minimum, null, out dummy, out m_minima);
                     }
                     else
                     {
@@ -977,7 +977,7 @@ namespace Brimerel.MethodEditor.Generic
                     if (m_check.UpperInfinity)
                     {
                         IList<IValueReplacement> dummy;
-                        toolbox.GetInfinityLists(m_maximum, null, m_minimum, null, out dummy, out m_maxima);
+                        toolbox.GetInfinityLists(m_maximum, null, m_minimum, null, out m_maxima, out dummy);
                     }
                     else
                     {

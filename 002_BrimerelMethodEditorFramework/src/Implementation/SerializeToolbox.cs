@@ -55,6 +55,14 @@ namespace Brimerel.MethodEditor.Framework.Implementation
         }
 
         /// <summary>
+        /// The element's own attributes (its kind and id) are not replaced by the given ones.
+        /// </summary>
+        public XmlNode Serialize(XmlNode parent, INode node, ISerializationAttributes attributes)
+        {
+            return new Serializer(m_toolbox, parent).Serialize(node, null, attributes);
+        }
+
+        /// <summary>
         /// Writes the values as elements under parent.
         /// </summary>
         public void Serialize(XmlNode parent, IEnumerable<ISerializationObject> values)
@@ -82,6 +90,12 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             return dictionary;
         }
 
+        public ISerializationDictionary Deserialize(INode node, XmlNode element)
+        {
+            IList<XmlNode> rest;
+            return Deserialize(node, element, out rest);
+        }
+
         /// <summary>
         /// Reads simple value elements into a dictionary by element name.
         /// </summary>
@@ -92,6 +106,19 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             {
                 SerializationObject item = Serializer.DeserializeValue(value);
                 dictionary[item.Name] = item;
+            }
+            return dictionary;
+        }
+
+        /// <summary>
+        /// A later value of the same name replaces an earlier one.
+        /// </summary>
+        public ISerializationDictionary ToDictionary(IEnumerable<ISerializationObject> values)
+        {
+            SerializationDictionary dictionary = new SerializationDictionary();
+            foreach (ISerializationObject value in values)
+            {
+                dictionary[value.Name] = value;
             }
             return dictionary;
         }
@@ -130,9 +157,40 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             return new SerializationObject(name, value, null);
         }
 
+        public ISerializationObject Encapsulate(string name, string value, ISerializationAttributes attributes)
+        {
+            return new SerializationObject(name, value, attributes);
+        }
+
+        public ISerializationObject Encapsulate(string name, int value, ISerializationAttributes attributes)
+        {
+            return new SerializationObject(name, value, attributes);
+        }
+
         public ISerializationObject Encapsulate(string name, decimal value, ISerializationAttributes attributes)
         {
             return new SerializationObject(name, value, attributes);
+        }
+
+        public ISerializationObject Encapsulate(string name, decimal? value, ISerializationAttributes attributes)
+        {
+            return new SerializationObject(name, value, attributes);
+        }
+
+        /// <summary>
+        /// The element is the value; its type names the kind of node.
+        /// </summary>
+        public ISerializationObject Encapsulate(string name, XmlNode value, ISerializationAttributes attributes)
+        {
+            return new SerializationObject(name, (object)value, attributes);
+        }
+
+        /// <summary>
+        /// The number with its unit is the value; its type names the kind of value.
+        /// </summary>
+        public ISerializationObject Encapsulate(string name, INumberWithUnit value, ISerializationAttributes attributes)
+        {
+            return new SerializationObject(name, (object)value, attributes);
         }
 
         public ISerializationAttributes CreateEmptyAttributes()

@@ -275,7 +275,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 		/// <summary>
 		/// Tells the editor UI that the selected objects changed.
 		/// </summary>
-		internal void SelectionUpdated(bool layoutChanged)
+		public void SelectionUpdated(bool layoutChanged)
 		{
 			if (m_editorUi != null && !m_editorUi.InShutdown)
 				m_editorUi.SelectionUpdated(layoutChanged);
@@ -414,9 +414,100 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 			return new MenuItemImplementation(image, header, items, hasCheckbox, isChecked, tag, itemHit);
 		}
 
+		public IDelayedUpdateAdapter CreateDelayedUpdateAdapter(object owner)
+		{
+			return new DelayedUpdateAdapter(owner);
+		}
+
+		public ISignallingList<T> CreateList<T>()
+		{
+			return new SignallingList<T>();
+		}
+
+		public IArea CreateArea()
+		{
+			return new Area();
+		}
+
 		public IArea CreateArea(IPosition start, IPosition end)
 		{
 			return new Area(start, end);
+		}
+
+		public IArea CreateArea(IPosition start, ISpan span)
+		{
+			return new Area(start, span);
+		}
+
+		public IRange CreateRange(IRange reference)
+		{
+			return new Range(reference);
+		}
+
+		public IRange CreateRange(decimal start, decimal end)
+		{
+			return new Range(start, end);
+		}
+
+		public IImageManager CreateImageManager()
+		{
+			return new ImageManager(m_instanceData);
+		}
+
+		/// <summary>
+		/// A template is a segment, which holds the actions of the template.
+		/// </summary>
+		public ITemplate CreateTemplate()
+		{
+			return new Segment(this);
+		}
+
+		public INumberWithUnit CreateNumberWithUnit(decimal number, string unit)
+		{
+			return new NumberWithUnit(number, unit);
+		}
+
+		public IUnit CreateUnit(string name, decimal value, StringComparison nameComparer)
+		{
+			return new Unit(name, nameComparer, value);
+		}
+
+		public IList<IUnit> CreateUnitList(string units)
+		{
+			return Framework.PropertyGrids.NumericCheckAttributeBroker.ParseUnits(units);
+		}
+
+		/// <summary>
+		/// The time range presenter shows start and end only; with center and width the general
+		/// range presenter takes the same time units and names.
+		/// </summary>
+		public IUiRange CreateTimeRangePresenter(decimal minimum, decimal maximum, int displayDigits, decimal minimumDistance, bool supportCenterWidth,
+		                                         string baseUnit, string never, string always)
+		{
+			if (supportCenterWidth)
+				return new RangePresenter(minimum, maximum, displayDigits, minimumDistance, true, TimeRangePresenter.BaseUnitToUnits(baseUnit),
+				                          null, null, never, always);
+			return new TimeRangePresenter(minimum, maximum, displayDigits, minimumDistance, null, baseUnit, never, always);
+		}
+
+		public IUiRange CreateRangePresenter(decimal minimum, decimal maximum, int fractionalDigits, decimal minimumDistance, bool supportCenterWidth,
+		                                     IList<IUnit> units, IList<IValueReplacement> minimumReplacements, IList<IValueReplacement> maximumReplacements,
+		                                     string never, string always)
+		{
+			return new RangePresenter(minimum, maximum, fractionalDigits, minimumDistance, supportCenterWidth, units,
+			                          minimumReplacements, maximumReplacements, never, always);
+		}
+
+		public IUiNumberWithUnitDefinition CreateNumberWithUnitDefinition(string name, decimal increment, decimal minimumIncrement, int fractionalDigits,
+		                                                                  decimal minimum, decimal maximum, IEnumerable<IValueReplacement> substitutes,
+		                                                                  IEnumerable<IFactor> translations, string format)
+		{
+			return new UiNumberWithUnitDefinition(name, increment, minimumIncrement, fractionalDigits, minimum, maximum, substitutes, translations, format);
+		}
+
+		public IUiNumberWithUnit CreateNumberWithUnitPresenter(IEnumerable<IUiNumberWithUnitDefinition> unitDefinitions, IEnumerable<string> preferredUnits)
+		{
+			return new UiNumberWithUnitPresenter(unitDefinitions, preferredUnits);
 		}
 
 		public IAxisModel CreateAxisModel(IRange guiVisible, IRange guiAccess, IRange dataVisible, IRange dataTotal)
@@ -553,7 +644,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 		/// orientation, an elbow runs from the parent's right edge to the child's left edge, and
 		/// in the Vertical one from the parent's lower edge to the child's upper edge.
 		/// </summary>
-		internal void PaintStandardLink(Graphics g, IActivityNode parent, IActivityNode child, Orientation orientation, Region region, decimal scale)
+		public void PaintStandardLink(Graphics g, IActivityNode parent, IActivityNode child, Orientation orientation, Region region, decimal scale)
 		{
 			if (parent == null || child == null || parent.CoreBounds.IsEmpty || child.CoreBounds.IsEmpty)
 				return;

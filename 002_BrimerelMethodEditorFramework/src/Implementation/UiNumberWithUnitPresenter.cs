@@ -121,6 +121,34 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             return new UiNumberWithUnitPresenter(this, number, unit);
         }
 
+        IEnumerable<IUiNumberWithUnitDefinition> IUiNumberWithUnit.UnitDefinitions
+        {
+            get { return m_unitDefinitions; }
+        }
+
+        IList<string> IUiNumberWithUnit.PreferredUnits
+        {
+            get { return m_preferredUnits; }
+        }
+
+        IList<INumberWithUnit> IUiNumberWithUnit.Defaults
+        {
+            get { return m_defaults; }
+        }
+
+        bool IUiNumberWithUnit.TryGetUnitDefinition(string unit, out IUiNumberWithUnitDefinition definition)
+        {
+            UiNumberWithUnitDefinition own;
+            bool found = TryGetUnitDefinition(unit, out own);
+            definition = own;
+            return found;
+        }
+
+        bool IUiNumberWithUnit.TryTranslate(ref decimal number, string target, string unit)
+        {
+            return TryTranslate(ref number, target, unit);
+        }
+
         internal bool IsPreferredUnit(string unit)
         {
             return m_preferredUnits.Contains(unit);

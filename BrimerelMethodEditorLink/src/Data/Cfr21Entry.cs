@@ -24,6 +24,16 @@ namespace Brimerel.MethodEditor.Link.Data
             MissingFields = 0x08,
             Document = 0x10,
             Changed = 0x20,
+            /// <summary>Errors from software features or hardware capabilities that a method
+            /// needs or must not use.</summary>
+            FeatureErrorCondition = 0x40,
+            LockedExcept = 0x80,
+            ReadOnly = 0x100,
+            /// <summary>Nothing to report.</summary>
+            Valid = None,
+            /// <summary>Something required is missing.</summary>
+            Missing = MissingFields,
+            Modification = Changed,
             Changes = Changed,
             Edits = Changed,
             Modified = Changed,

@@ -19,7 +19,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
         IList<IValueReplacement> Substitutes { get; }
         IList<IFactor> Translations { get; }
         string Format { get; }
-        string Description { get; }
+        string Description { get; set; }
         string Delimiter { get; }
         bool IsUnitPrefix { get; }
         bool? UppercaseUnit { get; }

@@ -34,6 +34,14 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
             m_text = text;
         }
 
+        /// <param name="value">The value.</param>
+        /// <param name="text">The format of the text shown for the value.</param>
+        public NumericSelectionAttribute(long value, string text)
+        {
+            m_value = value;
+            m_text = text;
+        }
+
         public decimal? Value
         {
             get { return m_value; }

@@ -23,5 +23,16 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 
         /// <summary>Both ends at once; checked like a centre edit, which keeps both ends if it can.</summary>
         All = Center,
+
+        StartValue = Low,
+        LowEditBox = Low,
+        EndValue = High,
+        HighEditBox = High,
+
+        /// <summary>The width box under another name.</summary>
+        Span = Width,
+
+        /// <summary>No single box: both ends at once, like All.</summary>
+        Unspecified = All,
     }
 }

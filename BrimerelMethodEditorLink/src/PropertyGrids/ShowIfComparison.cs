@@ -12,5 +12,10 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
         LessOrEqual,
         GreaterThan,
         GreaterOrEqual,
+
+        Equal = Equals,
+        EqualTo = Equals,
+        NotEqual = NotEquals,
+        NotEqualTo = NotEquals,
     }
 }

@@ -10,6 +10,11 @@ namespace Brimerel.MethodEditor.Link.Toolbox
     {
         ISpan SourceSize { get; }
 
+        /// <summary>
+        /// Takes the image that the manager serves.
+        /// </summary>
+        void Initialize(Image sourceImage);
+
         Image Get(ActivityNodeState state, ISpan size);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Brimerel.MethodEditor.Link.PropertyGrids;
 
 namespace Brimerel.MethodEditor.Link.Toolbox
 {
@@ -30,7 +31,7 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         IRange Gap(IRange other);
         void Inflate(decimal value);
         void Set(IRange reference);
+        void Set(IUiRange reference);
         void Set(decimal start, decimal end);
-        void Set(double start, double end);
     }
 }

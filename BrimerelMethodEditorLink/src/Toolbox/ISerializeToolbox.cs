@@ -16,6 +16,12 @@ namespace Brimerel.MethodEditor.Link.Toolbox
 
         XmlNode Serialize(XmlNode parent, INode node);
         XmlNode Serialize(XmlNode parent, INode node, string elementName);
+
+        /// <summary>
+        /// Writes node under parent like Serialize(parent, node), with the attributes added to its
+        /// element.
+        /// </summary>
+        XmlNode Serialize(XmlNode parent, INode node, ISerializationAttributes attributes);
         void Serialize(XmlNode parent, IEnumerable<ISerializationObject> values);
 
         /// <summary>
@@ -23,7 +29,18 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         /// returned; the other elements go to rest.
         /// </summary>
         ISerializationDictionary Deserialize(INode node, XmlNode element, out IList<XmlNode> rest);
+
+        /// <summary>
+        /// Reads the element of node like the overload with rest, for a node that reads no
+        /// elements itself.
+        /// </summary>
+        ISerializationDictionary Deserialize(INode node, XmlNode element);
         ISerializationDictionary DeserializeDictionary(IEnumerable<XmlNode> values);
+
+        /// <summary>
+        /// The values by their names.
+        /// </summary>
+        ISerializationDictionary ToDictionary(IEnumerable<ISerializationObject> values);
 
         /// <summary>
         /// Takes the first element with the given name out of elements and returns its content;
@@ -33,7 +50,16 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         void LinkChildren(INode parent, XmlNode element, IList<XmlNode> leaves, IList<XmlNode> children, IList<XmlNode> compoundChildren);
 
         ISerializationObject Encapsulate(string name, string value);
+        ISerializationObject Encapsulate(string name, string value, ISerializationAttributes attributes);
+        ISerializationObject Encapsulate(string name, int value, ISerializationAttributes attributes);
         ISerializationObject Encapsulate(string name, decimal value, ISerializationAttributes attributes);
+        ISerializationObject Encapsulate(string name, decimal? value, ISerializationAttributes attributes);
+
+        /// <summary>
+        /// An element kept as it is, for a reader that reads its content itself.
+        /// </summary>
+        ISerializationObject Encapsulate(string name, XmlNode value, ISerializationAttributes attributes);
+        ISerializationObject Encapsulate(string name, INumberWithUnit value, ISerializationAttributes attributes);
         ISerializationAttributes CreateEmptyAttributes();
         ISerializationAttributes Unit(string unit);
         ICounter NewCounter();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;
@@ -56,8 +57,54 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         /// </summary>
         void Destroy(INode node);
 
+        /// <summary>
+        /// Tells the editor that the selected objects or what they show changed.
+        /// </summary>
+        void SelectionUpdated(bool layoutChanged);
+
         INodeVisualState CreateVisualState(IActivityNode node);
+        IDelayedUpdateAdapter CreateDelayedUpdateAdapter(object owner);
+        ISignallingList<T> CreateList<T>();
+        IArea CreateArea();
         IArea CreateArea(IPosition start, IPosition end);
+        IArea CreateArea(IPosition start, ISpan span);
+        IRange CreateRange(IRange reference);
+        IRange CreateRange(decimal start, decimal end);
+        IImageManager CreateImageManager();
+        ITemplate CreateTemplate();
+        INumberWithUnit CreateNumberWithUnit(decimal number, string unit);
+        IUnit CreateUnit(string name, decimal value, StringComparison nameComparer);
+
+        /// <summary>
+        /// The units of a ';'-separated list of names, each with an optional "=factor", e.g.
+        /// "s;ms=0.001;min=60"; a unit without a factor has the factor 1.
+        /// </summary>
+        IList<IUnit> CreateUnitList(string units);
+
+        /// <summary>
+        /// A presenter of time ranges in the base unit "min", "h" or "s". never and always are
+        /// ';'-separated names of the empty and the whole range; null adds none.
+        /// </summary>
+        IUiRange CreateTimeRangePresenter(decimal minimum, decimal maximum, int displayDigits, decimal minimumDistance, bool supportCenterWidth,
+                                          string baseUnit, string never, string always);
+
+        /// <summary>
+        /// A presenter of ranges with the given units and names of values; never and always are
+        /// ';'-separated names of the empty and the whole range; null adds none.
+        /// </summary>
+        IUiRange CreateRangePresenter(decimal minimum, decimal maximum, int fractionalDigits, decimal minimumDistance, bool supportCenterWidth,
+                                      IList<IUnit> units, IList<IValueReplacement> minimumReplacements, IList<IValueReplacement> maximumReplacements,
+                                      string never, string always);
+
+        IUiNumberWithUnitDefinition CreateNumberWithUnitDefinition(string name, decimal increment, decimal minimumIncrement, int fractionalDigits,
+                                                                   decimal minimum, decimal maximum, IEnumerable<IValueReplacement> substitutes,
+                                                                   IEnumerable<IFactor> translations, string format);
+
+        /// <summary>
+        /// A number with unit in the given units, which shows the others translated into the
+        /// preferred ones.
+        /// </summary>
+        IUiNumberWithUnit CreateNumberWithUnitPresenter(IEnumerable<IUiNumberWithUnitDefinition> unitDefinitions, IEnumerable<string> preferredUnits);
         IAxisModel CreateAxisModel(IRange guiVisible, IRange guiAccess, IRange dataVisible, IRange dataTotal);
         IRowData CreateRow();
 
@@ -76,6 +123,11 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         /// The node of the subtree whose core bounds contain the position, or null.
         /// </summary>
         IActivityNode HitTest(IActivityNode node, IPosition position);
+
+        /// <summary>
+        /// Draws the standard link line from parent to child inside the region.
+        /// </summary>
+        void PaintStandardLink(Graphics g, IActivityNode parent, IActivityNode child, Orientation orientation, Region region, decimal scale);
 
         /// <summary>
         /// The method's visible and total time ranges that all time views share.

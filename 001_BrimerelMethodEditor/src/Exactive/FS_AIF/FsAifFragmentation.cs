@@ -1,7 +1,6 @@
 using System;
 
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Generic.Serialization;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
 

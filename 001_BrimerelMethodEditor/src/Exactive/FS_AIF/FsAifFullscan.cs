@@ -359,7 +359,7 @@ namespace Brimerel.MethodEditor.Exactive.FS_AIF
         [RefreshProperties(RefreshProperties.Repaint)]
         [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor),typeof(System.Drawing.Design.UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter),typeof(TypeConverter))]
+        [Editor(typeof(Editors.CollisionEnergyConverter),typeof(TypeConverter))]
         public CollisionEnergies HcdEnergyAif
         {
             get { return m_parent.HcdEnergies; }

@@ -1,8 +1,5 @@
 using System.Windows.Forms;
 using System.Xml;
-using Brimerel.MethodEditor.Exactive.Licensing;
-using Brimerel.MethodEditor.Exactive.NodeHelperClasses;
-using Brimerel.MethodEditor.Exactive.Pipes.NodeHelperClasses;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;

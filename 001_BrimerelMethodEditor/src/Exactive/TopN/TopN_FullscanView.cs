@@ -289,38 +289,38 @@ namespace Brimerel.MethodEditor.Exactive.TopN
 
                 reporter.PopStackNewGroups(AIF);
 
-                reporter.AddValue(act, nameof(act.MicroscansMsMs), PrometheusElements.Microscans);
-                reporter.AddValue(act, HasD20 ? nameof(act.ResolutionD20MsMs) : nameof(act.ResolutionMsMs), PrometheusElements.Resolution);
-                reporter.AddValue(act, nameof(act.AgcTargetMsMs), PrometheusElements.AgcTarget);
-                reporter.AddValue(act, nameof(act.MaxInjectTimeMsMs), PrometheusElements.MaxInjectTime);
-                reporter.AddValue(act, nameof(act.Loop_CountMsMs), PrometheusElements.Loop_Count);
+                reporter.AddValue(act, nameof(actView.MicroscansMsMs), PrometheusElements.Microscans);
+                reporter.AddValue(act, HasD20 ? nameof(actView.ResolutionD20MsMs) : nameof(actView.ResolutionMsMs), PrometheusElements.Resolution);
+                reporter.AddValue(act, nameof(actView.AgcTargetMsMs), PrometheusElements.AgcTarget);
+                reporter.AddValue(act, nameof(actView.MaxInjectTimeMsMs), PrometheusElements.MaxInjectTime);
+                reporter.AddValue(act, nameof(actView.Loop_CountMsMs), PrometheusElements.Loop_Count);
 
                 // TopN count appears only in reports without 21 CFR Part 11 support.
                 if (!reporter.SupportsCfr21)
                 {
-                    reporter.AddValue(actView, nameof(actView.TopN_CountMsMs));
+                    reporter.AddValue(act, nameof(actView.TopN_CountMsMs), PrometheusElements.Loop_Count);
                 }
 
                 // The two branches add the same values; only the order of HCD energy and first
                 // mass differs between report modes.
                 if (reporter.SupportsCfr21)
                 {
-                    reporter.AddValue(act, nameof(act.HcdEnergyMsMs), PrometheusElements.HcdEnergy);
-                    reporter.AddValue(act, nameof(act.DdFirstMassMsMs), PrometheusElements.DdFirstMass);
+                    reporter.AddValue(act, nameof(actView.HcdEnergyMsMs), PrometheusElements.HcdEnergy);
+                    reporter.AddValue(act, nameof(actView.DdFirstMassMsMs), PrometheusElements.DdFirstMass);
                 }
                 else
                 {
-                    reporter.AddValue(act, nameof(act.DdFirstMassMsMs), PrometheusElements.DdFirstMass);
-                    reporter.AddValue(act, nameof(act.HcdEnergyMsMs), PrometheusElements.HcdEnergy);
+                    reporter.AddValue(act, nameof(actView.DdFirstMassMsMs), PrometheusElements.DdFirstMass);
+                    reporter.AddValue(act, nameof(actView.HcdEnergyMsMs), PrometheusElements.HcdEnergy);
                 }
 
-                reporter.AddValue(act, nameof(act.SpectrumDataTypeMsMs), PrometheusElements.SpectrumDataType);
+                reporter.AddValue(act, nameof(actView.SpectrumDataTypeMsMs), PrometheusElements.SpectrumDataType);
             
                 reporter.PopStackNewGroups(DD);
 
                 // The threshold is reported with the view's minimum and maximum as its allowed
                 // range.
-                reporter.AddValue(act, nameof(act.IntensityThreshold), PrometheusElements.IntensityThresholdMinimum, actView.IntensityThresholdMinimum, actView.IntensityThresholdMaximum);
+                reporter.AddValue(act, nameof(actView.IntensityThreshold), PrometheusElements.IntensityThresholdMinimum, actView.IntensityThresholdMinimum, actView.IntensityThresholdMaximum);
                 reporter.AddValue(act, nameof(act.LcHoldoff), PrometheusElements.LcHoldoff);
 
                 // The stored mask and its backup are rendered with the invariant culture, and the

@@ -21,7 +21,7 @@ namespace Brimerel.MethodEditor.Generic.Editors
 		/// Gets or sets the instrument values.
 		/// </summary>
 		/// <value>The instrument values.</value>
-		public ICombinedInstrumentValues InstrumentValues
+		public Link.Data.ICombinedInstrumentValues InstrumentValues
 		{
 			get;
 			set;

@@ -944,7 +944,7 @@ namespace Brimerel.MethodEditor.Generic.Editors
                         using (LockMassInjectionEditorUi ui = new LockMassInjectionEditorUi())
                         {
                             ui.Converter = conv;
-                            ui.Value = (LockMassInjection)value;
+                            ui.Value = (LockMassInjection)(value ?? 0);
 
                             service.DropDownControl(ui);
 

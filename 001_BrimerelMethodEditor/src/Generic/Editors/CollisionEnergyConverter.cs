@@ -166,9 +166,8 @@ namespace Brimerel.MethodEditor.Generic.Editors
 
             protected set
             {
-                // The check reads the stored field, not the incoming value, so the new value
-                // itself is not tested here.
-                if (m_countMinimum < 0)
+                // The incoming value is checked before it is stored.
+                if (value < 0)
                 {
                     throw new ArgumentException ("The value must not be negative.", "CountMinimum");
                 }
@@ -191,8 +190,8 @@ namespace Brimerel.MethodEditor.Generic.Editors
 
             protected set
             {
-                // The check reads the stored field, not the incoming value.
-                if (m_countMaximum <= 0)
+                // The incoming value is checked before it is stored.
+                if (value <= 0)
                 {
                     throw new ArgumentException ("The value must be positive.", "CountMaximum");
                 }

@@ -54,7 +54,7 @@ namespace Brimerel.MethodEditor.Generic.Reporter
             // Nested groups are joined with dots, so "Pump" and "Flow" give "Pump.Flow". The entry
             // name is action name, group path and first UI value.
             var group = Groups.Count == 1 ? Groups[0] : string.Join(".", Groups.ToArray());
-            CfrList.Add(new Cfr21Entry(Cfr21Entry.CauseEdited, Action.Get(DescriptionType.Name) + "." + group + "." + uiValues[0], current, previous));
+            CfrList.Add(new Cfr21Entry(Cfr21Entry.CauseEdited, Action.Get(DescriptionType.Verbose) + "." + group + "." + uiValues[0], current, previous));
         }
 
         public override void AddValue(IPrometheusActionView view, string propertyName, object current, object previous)

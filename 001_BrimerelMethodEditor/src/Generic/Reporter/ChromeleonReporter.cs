@@ -56,7 +56,7 @@ namespace Brimerel.MethodEditor.Generic.Reporter
 			m_indentionLevel = indentionLevel;
 			m_helper = new SummaryHelper(Culture, m_toolbox, m_sb);
             // Opens the action object at once, so Dispose must close it.
-            m_toolbox.Chromeleon.StartObject(Culture, m_sb, Action.FullInternalName, Action.UserName, Action.Get(DescriptionType.Description), Action.Guid.ToString(), m_indentionLevel);
+            m_toolbox.Chromeleon.StartObject(Culture, m_sb, Action.FullInternalName, Action.UserName, Action.Get(Link.DescriptionType.Description), Action.Guid.ToString(), m_indentionLevel);
         }
 
         protected override void Dispose(bool disposeEvenManagedStuff)

@@ -6,13 +6,8 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading;
 
-using Brimerel.Cfr21;
-using Brimerel.Common;
-using Brimerel.MethodEditor.Common;
-using Brimerel.MethodEditor.Core;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.MethodEditor.ObjectModel.LC;
 #endregion
 
 namespace Brimerel.MethodEditor.Generic.Reporter
@@ -193,7 +188,7 @@ namespace Brimerel.MethodEditor.Generic.Reporter
             // Duplicate names are allowed and stacked again.
             if ( groupNames == null || groupNames.Length == 0 )
             {
-                throw new ArgumentException( "groupNames", "An empty group set is not allowed." );
+                throw new ArgumentException( "An empty group set is not allowed.", "groupNames" );
             }
             // The last element of the array becomes the top of the stack.
             this.Groups.AddRange( groupNames );
@@ -247,7 +242,7 @@ namespace Brimerel.MethodEditor.Generic.Reporter
         {
             if ( groupNames == null || groupNames.Length == 0 )
             {
-                throw new ArgumentException( "groupNames", "An empty group set is not allowed." );
+                throw new ArgumentException( "An empty group set is not allowed.", "groupNames" );
             }
 
             // If the same names are already on top, nothing is popped or pushed. In

@@ -4,13 +4,9 @@ using System.Globalization;
 using System.Reflection;
 using System.Text;
 
-using Brimerel.Cfr21;
-using Brimerel.Common;
-using Brimerel.MethodEditor.Common;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.MethodEditor.ObjectModel.LC;
 #endregion
 
 namespace Brimerel.MethodEditor.Generic.Reporter
@@ -92,7 +88,7 @@ namespace Brimerel.MethodEditor.Generic.Reporter
         {
             if ( groupNames == null || groupNames.Length == 0 )
             {
-                throw new ArgumentException( "groupNames", "An empty group set is not allowed." );
+                throw new ArgumentException( "An empty group set is not allowed.", "groupNames" );
             }
             // The header is written before the base push, so a rejected push leaves no stray
             // header. Names are joined with dots, so "Scan" and "MS2" give a bold "Scan.MS2". The

@@ -533,6 +533,14 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 			get { return (this.m_children); }
 		}
 
+		/// <summary>
+		/// The first child of type T, e.g. the first segment.
+		/// </summary>
+		public T FindChild<T>()
+		{
+			return Children.OfType<T>().FirstOrDefault();
+		}
+
 		public virtual ICompoundMaster CompoundMaster
 		{
 			get

@@ -1,0 +1,86 @@
+// Stand-in for the instrument software (Brimerel.Prometheus.Data): the hardware of an instrument, read from its settings
+// file "Instruments/<instrument>.settings" next to Stubs.dll (format: see SettingsFile), which a user may edit to play
+// another configuration. Keys: InstrumentType (a kind of InstrumentType), HasHcd, HasD20, HasLetterbox, HasIsolation
+// and HasGc (true or false); all must be set.
+namespace Brimerel.Prometheus.Data
+{
+    using System;
+    using System.IO;
+
+    /// <summary>
+    /// The hardware of one instrument.
+    /// </summary>
+    public class InstrumentProperties
+    {
+        private static InstrumentProperties g_singleton;
+
+        /// <summary>
+        /// Reads the settings file of the named instrument (e.g. "Exactive").
+        /// </summary>
+        public InstrumentProperties(string instrument)
+        {
+            string folder = Path.GetDirectoryName(new Uri(typeof(InstrumentProperties).Assembly.CodeBase).LocalPath);
+            SettingsFile settings = new SettingsFile(Path.Combine(folder, "Instruments", instrument + ".settings"));
+            InstrumentType = settings.GetEnum<InstrumentType>("InstrumentType");
+            HasHcd = settings.GetBool("HasHcd");
+            HasD20 = settings.GetBool("HasD20");
+            HasLetterbox = settings.GetBool("HasLetterbox");
+            HasIsolation = settings.GetBool("HasIsolation");
+            HasGc = settings.GetBool("HasGc");
+        }
+
+        /// <summary>
+        /// The properties of the instrument that this program serves, assigned by the host.
+        /// </summary>
+        public static InstrumentProperties Singleton
+        {
+            get
+            {
+                if (g_singleton == null)
+                {
+                    throw new InvalidOperationException("No instrument properties have been assigned.");
+                }
+                return g_singleton;
+            }
+            set
+            {
+                g_singleton = value;
+            }
+        }
+
+        /// <summary>
+        /// Whether the host has assigned the Singleton.
+        /// </summary>
+        public static bool SingletonAssigned => g_singleton != null;
+
+        /// <summary>
+        /// The kind of instrument.
+        /// </summary>
+        public InstrumentType InstrumentType { get; }
+
+        /// <summary>
+        /// Whether the instrument has an HCD collision cell.
+        /// </summary>
+        public bool HasHcd { get; }
+
+        /// <summary>
+        /// Whether the instrument has the D20 analyser.
+        /// </summary>
+        public bool HasD20 { get; }
+
+        /// <summary>
+        /// Whether the instrument has the letterbox hardware.
+        /// </summary>
+        public bool HasLetterbox { get; }
+
+        /// <summary>
+        /// Whether the instrument can isolate precursors.
+        /// </summary>
+        public bool HasIsolation { get; }
+
+        /// <summary>
+        /// Whether the instrument has a gas chromatograph.
+        /// </summary>
+        public bool HasGc { get; }
+    }
+}
