@@ -5,7 +5,7 @@ using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Management;
 using Brimerel.MethodEditor.Link.Toolbox;
 
-using Brimerel.Prometheus.Data.InstrumentProperties;
+using static Brimerel.Prometheus.Data.InstrumentProperties;
 using Brimerel.Prometheus.Data.Experiment;
 
 using Brimerel.MethodEditor.Deukalion;
@@ -259,7 +259,7 @@ namespace Brimerel.MethodEditor.Deukalion
                 // This template starts with polarity switching inside the experiment instead of
                 // the node's own default. The targeted HCD quant template below does the same, and
                 // the full MS quant template does not.
-                quants.PolaritySwitching = Brimerel.MethodEditor.Generic.PolaritySwitching.WithinExperiment;
+                quants.PolaritySwitching = Brimerel.MethodEditor.Generic.PolaritySwitching.Switching;
 
                 toolsList.Add(new ToolTemplate(
                     quants,
@@ -282,7 +282,7 @@ namespace Brimerel.MethodEditor.Deukalion
             if (instrumentValues.ExperimentSelection.GetValueOrDefault(Selection.Standard) == Selection.Quant)
             {
                 QuantTargetedHcd_Fullscan quanthcd = new QuantTargetedHcd_Fullscan(Toolbox, instrumentValues);
-                quanthcd.PolaritySwitching = Brimerel.MethodEditor.Generic.PolaritySwitching.WithinExperiment;
+                quanthcd.PolaritySwitching = Brimerel.MethodEditor.Generic.PolaritySwitching.Switching;
 
                 toolsList.Add(new ToolTemplate(
                     quanthcd,

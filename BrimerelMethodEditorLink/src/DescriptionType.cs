@@ -36,11 +36,47 @@ namespace Brimerel.MethodEditor.Link
         Templatable,
         Pooled,
         ToString,
+        Graph,
+        Text,
+        Summary,
+        StatusBar,
+        Status,
+        StatusEx,
+        Requirement,
+        Overview,
+        Help,
+        FullName,
+        Tree,
+        Feedback,
+        SimpleDescription,
+        FullDescription,
+        Full,
+        MouseOver,
+        GlobalOrderJob,
+        Diagnostics,
+        DiaOrTable,
+        ExperimentFilter,
+        ExperimentToolTip,
+        Custom,
+        Content,
 
         /// <summary>The short description under another name.</summary>
         ShortDescription = Short,
 
-        /// <summary>The tooltip text under another name.</summary>
-        ToolTipText = Tooltip
+        /// <summary>The tooltip text under other names.</summary>
+        ToolTipText = Tooltip,
+        ToolTip = Tooltip,
+
+        /// <summary>The node's location in audit and check entries, to which the group and the
+        /// item are appended with dots, under other names.</summary>
+        Cfr21 = Verbose,
+        CfrName = Verbose,
+        Path = Verbose,
+        Invariant = Verbose,
+        Tech = Verbose,
+        Nomenclature = Verbose,
+        Addressing = Verbose,
+        Action = Verbose,
+        Title = Verbose
     }
 }

@@ -9,9 +9,9 @@ namespace Brimerel.MethodEditor.Link
     /// panes, views and timed switches. Each global list is one bit (30, 32, 34, 36, 38): its
     /// button, its table and its help topic are the same flag; GlobalLists is all five, and
     /// DataDependentScans is the inclusion list, the table that an instrument gets for its data
-    /// dependent scans. Bits 39-45 are instrument features that a plug-in sets in Visible and
-    /// tests with &amp;, each with its own bit; the free bits 24-29, 31, 33, 35, 37 and 46-57 are
-    /// left for more of them. The help topics that
+    /// dependent scans; GlobalLockMasses is the lock mass list. Bits 24-26 and 39-57 are
+    /// instrument features that a plug-in sets in Visible and tests with &amp;, each with its own
+    /// bit; the free bits 27-29, 31, 33, 35 and 37 are left for more of them. The help topics that
     /// only IInstrumentValues.RequestHelp tells apart, in one switch, are no flags: they are the
     /// numbers 1, 2, ... in bits 58-63, which no flag uses and the framework never sends.
     /// </summary>
@@ -74,6 +74,7 @@ namespace Brimerel.MethodEditor.Link
 
         /// <summary>The table of precursor masses for data dependent scans, the inclusion list.</summary>
         DataDependentScans = InclusionList,
+        GlobalLockMasses = LockMassesList,
 
         FullScan = 1L << 39,
         Rt = 1L << 40,
@@ -82,6 +83,21 @@ namespace Brimerel.MethodEditor.Link
         Stepped = 1L << 43,
         SelectedIonMonitoring = 1L << 44,
         Generic = 1L << 45,
+        EditPanelForInjection = 1L << 46,
+        VialPosition = 1L << 47,
+        InjectionVolume = 1L << 48,
+        InjectionVolumeRelativeOption = 1L << 49,
+        SmartEditProgramming = 1L << 50,
+        DynamicPollingControl = 1L << 51,
+        WorkflowDataDirectory = 1L << 52,
+        CopyAcquisitonToStudyAfterAcquisition = 1L << 53,
+        WorkflowFilentemplate = 1L << 54,
+        WorkflowSi = 1L << 55,
+        GlobalMs2IncludeReactionTimeOption = 1L << 56,
+        GlobalMs3IncludeReactionTimeOption = 1L << 57,
+        GlobalOfflinemassCalibrationLowRes = 1L << 24,
+        GlobalOfflinemassCalibration = 1L << 25,
+        GlobalInternalMassCalibrationThreshold = 1L << 26,
 
         Chromatogram = 1L << 58,
         ExternalDiagram = 2L << 58,

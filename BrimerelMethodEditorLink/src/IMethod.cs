@@ -10,5 +10,10 @@ namespace Brimerel.MethodEditor.Link
         /// The first child of type T, or the default of T when there is none.
         /// </summary>
         T FindChild<T>();
+
+        /// <summary>
+        /// The first leaf of type T, or the default of T when there is none.
+        /// </summary>
+        T FindLeaf<T>();
     }
 }

@@ -2,9 +2,9 @@
 namespace Brimerel.MethodEditor.Link
 {
     /// <summary>
-    /// Marks the neutral loss list.
+    /// The neutral loss list.
     /// </summary>
-    public interface ITableNeutralLoss
+    public interface ITableNeutralLoss : ITable, INode
     {
     }
 }

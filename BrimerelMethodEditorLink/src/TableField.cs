@@ -40,6 +40,7 @@ namespace Brimerel.MethodEditor.Link
         Mass = Number,
         MassTag = Number,
         StartMass_m = Number,
+        InclusionMass = Number,
         EndMass_m = Number,
 
         DeltaMass = DeltaMz,

@@ -16,6 +16,11 @@ namespace Brimerel.Prometheus
         public static Bitmap MethodAif => Placeholder();
 
         /// <summary>
+        /// The DIA experiment.
+        /// </summary>
+        public static Bitmap MethodDia => Placeholder();
+
+        /// <summary>
         /// The Full MS experiment.
         /// </summary>
         public static Bitmap MethodFullMs => Placeholder();
@@ -29,6 +34,86 @@ namespace Brimerel.Prometheus
         /// The Full MS / dd-AIF experiment.
         /// </summary>
         public static Bitmap MethodFullMs_ddAif => Placeholder();
+
+        /// <summary>
+        /// The HMR AIF experiment.
+        /// </summary>
+        public static Bitmap MethodHmrAif => Placeholder();
+
+        /// <summary>
+        /// The HMR Full MS experiment.
+        /// </summary>
+        public static Bitmap MethodHmrFullMs => Placeholder();
+
+        /// <summary>
+        /// The neutral-loss triggered experiment.
+        /// </summary>
+        public static Bitmap MethodNlTrigger => Placeholder();
+
+        /// <summary>
+        /// The neutral-loss triggered experiment with multiple charge states.
+        /// </summary>
+        public static Bitmap MethodNlTriggers => Placeholder();
+
+        /// <summary>
+        /// The quantification Full MS experiment.
+        /// </summary>
+        public static Bitmap MethodQuanFullMs => Placeholder();
+
+        /// <summary>
+        /// The quantification Full MS experiment with MS/MS confirmation.
+        /// </summary>
+        public static Bitmap MethodQuanFullMsConfirmation => Placeholder();
+
+        /// <summary>
+        /// The PRM experiment.
+        /// </summary>
+        public static Bitmap MethodQuanPrm => Placeholder();
+
+        /// <summary>
+        /// The Targeted-SIM / dd-MS² experiment.
+        /// </summary>
+        public static Bitmap MethodQuanQual => Placeholder();
+
+        /// <summary>
+        /// The Targeted-SIM / dd-MS² experiment with multiple charge states.
+        /// </summary>
+        public static Bitmap MethodQuanQuals => Placeholder();
+
+        /// <summary>
+        /// The quantification SIM experiment.
+        /// </summary>
+        public static Bitmap MethodQuanSim => Placeholder();
+
+        /// <summary>
+        /// The quantification SIM experiment with MS/MS confirmation.
+        /// </summary>
+        public static Bitmap MethodQuanSimConfirmation => Placeholder();
+
+        /// <summary>
+        /// The Targeted-SIM experiment.
+        /// </summary>
+        public static Bitmap MethodTargetedSimFullMs => Placeholder();
+
+        /// <summary>
+        /// The TMT experiment.
+        /// </summary>
+        public static Bitmap MethodTmt => Placeholder();
+
+        /// <summary>
+        /// The TMT experiment with multiple charge states.
+        /// </summary>
+        public static Bitmap MethodTmts => Placeholder();
+
+        /// <summary>
+        /// The TopN experiment.
+        /// </summary>
+        public static Bitmap MethodTopN => Placeholder();
+
+        /// <summary>
+        /// The TopN experiment with multiple charge states.
+        /// </summary>
+        public static Bitmap MethodTopNs => Placeholder();
 
         /// <summary>
         /// The Exactive, 70 by 70 pixels.

@@ -36,6 +36,31 @@ namespace Brimerel.MethodEditor.Generic
 		MaxInjectionTimes = 0x400L,
 
 		/// <summary>
+		/// Whether MS² times include the reaction time; no global setting of this plug-in reads it.
+		/// </summary>
+		Ms2IncludeReactionTime = 0x800L,
+
+		/// <summary>
+		/// Whether MS³ times include the reaction time; no global setting of this plug-in reads it.
+		/// </summary>
+		Ms3IncludeReactionTime = 0x1000L,
+
+		/// <summary>
+		/// Offline recalibration of low-resolution scans; no global setting of this plug-in reads it.
+		/// </summary>
+		OfflineRecalibrationLowRes = 0x2000L,
+
+		/// <summary>
+		/// Offline recalibration of high-resolution scans; no global setting of this plug-in reads it.
+		/// </summary>
+		OfflineRecalibrationHighRes = 0x4000L,
+
+		/// <summary>
+		/// Threshold of the internal mass calibration; no global setting of this plug-in reads it.
+		/// </summary>
+		InternalCalibrationThreshold = 0x8000L,
+
+		/// <summary>
 		/// The settings that full scans need: the lock masses.
 		/// </summary>
 		InFullScanLimited = HonourLockMasses | LockMassInjection | LockMassesTolerance,

@@ -2177,7 +2177,8 @@ namespace Brimerel.MethodEditor.Generic
 
 		private decimal CheckedHcdEnergy(decimal value, CollisionEnergyMode? mode = null)
 		{
-			if (MustCheck(PrometheusElements.HcdEnergy))
+			// An energy of 0 means no HCD (the full scans), so it is not clamped into the HCD range.
+			if (MustCheck(PrometheusElements.HcdEnergy) && value != 0)
 			{
 				decimal collisionEnergyMinimum = m_instrumentValues.GetCollisionEnergyMinimum(mode ?? m_instrumentValues.CollisionEnergyModeDefault);
 				// Clamping uses the limits of the given mode, or the instrument default mode when

@@ -9,6 +9,11 @@ namespace Brimerel.MethodEditor.Generic
 	public enum PrometheusElements:long
 	{
 		/// <summary>
+		/// No element.
+		/// </summary>
+		None=0,
+
+		/// <summary>
 		/// Bit flags backed by long; members past 0x80000000 need the 64-bit base type.
 		/// </summary>
 		MasterId=1,

@@ -26,12 +26,29 @@ namespace Brimerel.MethodEditor.Framework.Editor
 		private List<INodeInfo> m_tools = new List<INodeInfo>();
 		private IEditorImplementation m_ui;
 
-		internal Editor(IInstrumentValues instrumentValues, bool uiAvailable)
+		/// <summary>
+		/// The factories get the toolbox once the method exists and before anything is linked into it, so
+		/// that the plug-ins' instrument values follow the method from its first segment on.
+		/// </summary>
+		internal Editor(IInstrumentValues instrumentValues, SetupPreparationDelegate preparationDelegate, bool uiAvailable)
 		{
 			m_toolbox = new Toolbox(instrumentValues, uiAvailable);
 			m_method = new Method(m_toolbox);
 			m_toolbox.SetMethod(m_method);
 			Register(m_method);
+			List<IFactory> factories = new List<IFactory>();
+			IList<IFactoryProvider> providers = preparationDelegate == null ? null : preparationDelegate();
+			if (providers != null)
+			{
+				foreach (IFactoryProvider provider in providers)
+				{
+					foreach (IFactory factory in provider.MethodEditorFactories)
+					{
+						factory.Toolbox = m_toolbox;
+						factories.Add(factory);
+					}
+				}
+			}
 			Segment segment = new Segment(m_toolbox);
 			Register(segment);
 			m_toolbox.EstablishLink(m_method, segment);
@@ -47,6 +64,24 @@ namespace Brimerel.MethodEditor.Framework.Editor
 			Add(EditorElements.ExclusionList, new FrameworkElement<ExclusionListPresenter, ITableView>(new ExclusionListPresenter(m_toolbox, data), null));
 			Add(EditorElements.NeutralLoss, new FrameworkElement<NeutralLossListPresenter, ITableView>(new NeutralLossListPresenter(m_toolbox, data), null));
 			Add(EditorElements.TagMasses, new FrameworkElement<TagsListPresenter, ITableView>(new TagsListPresenter(m_toolbox, data), null));
+
+			// The factories' nodes are sorted into templates and tools; every node becomes a type that the
+			// serializer knows.
+			foreach (IFactory factory in factories)
+			{
+				foreach (INodeInfo info in factory.GetNodes())
+				{
+					Register(info.Node);
+					if (info.Node is ITemplate)
+					{
+						m_templates.Add(info);
+					}
+					else
+					{
+						m_tools.Add(info);
+					}
+				}
+			}
 		}
 
 		internal Toolbox Toolbox
@@ -75,38 +110,6 @@ namespace Brimerel.MethodEditor.Framework.Editor
 		internal System.Windows.Forms.Control Ui
 		{
 			get { return m_ui as System.Windows.Forms.Control; }
-		}
-
-		/// <summary>
-		/// Hands each factory of the host's providers the toolbox and sorts its nodes into templates and
-		/// tools; every node becomes a type that the serializer knows.
-		/// </summary>
-		internal void Prepare(SetupPreparationDelegate preparationDelegate)
-		{
-			IList<IFactoryProvider> providers = preparationDelegate == null ? null : preparationDelegate();
-			if (providers == null)
-			{
-				return;
-			}
-			foreach (IFactoryProvider provider in providers)
-			{
-				foreach (IFactory factory in provider.MethodEditorFactories)
-				{
-					factory.Toolbox = m_toolbox;
-					foreach (INodeInfo info in factory.GetNodes())
-					{
-						Register(info.Node);
-						if (info.Node is ITemplate)
-						{
-							m_templates.Add(info);
-						}
-						else
-						{
-							m_tools.Add(info);
-						}
-					}
-				}
-			}
 		}
 
 		/// <summary>

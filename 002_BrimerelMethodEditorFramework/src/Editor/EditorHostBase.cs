@@ -24,8 +24,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
 		/// </summary>
 		internal void Instantiate(SetupPreparationDelegate preparationDelegate, IntPtr parentHandle, bool withUi)
 		{
-			Editor = new Editor(m_instrumentValues, withUi);
-			Editor.Prepare(preparationDelegate);
+			Editor = new Editor(m_instrumentValues, preparationDelegate, withUi);
 			if (withUi)
 			{
 				Editor.CreateUi(parentHandle);

@@ -197,6 +197,18 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 			return m_method;
 		}
 
+		public T FindUp<T>(INode node)
+		{
+			while (node != null)
+			{
+				if (node is T)
+					return (T)node;
+				IAction action = node as IAction;
+				node = node.Parent ?? (action != null ? (INode)action.CompoundMaster : null);
+			}
+			return default(T);
+		}
+
 		#endregion
 
 		#region Selection
@@ -481,8 +493,8 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 		/// The time range presenter shows start and end only; with center and width the general
 		/// range presenter takes the same time units and names.
 		/// </summary>
-		public IUiRange CreateTimeRangePresenter(decimal minimum, decimal maximum, int displayDigits, decimal minimumDistance, bool supportCenterWidth,
-		                                         string baseUnit, string never, string always)
+		public IUiRange CreateTimeRangePresenter(decimal minimum, decimal maximum, int displayDigits, decimal minimumDistance, bool supportCenterWidth = false,
+		                                         string baseUnit = "min", string never = null, string always = null)
 		{
 			if (supportCenterWidth)
 				return new RangePresenter(minimum, maximum, displayDigits, minimumDistance, true, TimeRangePresenter.BaseUnitToUnits(baseUnit),
@@ -492,7 +504,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 
 		public IUiRange CreateRangePresenter(decimal minimum, decimal maximum, int fractionalDigits, decimal minimumDistance, bool supportCenterWidth,
 		                                     IList<IUnit> units, IList<IValueReplacement> minimumReplacements, IList<IValueReplacement> maximumReplacements,
-		                                     string never, string always)
+		                                     string never = null, string always = null)
 		{
 			return new RangePresenter(minimum, maximum, fractionalDigits, minimumDistance, supportCenterWidth, units,
 			                          minimumReplacements, maximumReplacements, never, always);

@@ -54,6 +54,12 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids {
 				info = null;
 				return resolvedNumber;
 			}
+			// "True" and "False" stand for 1 and 0, the values a bool property compares as.
+			bool resolvedFlag;
+			if (bool.TryParse (name, out resolvedFlag)) {
+				info = null;
+				return resolvedFlag ? decimal.One : decimal.Zero;
+			}
 			info = component.GetProperty (name, PropertyAccess);
 			if (info == null) {
 				throw new MissingMemberException (component.Name, name);

@@ -57,7 +57,7 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
             {
                 // Converts the stored energies to the HCD energy type used by newer formats. When
                 // no energies were stored, HcdEnergies stays null.
-                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.HCD);
+                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.Nce);
             }
         }
 

@@ -124,7 +124,7 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
             {
                 // Non-admins see in-source CID only once it is above zero. Admins always see it,
                 // so they are the ones who can switch it on.
-                return (SourceEnergy > 0.0M) || (m_parent.UserRole == UserRole.Admin);
+                return (SourceEnergy > 0.0M) || (m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -161,7 +161,7 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
         {
             // Non-admins see microscans only when the value departs from 1, the lowest value
             // NumericCheck allows.
-            get { return (Microscans > 1) || (m_parent.UserRole == UserRole.Admin); }
+            get { return (Microscans > 1) || (m_parent.UserRole == UserRole.Advanced); }
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
         [RefreshProperties(RefreshProperties.Repaint)]
         [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor), typeof(System.Drawing.Design.UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+        [Editor(typeof(Editors.CollisionEnergyConverter), typeof(TypeConverter))]
         [ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEqual, "True")]
         public CollisionEnergies HcdEnergy
         {
@@ -343,7 +343,7 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
             {
                 // Non-admins see the data type only when it differs from the instrument default. A
                 // changed value therefore never goes unseen.
-                return (m_parent.UserRole == UserRole.Admin)
+                return (m_parent.UserRole == UserRole.Advanced)
                     || (SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault);
             }
         }

@@ -2,7 +2,6 @@
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Editors;
 using Brimerel.MethodEditor.Generic.Reporter;
-using Brimerel.MethodEditor.Deukalion.DataConstraints;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 using System;
@@ -98,7 +97,7 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
     }
 
     [Browsable(false)]
-    internal bool ShowSourceEnergy { get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Cfr21; } }
+    internal bool ShowSourceEnergy { get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced; } }
     [Category(GEN)]
     [DisplayName("In-source CID")]
     [DescriptionName("In-source CID")]
@@ -129,7 +128,7 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
     }
 
     [Browsable(false)]
-    internal bool ShowMicroscans { get { return Microscans > 1 || m_parent.UserRole == UserRole.Cfr21; } }
+    internal bool ShowMicroscans { get { return Microscans > 1 || m_parent.UserRole == UserRole.Advanced; } }
     [Category(DIA)]
     [DisplayName("Microscans")]
     [DescriptionName("Microscans")]
@@ -260,7 +259,7 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
     [Browsable(false)]
     public decimal IsolationOffsetMaximum { get { return m_instrumentValues.IsolationOffsetMaximum; } }
     [Browsable(false)]
-    private bool ShowIsolationOffset { get { return IsolationOffset != 0.0M || m_parent.UserRole == UserRole.Cfr21; } }
+    private bool ShowIsolationOffset { get { return IsolationOffset != 0.0M || m_parent.UserRole == UserRole.Advanced; } }
     [Category(DIA)]
     [DisplayName("Isolation offset")]
     [DescriptionName("Isolation offset")]
@@ -328,7 +327,7 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
     }
 
     [Browsable(false)]
-    internal bool ShowSpectrumDataType { get { return m_parent.UserRole == UserRole.Cfr21 || m_parent.SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; } }
+    internal bool ShowSpectrumDataType { get { return m_parent.UserRole == UserRole.Advanced || m_parent.SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; } }
     [Category(DIA)]
     [DisplayName("Spectrum data type")]
     [DescriptionName("Spectrum data type")]

@@ -40,7 +40,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
             // A null value stays null. Otherwise the energies are limited to absolute values.
             if (HcdEnergies != null)
             {
-                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.AbsoluteOnly);
+                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.FixedCe);
             }
         }
 

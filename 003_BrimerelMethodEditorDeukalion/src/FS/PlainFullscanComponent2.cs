@@ -35,7 +35,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
             // values only.
             if (HcdEnergies != null)
             {
-                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.AbsoluteOnly);
+                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.FixedCe);
             }
         }
 

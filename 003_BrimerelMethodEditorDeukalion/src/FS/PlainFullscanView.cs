@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Generic.PropertyGrid;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.PropertyGrids;
@@ -17,7 +16,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
     [CategorySort("General;General;Full MS — SIM")]
     internal class PlainFullscanView : PrometheusActionView
     {
-        private const string TM = "General";
+        internal const string TM = "General";
         private const string GEN = "General";
         private const string FS = "Full MS — SIM";
         private PlainFullscan m_parent;
@@ -117,7 +116,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
             {
                 // The field stays visible to anyone once a nonzero value is set, so a stored value
                 // is never hidden from a non-administrator.
-                return SourceEnergy > 0 || m_parent.UserRole == UserRole.SystemAdministrator;
+                return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -150,7 +149,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
             {
                 // Visible for non-administrators only when the value differs from the
                 // single-microscan default.
-                return Microscans > 1 || m_parent.UserRole == UserRole.SystemAdministrator;
+                return Microscans > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -283,7 +282,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
         {
             get
             {
-                return RangeCount > 1 || m_parent.UserRole == UserRole.SystemAdministrator;
+                return RangeCount > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -464,7 +463,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
             {
                 // Visible for non-administrators only when the data type differs from the
                 // instrument default.
-                return m_parent.UserRole == UserRole.SystemAdministrator || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault;
+                return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault;
             }
         }
 

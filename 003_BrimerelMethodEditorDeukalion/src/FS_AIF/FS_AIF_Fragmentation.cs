@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Brimerel.MethodEditor.Deukalion;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Generic.XmlStatic;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Generic.Reporter;
@@ -131,20 +130,6 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
         }
     }
 
-    internal class FsAifFragmentation2 : FsAifFragmentation
-    {
-        internal FsAifFragmentation2(IToolbox toolbox, InstrumentValues instrumentValues) : base(toolbox, instrumentValues) {
-
-        }
-
-        protected override PrometheusAction CreateNewInstance() {
-            return new FsAifFragmentation2(Toolbox, InstrumentValues);
-        }
-
-        protected override string XmlName {
-            get { return "FsAifFragmentation.2"; }
-        }
-    }
 
     partial class FsAifFragmentation : DeukalionAction
     {

@@ -37,7 +37,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
             // Null means no energies were stored, so the value stays null.
             if (this.HcdEnergies != null)
             {
-                this.HcdEnergies = new CollisionEnergies(this.HcdEnergies, CollisionEnergies.EnergyType.Hcd);
+                this.HcdEnergies = new CollisionEnergies(this.HcdEnergies, CollisionEnergies.EnergyType.Nce);
             }
         }
 

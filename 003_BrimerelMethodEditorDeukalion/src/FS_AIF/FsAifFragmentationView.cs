@@ -120,7 +120,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
             {
                 // The row stays visible whenever a non-zero value is set, so a value entered
                 // earlier is not hidden from non-admin users.
-                return SourceEnergy > 0 || (m_parent.UserRole == UserRole.Admin);
+                return SourceEnergy > 0 || (m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -139,7 +139,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
             {
                 // Visible for admins, or whenever the value differs from the single-microscan
                 // default.
-                return MicroscansAif > 1 || (m_parent.UserRole == UserRole.Admin);
+                return MicroscansAif > 1 || (m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -158,7 +158,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
         [Category("AIF")]
         [DisplayName("Resolution")]
         [DescriptionName("Resolution")]
-        [ShowIf("HasD20",ShowIfComparison.EqualsTo,"1")]
+        [ShowIf("HasD20",ShowIfComparison.NotEqual,"1")]
         [NumericSelection(17500,"{0:N0}")]
         [NumericSelection(35000,"{0:N0}")]
         [NumericSelection(70000,"{0:N0}")]
@@ -170,7 +170,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
         [Category("AIF")]
         [DisplayName("Resolution")]
         [DescriptionName("Resolution")]
-        [ShowIf("HasD20",ShowIfComparison.GreaterThan,"1")]
+        [ShowIf("HasD20",ShowIfComparison.Equal,"1")]
         [NumericSelection(7500,"{0:N0}",If = "HasLetterbox")]
         [NumericSelection(15000,"{0:N0}")]
         [NumericSelection(30000,"{0:N0}")]
@@ -226,8 +226,8 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
         [RefreshProperties(RefreshProperties.Repaint)]
         [DefaultValueFor(typeof(decimal),"DefaultValueHcd",Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor),typeof(UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter),typeof(TypeConverter))] //needs non-default converter, to cope with multiple inner values
-       [ShowIf("HasLabileCompoundSupport",ShowIfComparison.EqualsTo,"True")]        
+        [Editor(typeof(Editors.CollisionEnergyConverter),typeof(TypeConverter))] //needs non-default converter, to cope with multiple inner values
+       [ShowIf("HasLabileCompoundSupport",ShowIfComparison.NotEqual,"True")]        
         public CollisionEnergies HcdEnergyAif { get { return m_parent.HcdEnergies; } set { m_parent.HcdEnergies = value; } }
 
         [Category("AIF")]
@@ -254,7 +254,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
             {
                 // Hidden from non-admin users only while the value is still the instrument
                 // default.
-                return m_parent.UserRole == UserRole.Admin || SpectrumDataTypeAif != m_instrumentValues.SpectrumDataTypeDefault;
+                return m_parent.UserRole == UserRole.Advanced || SpectrumDataTypeAif != m_instrumentValues.SpectrumDataTypeDefault;
             }
         }
 

@@ -108,7 +108,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
       {
         // Hidden while the energy is zero so routine users see it only once it is in use;
         // maintenance users always see it.
-        get { return SourceEnergy > 0.0M || m_parent.UserRole == UserRole.Maintenance; }
+        get { return SourceEnergy > 0.0M || m_parent.UserRole == UserRole.Advanced; }
       }
 
       [Category(GEN)]
@@ -132,7 +132,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
       internal bool ShowMicroscans
       {
         // Shown once more than one microscan is set, or always for maintenance users.
-        get { return Microscans > 1 || m_parent.UserRole == UserRole.Maintenance; }
+        get { return Microscans > 1 || m_parent.UserRole == UserRole.Advanced; }
       }
 
       [Category(FS)]
@@ -228,7 +228,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
       {
         // Shown to maintenance users, or to anyone once the type differs from the instrument
         // default.
-        get { return m_parent.UserRole == UserRole.Maintenance || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
+        get { return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
       }
 
       [Category(FS)]

@@ -37,7 +37,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
             // Absent energies stay null rather than being wrapped.
             if (this.HcdEnergies != null)
             {
-                this.HcdEnergies = new CollisionEnergies(this.HcdEnergies, CollisionEnergies.EnergyType.Hcd);
+                this.HcdEnergies = new CollisionEnergies(this.HcdEnergies, CollisionEnergies.EnergyType.Nce);
             }
         }
 

@@ -1,6 +1,5 @@
 using Brimerel.MethodEditor.Deukalion;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Generic.XmlStatic;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
 

@@ -42,9 +42,9 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             // Update the type of energies. 
             if (HcdEnergies != null)
             {
-                // Version 2 energies are rewrapped with the MasterScanNormalized type. This is
+                // Version 2 energies are rewrapped with the Nce type. This is
                 // skipped when no energies were read, so null stays null.
-                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.MasterScanNormalized);
+                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.Nce);
             }
         }
 

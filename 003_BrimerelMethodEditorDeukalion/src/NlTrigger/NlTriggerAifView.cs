@@ -140,7 +140,7 @@ internal class NlTriggerAifView : PrometheusActionView
         // passed to ShowIf must match this property name.
         get
         {
-            return SourceEnergy > 0 || m_parent.UserRole == UserRole.Expert;
+            return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced;
         }
     }
     
@@ -170,7 +170,7 @@ internal class NlTriggerAifView : PrometheusActionView
         get
         {
             // Shown when more than one microscan is set, or for experts.
-            return MicroscansAif > 1 || m_parent.UserRole == UserRole.Expert;
+            return MicroscansAif > 1 || m_parent.UserRole == UserRole.Advanced;
         }
     }
     [Category("AIF")]
@@ -274,7 +274,7 @@ internal class NlTriggerAifView : PrometheusActionView
     [RefreshProperties(RefreshProperties.Repaint)]
     [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
     [Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
-    [Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+    [Editor(typeof(Editors.CollisionEnergyConverter), typeof(TypeConverter))]
     [ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEqual, "True")]
     public CollisionEnergies HcdEnergyAif
     {
@@ -323,7 +323,7 @@ internal class NlTriggerAifView : PrometheusActionView
     {
         // Experts always see it. Other users see it only when the value differs from the
         // instrument default, so a changed setting is never hidden.
-        get { return m_parent.UserRole == UserRole.Expert || SpectrumDataTypeAif != m_instrumentValues.SpectrumDataTypeDefault; }
+        get { return m_parent.UserRole == UserRole.Advanced || SpectrumDataTypeAif != m_instrumentValues.SpectrumDataTypeDefault; }
     }
 
     /// <summary>

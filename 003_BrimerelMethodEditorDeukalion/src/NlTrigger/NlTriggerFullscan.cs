@@ -97,7 +97,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 
 		public override bool IsUsingLetterbox {
 			get {
-				if (MsMs != null && MsMs.MultipleChargeStates != Generic.MultipleChargeStatesType.Off) {
+				if (MsMs != null && MsMs.MultipleChargeStates != Generic.MultipleChargeStatesType.All) {
 					return true;
 				}
 				return base.IsUsingLetterbox;

@@ -1,6 +1,5 @@
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.ToolGroup;
 using Brimerel.MethodEditor.Link.Toolbox;
 
 

@@ -44,7 +44,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             {
                 // Older data holds bare energy values, so they are rebuilt as a list tagged NCE
                 // and the upgraded step reads them as normalized energies.
-                HcdEnergies = new CollisionEnergies((IEnumerable<decimal>)HcdEnergies, CollisionEnergies.EnergyType.NCE);
+                HcdEnergies = new CollisionEnergies((IEnumerable<decimal>)HcdEnergies, CollisionEnergies.EnergyType.Nce);
             }
         }
 

@@ -54,7 +54,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
                 new ValueProxy(MinimumRangeWidth),
                 m_instrumentValues.MassRangeFractionsRange,
                 m_instrumentValues.MassRangeRatioMaximum,
-                cutOff: true);
+                supportCenterWidth: true);
 
             // Runtime runs from 0 to the method time maximum with two decimals in minutes, and no
             // range may be shorter than the minimum scan event duration.
@@ -136,7 +136,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             {
                 // In-source CID is hidden at zero for normal users and shown once it is non-zero,
                 // or always in the diagnostics role, so a set value can never vanish from view.
-                return SourceEnergy > 0 || m_parent.UserRole == UserRole.Diagnostics;
+                return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -169,7 +169,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             {
                 // Microscans stays hidden at its minimum of 1 unless the diagnostics role is
                 // active.
-                return Microscans > 1 || m_parent.UserRole == UserRole.Diagnostics;
+                return Microscans > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -316,7 +316,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             {
                 // Shown when diagnostics or when the value differs from the instrument default, so
                 // a non-default value stays visible to every user.
-                return m_parent.UserRole == UserRole.Diagnostics || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault;
+                return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault;
             }
         }
 
@@ -416,7 +416,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
                 reporter.AddValue(msms, "MsxCountMsMs", PrometheusElements.MsxCount, 1m, msmsView.MsxCountMaximum);
                 if (!reporter.SupportsCfr21)
                 {
-                    reporter.AddValue(msmsView, "TopN_CountMsMs", null, null);
+                    reporter.AddValue(msmsView, "TopN_CountMsMs", (decimal?)null, null);
                 }
                 // Isolation window is reported from the range end, since the start only carries a
                 // placeholder width.
@@ -430,7 +430,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
                 reporter.AddValue(msmsView, "MinimumAgcTarget", msms.MinimumAgcTarget, msms.MinimumAgcTargetBackup);
                 if (!reporter.SupportsCfr21)
                 {
-                    reporter.AddValue(msmsView, "IntensityThreshold", null, null);
+                    reporter.AddValue(msmsView, "IntensityThreshold", (decimal?)null, null);
                 }
                 reporter.AddValue(msms, "LcHoldoff", PrometheusElements.LcHoldoff);
                 // Masks are formatted invariantly for the stored values and with the report

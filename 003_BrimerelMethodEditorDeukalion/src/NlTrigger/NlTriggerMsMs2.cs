@@ -48,7 +48,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             {
                 // Version 2 stored energies without a type, so they are read as relative
                 // (normalized) collision energies.
-                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.RelativeCollisionEnergy);
+                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.Nce);
             }
         }
 

@@ -8,15 +8,11 @@ using System.ComponentModel.Design;
 using System.Xml.Serialization;
 using Brimerel.MethodEditor;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.IlConverter;
 using Brimerel.MethodEditor.Generic.Editors;
-using Brimerel.MethodEditor.Model;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Qmg.Tns;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 using Brimerel.MethodEditor.Deukalion.Editors;
 using Brimerel.MethodEditor.Deukalion;
-using Brimerel.MethodEditor.Instrument.Prometheus.Exactive;
 using Brimerel.MethodEditor.Generic.Reporter;
 
 namespace Brimerel.MethodEditor.Deukalion.NlTrigger
@@ -116,7 +112,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		{
 			get
 			{
-				return SourceEnergy > 0 || m_parent.UserRole == UserRole.Administrator;
+				return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced;
 			}
 		}
 
@@ -199,7 +195,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		{
 			get
 			{
-				return m_parent.Exclusion != 0 || m_parent.UserRole == UserRole.Administrator;
+				return m_parent.Exclusion != 0 || m_parent.UserRole == UserRole.Advanced;
 			}
 		}
 
@@ -233,7 +229,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		{
 			get
 			{
-				return MicroscansMsMs > 1 || m_parent.UserRole == UserRole.Administrator;
+				return MicroscansMsMs > 1 || m_parent.UserRole == UserRole.Advanced;
 			}
 		}
 
@@ -398,7 +394,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		{
 			get
 			{
-				return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Administrator;
+				return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Advanced;
 			}
 		}
 
@@ -525,7 +521,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		{
 			get
 			{
-				return IsolationOffsetMsMs != 0.0M || m_parent.UserRole == UserRole.Administrator;
+				return IsolationOffsetMsMs != 0.0M || m_parent.UserRole == UserRole.Advanced;
 			}
 		}
 
@@ -612,7 +608,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		[RefreshProperties(RefreshProperties.Repaint)]
 		[DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
 		[Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
-		[Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+		[Editor(typeof(Editors.CollisionEnergyConverter), typeof(TypeConverter))]
 		[ShowIf("HasLabileCompoundSupport", Link.PropertyGrids.ShowIfComparison.Unlike, "True")]
 		public CollisionEnergies HcdEnergyMsMs
 		{
@@ -657,7 +653,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 			{
 				// The data type is shown whenever it differs from the instrument default, or to
 				// administrators.
-				return m_parent.UserRole == UserRole.Administrator || !(SpectrumDataTypeMsMs == m_instrumentValues.SpectrumDataTypeDefault);
+				return m_parent.UserRole == UserRole.Advanced || !(SpectrumDataTypeMsMs == m_instrumentValues.SpectrumDataTypeDefault);
 			}
 		}
 		
@@ -778,8 +774,8 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		[Generic.DescriptionName("Charge exclusion")]
 		[Lend(typeof(NlTriggerFullscanView), ParentCollect = true)]
 		[NumericCheck("0", "ChargeExclusionMaskMaximum", 0)]
-		[Editor(typeof(ChargeSetEditor) , typeof(UITypeEditor))]
-		[Editor(typeof(ChargeSetConverter), typeof(TypeConverter))]
+		[Editor(typeof(Editors.ChargeSetEditor) , typeof(UITypeEditor))]
+		[Editor(typeof(Editors.ChargeSetConverter), typeof(TypeConverter))]
 		public int ChargeExclusionMask
 		{
 			get
@@ -801,7 +797,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		{
 			get
 			{
-				return m_instrumentValues.InstrumentProperties.HasLetterbox && (m_parent.MultipleChargeStates != MultipleChargeStatesType.Off || m_parent.UserRole == UserRole.Administrator);
+				return m_instrumentValues.InstrumentProperties.HasLetterbox && (m_parent.MultipleChargeStates != MultipleChargeStatesType.All || m_parent.UserRole == UserRole.Advanced);
 			}
 		}
 

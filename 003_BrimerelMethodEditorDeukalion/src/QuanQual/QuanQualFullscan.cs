@@ -256,7 +256,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual {
       if ((desired & Cfr21Entry.Type.Entity) != 0) {
         ITableInclusion inclusion = NodeTools.FindLeaf<ITableInclusion>(Toolbox.FindUp<IMethod>(this));
         if (inclusion != null && inclusion.DataRows < 1)
-          items.Add(new Cfr21Entry(Cfr21Entry.Type.Entity, "Inclusion list is empty", Get(DescriptionType.Action) + ".General." + SummaryHelperInvariant.GetName(typeof(QuanQualFullscanView), "Inclusion"))); // Inclusion List Empty
+          items.Add(new Cfr21Entry(Cfr21Entry.Type.Entity, "Inclusion list is empty", Get(DescriptionType.Action) + ".General." + SummaryHelperInvariant.GetName(typeof(QuanQualMsMsView), "Inclusion"))); // Inclusion List Empty
       }
 
       base.GetStorageState(desired, items, reset);

@@ -3,8 +3,6 @@ using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Link.Toolbox.ValueLimitProviders;
-using Brimerel.MethodEditor.Properties;
 
 namespace Brimerel.MethodEditor.Deukalion.QuanQual
 {
@@ -32,7 +30,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
       {
         // Stored collision energies become HCD energies; when none were stored, the property stays
         // null.
-        HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.HCD);
+        HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.Nce);
       }
     }
 

@@ -2,8 +2,6 @@ using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Link.Toolbox.ValueLimitProviders;
-using Brimerel.MethodEditor.Properties;
 
 namespace Brimerel.MethodEditor.Deukalion.QuanQual
 {

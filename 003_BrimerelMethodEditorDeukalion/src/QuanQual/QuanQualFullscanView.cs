@@ -171,7 +171,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 				decimal? userValue = SourceEnergy;
 				// SourceEnergy never returns null, so the HasValue test always holds here.
 				return (((userValue > decimal.Zero) && userValue.HasValue)
-					|| (m_parent.UserRole == UserRole.Specialist));
+					|| (m_parent.UserRole == UserRole.Advanced));
 			}
 		}
 
@@ -206,7 +206,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 			{
 				// Microscans stay hidden at their default of 1 unless the user is a specialist.
 				return ((Microscans > 1)
-					|| (m_parent.UserRole == UserRole.Specialist));
+					|| (m_parent.UserRole == UserRole.Advanced));
 			}
 		}
 
@@ -333,7 +333,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 				// MSX count is shown when multiplexing is in use (more than 1) or the user is a
 				// specialist.
 				return ((MsxCount > 1)
-					|| (m_parent.UserRole == UserRole.Specialist));
+					|| (m_parent.UserRole == UserRole.Advanced));
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 			{
 				// Non-zero offsets stay visible to every user so that no active setting is hidden.
 				return ((IsolationOffset != decimal.Zero)
-					|| (m_parent.UserRole == UserRole.Specialist));
+					|| (m_parent.UserRole == UserRole.Advanced));
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 		{
 			get
 			{
-				return ((m_parent.UserRole == UserRole.Specialist)
+				return ((m_parent.UserRole == UserRole.Advanced)
 					|| (SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault));
 			}
 		}
@@ -577,7 +577,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 				if (!reporter.SupportsCfr21) // CFR-21 does not support dd-MS² stuff anyway
 				{
 					reporter.AddValue( msMsView, "TopN_CountMsMs",
-						null, null); // no action view member
+						(decimal?)null, null); // no action view member
 				}
 				reporter.AddValue( msMsView, "IsolationWindowMsMs",
 					msMs.IsolationRange.End, msMs.IsolationRangeBackup.End, msMsView.IsolationWindowMinimum,
@@ -598,7 +598,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 				if (!reporter.SupportsCfr21) // CFR-21 does not support dd-MS² stuff anyway
 				{
 					reporter.AddValue( msMsView, "IntensityThreshold",
-						null, null); // no action view member
+						(decimal?)null, null); // no action view member
 				}
 				reporter.AddValue( msMs, "LcHoldoff",
 					PrometheusElements.ChromatographyReleaseDelay);

@@ -1,6 +1,5 @@
 using System;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.Specializations;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 using Brimerel.MethodEditor.Generic;

@@ -3,7 +3,6 @@ using System.Xml;
 using Brimerel.MethodEditor.Deukalion;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.Specializations;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 
@@ -58,7 +57,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
       if (this.HcdEnergies != null)
       {
         // Existing energies are marked as the HCD energy type.
-        this.HcdEnergies = new CollisionEnergies(this.HcdEnergies, CollisionEnergies.EnergyType.Hcd);
+        this.HcdEnergies = new CollisionEnergies(this.HcdEnergies, CollisionEnergies.EnergyType.Nce);
       }
     }
 

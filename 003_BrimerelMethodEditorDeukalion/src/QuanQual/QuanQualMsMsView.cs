@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
-using Brimerel.MethodEditor.Deukalion.ControlTemplates;
 using Brimerel.MethodEditor.Deukalion.Editors;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Editors;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Link.Toolbox.Common;
 
 namespace Brimerel.MethodEditor.Deukalion.QuanQual
 {
@@ -55,8 +53,8 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
             m_lcHoldoffTimeFactory = m_parent.Toolbox.CreateRangePresenter( m_instrumentValues.LcHoldoffRangeMinimum, m_instrumentValues.LcHoldoffRangeMaximum, m_instrumentValues.LcHoldoffRangeFractionsRange, 0.0m, false, lcHoldoffTimeUnits, valueNones, valueNones );
             // Lets the dash and a blank entry be accepted as range names in addition to numeric
             // ranges.
-            m_lcHoldoffTimeFactory.GetRangeNames().Add( new RangeReplacement( "―" ) );
-            m_lcHoldoffTimeFactory.GetRangeNames().Add( new RangeReplacement( "" ) );
+            m_lcHoldoffTimeFactory.GetRangeNames().Add( new RangeReplacement( "―", StringComparison.CurrentCultureIgnoreCase, 0, 0, false ) );
+            m_lcHoldoffTimeFactory.GetRangeNames().Add( new RangeReplacement( "", StringComparison.CurrentCultureIgnoreCase, 0, 0, false ) );
         }
 
         internal void
@@ -112,7 +110,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         {
             // Hidden from non-developers only while the energy is zero. A non-zero value shows for
             // everyone, so a setting that changes acquisition is never invisible.
-            get { return this.SourceEnergy > 0m || m_parent.UserRole == UserRole.Developer; }
+            get { return this.SourceEnergy > 0m || m_parent.UserRole == UserRole.Advanced; }
         }
 
         /// <summary>
@@ -174,7 +172,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         {
             // Same rule as for the in-source energy: the property stays hidden only while it holds
             // its neutral value of 1 and the user is not a developer.
-            get { return MicroscansMsMs > 1 || m_parent.UserRole == UserRole.Developer; }
+            get { return MicroscansMsMs > 1 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         /// <summary>
@@ -298,7 +296,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         [Browsable( false )]
         internal bool ShowMsxCount
         {
-            get { return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Developer; }
+            get { return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Browsable( false )]
@@ -391,7 +389,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         [Browsable( false )]
         private bool ShowIsolationOffset
         {
-            get { return this.IsolationOffsetMsMs != 0M || m_parent.UserRole == UserRole.Developer; }
+            get { return this.IsolationOffsetMsMs != 0M || m_parent.UserRole == UserRole.Advanced; }
         }
 
         /// <summary>
@@ -453,7 +451,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         [DescriptionName( "(N)CE / stepped (N)CE", typeof( DeukalionDescriptions ) )]
         [Lend( typeof( QuanQualFullscanView ), ParentCollect = true )]
         [Editor( typeof( CollisionEnergyEditor ), typeof( UITypeEditor ) )]
-        [Editor( typeof( CollisionEnergyConverter ), typeof( TypeConverter ) )]
+        [Editor( typeof( Editors.CollisionEnergyConverter ), typeof( TypeConverter ) )]
         [RefreshProperties( RefreshProperties.Repaint )]
         [DefaultValueFor( typeof( decimal ), "DefaultValueHcd", Indirect = true )]
         [ShowIf( "HasLabileCompoundSupport", ShowIfComparison.NotEqual, "True" )]
@@ -489,7 +487,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         {
             // Shown once the data type differs from the instrument default, so a non-default
             // choice is always visible.
-            get { return m_parent.UserRole == UserRole.Developer || this.SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault; }
+            get { return m_parent.UserRole == UserRole.Advanced || this.SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault; }
         }
 
         /// <summary>
@@ -597,8 +595,8 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         [DisplayName( "Charge exclusion" )]
         [DescriptionName( "Charge exclusion" )]
         [Lend( typeof( QuanQualFullscanView ), ParentCollect = true )]
-        [Editor( typeof( ChargeSetEditor ), typeof( UITypeEditor ) )]
-        [Editor(typeof(ChargeSetConverter), typeof(TypeConverter))]
+        [Editor( typeof( Editors.ChargeSetEditor ), typeof( UITypeEditor ) )]
+        [Editor(typeof(Editors.ChargeSetConverter), typeof(TypeConverter))]
         public int ChargeExclusionMask
         {
             get { return m_parent.ChargeExclusionMask; }
@@ -610,7 +608,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         {
             // The letterbox capability is required even for developers. The role only overrides
             // the Off check.
-            get { return m_instrumentValues.InstrumentProperties.HasLetterbox && ( m_parent.MultipleChargeStates != MultipleChargeStatesType.Off || m_parent.UserRole == UserRole.Developer ); }
+            get { return m_instrumentValues.InstrumentProperties.HasLetterbox && ( m_parent.MultipleChargeStates != MultipleChargeStatesType.All || m_parent.UserRole == UserRole.Advanced ); }
         }
 
         /// <summary>

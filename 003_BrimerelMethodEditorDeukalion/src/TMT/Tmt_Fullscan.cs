@@ -174,7 +174,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
                 Tmt_MsMs msMs = this.MsMs;
                 // Any charge-state mode other than treating the MS2 scan as the zeroth precursor
                 // needs the letterbox.
-                if ((msMs != null) && (msMs.MultipleChargeStates != MultipleChargeStatesType.MakeThisMS2ScanTheZeroThPreclusor))
+                if ((msMs != null) && (msMs.MultipleChargeStates != MultipleChargeStatesType.All))
                 {
                     return true;
                 }
@@ -313,13 +313,13 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 
                 // One collision energy entry with default decimal value 0.
                 this.HcdEnergies = new CollisionEnergies(this.InstrumentValues, new decimal[1]);
-                this.AgcTarget = 3000000m;
+                this.AgcTarget = 3000000;
                 this.MaxInjectTime = 50m;
                 this.MassRange.Set(350m, 1500m);
                 // Isolation mirrors the mass range here because the Changed handler may not be
                 // raised inside the delayed update.
                 this.IsolationRange.Set(this.MassRange);
-                this.ChargeDetectionAlgorithm = ChargeDetectionAlgorithmType.AsInFullScanAboveThreshold;
+                this.ChargeDetectionAlgorithm = ChargeDetectionAlgorithmType.Classic;
 
                 // Default values are not user edits, so a fresh experiment starts unmodified.
                 this.ResetModified();

@@ -122,7 +122,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT {
     internal Boolean ShowSourceEnergy {
       // Hidden for ordinary users while the value is 0; a non-zero value stays visible so it can
       // be seen and reset.
-      get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Development; }
+      get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced; }
     }
 
     [Category ( GEN )]
@@ -144,7 +144,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT {
     #region Microscans
 
     [Browsable ( false )]
-    internal Boolean ShowMicroscans { get { return Microscans > 1 || m_parent.UserRole == UserRole.Development; } }
+    internal Boolean ShowMicroscans { get { return Microscans > 1 || m_parent.UserRole == UserRole.Advanced; } }
 
     [Category ( FS )]
     [DisplayName ( "Microscans" )]
@@ -208,7 +208,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT {
 
     [Browsable ( false )]
     internal Boolean ShowRangeCount {
-      get { return RangeCount > 1 || m_parent.UserRole == UserRole.Development; }
+      get { return RangeCount > 1 || m_parent.UserRole == UserRole.Advanced; }
     }
 
     [Category ( FS )]
@@ -311,7 +311,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT {
     internal Boolean ShowSpectrumDataType {
       // Shown when the value differs from the instrument default, so a non-default choice stays
       // visible.
-      get { return m_parent.UserRole == UserRole.Development || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
+      get { return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
     }
     [Category ( FS )]
     [DisplayName ( "Spectrum data type" )]
@@ -422,7 +422,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT {
 
           if ( !reporter.SupportsCfr21 ) {
             // TopN Count
-            reporter.AddValue ( msmsView, "TopN_CountMsMs", null, null );
+            reporter.AddValue ( msmsView, "TopN_CountMsMs", (decimal?)null, null );
           }
           reporter.AddValue ( msmsView, "IsolationWindowMsMs", msms.IsolationRange.End, msms.IsolationRangeBackup.End,
                               msmsView.IsolationWindowMinimum, msmsView.IsolationWindowMaximum );
@@ -446,7 +446,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT {
           reporter.AddValue ( msmsView, "MinimumAgcTarget", msms.MinimumAgcTarget, msms.MinimumAgcTargetBackup );
           if ( !reporter.SupportsCfr21 ) {
             // Intensity Threshold
-            reporter.AddValue ( msmsView, "IntensityThreshold", null, null );
+            reporter.AddValue ( msmsView, "IntensityThreshold", (decimal?)null, null );
           }
           reporter.AddValue ( msms, "LcHoldoff", PrometheusElements.LcHoldoff );
           // The stored masks are converted with the invariant culture so that current and backup

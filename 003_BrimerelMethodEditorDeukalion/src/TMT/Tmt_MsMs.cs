@@ -11,7 +11,6 @@ using Brimerel.MethodEditor.Generic;
 
 using System.Drawing;
 
-using LinkColour = Brimerel.MethodEditor.Link.Toolbox.Colours;
 
 
 namespace Brimerel.MethodEditor.Deukalion.TMT
@@ -328,7 +327,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 				IsolationRange.Start = InstrumentValues.IsolationWidthDummy;
 				IsolationRange.End = 0.7M;
 				DdFirstMass = 110;
-				SpectrumDataType = SpectrumDataType.CentroidOrUseFirstSpectrum;
+				SpectrumDataType = SpectrumDataType.Centroid;
                 MinimumAgcTarget = 10000;
                 // Bits 0, 1 and 6 to 9 are set, giving a mask value of 963.
                 ChargeExclusionMask =
@@ -339,7 +338,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 					1 << 1 |
 					1 << 0;
 				DynamicExclusion = 20;
-				ChargeDetectionAlgorithm = ChargeDetectionAlgorithmType.FtMasterScan;
+				ChargeDetectionAlgorithm = ChargeDetectionAlgorithmType.Classic;
 				ResetModified();
             }
         }

@@ -143,7 +143,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 			{
                 // Hidden when zero or null for ordinary users, but a non-zero value stays visible
                 // so it can still be seen and reset.
-                return (SourceEnergy > 0) || (m_parent.UserRole == UserRole.Service);
+                return (SourceEnergy > 0) || (m_parent.UserRole == UserRole.Advanced);
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         {
             get
             {
-                return (MicroscansMsMs > 1) || m_parent.UserRole == UserRole.Service;
+                return (MicroscansMsMs > 1) || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -270,7 +270,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 		NumericSelection(140000, "{0:N0}"),
 		NumericSelection(280000, "{0:N0}", If = "HasEnhancedResolution")]
 		[Lend(typeof(Tmt_FullscanView), ParentCollect = true)]
-        [ShowIf("HasD20", ShowIfComparison.Equal, "1")]
+        [ShowIf("HasD20", ShowIfComparison.NotEqual, "1")]
 		public decimal ResolutionMsMs
 		{
 			get
@@ -293,7 +293,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         NumericSelection(120000, "{0:N0}"),
         NumericSelection(240000, "{0:N0}")]
         [Lend(typeof(Tmt_FullscanView), ParentCollect = true)]
-        [ShowIf("HasD20", ShowIfComparison.NotEqual, "1")]
+        [ShowIf("HasD20", ShowIfComparison.Equal, "1")]
         public decimal ResolutionD20MsMs
         {
             get
@@ -375,7 +375,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         {
             get
             {
-                return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Service;
+                return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -484,7 +484,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
             {
                 // As with the other Show* flags, a non-default value stays visible to all users;
                 // the default is only shown to service users.
-                return IsolationOffsetMsMs != 0 || m_parent.UserRole == UserRole.Service;
+                return IsolationOffsetMsMs != 0 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -577,7 +577,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         [RefreshProperties(RefreshProperties.All), DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
 		[Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
         [Editor(typeof(CollisionEnergyConverter0), typeof(TypeConverter))]
-        [ShowIf("HasLabileCompoundSupport", ShowIfComparison.Equal, "True")]
+        [ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEqual, "True")]
         public CollisionEnergies HcdEnergyMsMs
 		{
 			get
@@ -614,7 +614,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
             get
             {
                 // Shown to service users or whenever the type differs from the instrument default.
-                return m_parent.UserRole == UserRole.Service || (SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault);
+                return m_parent.UserRole == UserRole.Advanced || (SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault);
             }
         }
 
@@ -720,8 +720,8 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 		[Category("dd Settings"), DisplayName("Charge exclusion"), DescriptionName("Charge exclusion")]
 		[Lend(typeof(Tmt_FullscanView), ParentCollect = true)]
 		[NumericCheck("0", "ChargeExclusionMaskMaximum", 0)]
-		[Editor(typeof(ChargeSetEditor), typeof(UITypeEditor))]
-        [Editor(typeof(ChargeSetConverter), typeof(TypeConverter))]
+		[Editor(typeof(Editors.ChargeSetEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Editors.ChargeSetConverter), typeof(TypeConverter))]
         public int ChargeExclusionMask
 		{
 			get
@@ -741,7 +741,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
             {
                 // Only shown on instruments with Letterbox; there it is shown when the setting is
                 // not Off, or to service users.
-                return m_instrumentValues.InstrumentProperties.HasLetterbox && (m_parent.MultipleChargeStates != MultipleChargeStatesType.Off || m_parent.UserRole == UserRole.Service );
+                return m_instrumentValues.InstrumentProperties.HasLetterbox && (m_parent.MultipleChargeStates != MultipleChargeStatesType.All || m_parent.UserRole == UserRole.Advanced );
             }
         }
 

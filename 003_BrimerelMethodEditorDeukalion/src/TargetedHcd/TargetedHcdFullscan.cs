@@ -4,11 +4,8 @@ using System.Collections.Generic;
 
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
-using Brimerel.MethodEditor.Link.Local;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Link.MethodBase.CannedExperiment;
-using Brimerel.MethodEditor.Link.Data.Columns;
 
 using Brimerel.Prometheus.Data;
 

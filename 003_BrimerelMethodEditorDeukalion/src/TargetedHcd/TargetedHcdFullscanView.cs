@@ -3,11 +3,8 @@ using System.ComponentModel;
 using System.Linq;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Reporter;
-using Brimerel.Framework.Utilities;
-using ME.QExactive;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using DeukalionDescriptions = ME.QExactive.Properties.DeukalionDescriptions;
 using Brimerel.MethodEditor.Generic.Editors;
 
 
@@ -168,7 +165,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
                 // Hidden for ordinary users while the energy is zero or unset; service users
                 // always see it, and a nonzero value stays visible so it cannot be silently
                 // carried along.
-                return SourceEnergy > 0 || m_parent.UserRole == UserRole.Service;
+                return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -205,7 +202,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
                 // Only instruments that support dynamic RT can show it, and there only when it is
                 // on or the user has the service role.
                 return m_parent.IsDynamicRtInstrument &&
-                    (m_parent.DynamicRt == OnOffType.On || m_parent.UserRole == UserRole.Service);
+                    (m_parent.DynamicRt == OnOffType.On || m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -290,7 +287,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             {
                 // Microscans stay hidden at the default of one unless the user has the service
                 // role.
-                return Microscans > 1 || m_parent.UserRole == UserRole.Service;
+                return Microscans > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -435,7 +432,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             {
                 // Loop count is hidden at one for non-service users; the repaint on change updates
                 // the dependent visibility.
-                return Loop_Count > 1 || m_parent.UserRole == UserRole.Service;
+                return Loop_Count > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -469,7 +466,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             get
             {
                 // Controls visibility of both MSX count and the isochronous injection setting.
-                return MsxCount > 1 || m_parent.UserRole == UserRole.Service;
+                return MsxCount > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -609,7 +606,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             {
                 // Hidden only while the offset is exactly zero and the user is not in the service
                 // role.
-                return IsolationOffset != 0 || m_parent.UserRole == UserRole.Service;
+                return IsolationOffset != 0 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -701,7 +698,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
         DefaultValueFor(typeof(Decimal), "DefaultValueHcd", Indirect= true),
         Editor(typeof(CollisionEnergyEditor), typeof(System.Drawing.Design.UITypeEditor)),
         Editor(typeof(Deukalion.Editors.CollisionEnergyConverter), typeof(TypeConverter)),
-        ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEqual, bool.TrueString)]
+        ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEqual, "True")]
         public CollisionEnergies HcdEnergy
         {
             get
@@ -748,7 +745,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             get
             {
                 // Shown to service users or whenever the type differs from the instrument default.
-                return m_parent.UserRole == UserRole.Service || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault;
+                return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault;
             }
         }
 

@@ -3,7 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Reporter;
-using Brimerel.MethodEditor.Generic.Serialization;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;
@@ -271,7 +270,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 					HcdEnergies              = new CollisionEnergies(InstrumentValues, new Decimal[] { 0 });
 					// The view shows Inclusion read-only, so new methods start with the list
 					// switched on.
-					Inclusion		         = (int)InclusionType.On;
+					Inclusion		         = (int)OnOffType.On;
 					UnderfillRatio           = 0;
 					DynamicExclusion         = 0;
 					Loop_Count               = 1;

@@ -42,7 +42,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
             // The copy is tagged as Hcd energies.
             if ( HcdEnergies != null )
             {
-                HcdEnergies = new CollisionEnergies( HcdEnergies, CollisionEnergies.EnergyType.Hcd );
+                HcdEnergies = new CollisionEnergies( HcdEnergies, CollisionEnergies.EnergyType.Nce );
             }
         }
 

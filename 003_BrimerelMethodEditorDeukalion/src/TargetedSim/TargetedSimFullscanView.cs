@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Generic.Import;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Link.PropertyGrids;
 
@@ -152,7 +151,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 		/// In-Source-CID (view wrapper).
 		/// </summary>
 		[Browsable(false)]
-		internal bool ShowSourceEnergy { get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Expert; } }
+		internal bool ShowSourceEnergy { get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced; } }
 
 		/// <summary>
 		/// The in-source CID energy (view wrapper).
@@ -184,7 +183,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 		/// Whether to individually show microscans (view wrapper).
 		/// </summary>
 		[Browsable(false)]
-		internal bool ShowMicroscans { get { return Microscans > 1 || m_parent.UserRole == UserRole.Expert; } }
+		internal bool ShowMicroscans { get { return Microscans > 1 || m_parent.UserRole == UserRole.Advanced; } }
 
 		/// <summary>
 		/// The microscans (view wrapper).
@@ -265,7 +264,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 		/// Whether to individually show loops (view wrapper).
 		/// </summary>
 		[Browsable(false)]
-		internal bool ShowLoopCount { get { return Loop_Count > 1 || m_parent.UserRole == UserRole.Expert; } }
+		internal bool ShowLoopCount { get { return Loop_Count > 1 || m_parent.UserRole == UserRole.Advanced; } }
 
 		/// <summary>
 		/// The number of MSN scans per cycle (view wrapper).
@@ -287,7 +286,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 		/// Whether to individually show multiplexing settings (view wrapper).
 		/// </summary>
 		[Browsable(false)]
-		internal bool ShowMsxCount { get { return MsxCount > 1 || m_parent.UserRole == UserRole.Expert; } }
+		internal bool ShowMsxCount { get { return MsxCount > 1 || m_parent.UserRole == UserRole.Advanced; } }
 
 		/// <summary>
 		/// Shortcut to instrument backsack value.
@@ -353,7 +352,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 		/// Whether to individually show iso position offset setting (view wrapper).
 		/// </summary>
 		[Browsable(false)]
-		private bool ShowIsolationOffset { get { return IsolationOffset != 0 || m_parent.UserRole == UserRole.Expert; } }
+		private bool ShowIsolationOffset { get { return IsolationOffset != 0 || m_parent.UserRole == UserRole.Advanced; } }
 
 		/// <summary>
 		/// lowest iso window position offset
@@ -394,7 +393,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 		/// Whether to individually show spectrumdatatype.
 		/// </summary>
 		[Browsable(false)]
-		internal bool ShowSpectrumDataType { get { return m_parent.UserRole == UserRole.Expert || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; } }
+		internal bool ShowSpectrumDataType { get { return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; } }
 
 		/// <summary>
 		/// Centroid or profile.

@@ -175,7 +175,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 		{
 			get
 			{
-				if ((MsMs != null) && (MsMs.MultipleChargeStates != MultipleChargeStatesType.Deactivate))
+				if ((MsMs != null) && (MsMs.MultipleChargeStates != MultipleChargeStatesType.All))
 				{
 					return true;
 				}

@@ -98,7 +98,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			{
 				// Energies read from this file version are rewrapped as relative values. A null
 				// value is left unchanged.
-				HcdEnergies = new CollisionEnergies((IEnumerable<decimal>)HcdEnergies, CollisionEnergies.EnergyType.Relative);
+				HcdEnergies = new CollisionEnergies((IEnumerable<decimal>)HcdEnergies, CollisionEnergies.EnergyType.Nce);
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			if (HcdEnergies != null)
 			{
 				// Same energy conversion as in TopN_Fullscan2.
-				HcdEnergies = new CollisionEnergies((IEnumerable<decimal>)HcdEnergies, CollisionEnergies.EnergyType.Relative);
+				HcdEnergies = new CollisionEnergies((IEnumerable<decimal>)HcdEnergies, CollisionEnergies.EnergyType.Nce);
 			}
 		}
 

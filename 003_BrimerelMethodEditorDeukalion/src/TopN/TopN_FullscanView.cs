@@ -120,7 +120,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
     {
       // In-source CID stays visible whenever it is in use, so a nonzero value is never hidden from
       // users who are not admins. The same pattern applies to the other Show* properties.
-      get { return (SourceEnergy > 0.0m) || (m_parent.UserRole == UserRole.LocalAdmin); }
+      get { return (SourceEnergy > 0.0m) || (m_parent.UserRole == UserRole.Advanced); }
     }
 
     [DisplayName("In-source CID")]
@@ -139,7 +139,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
     [Browsable(false)]
     internal bool ShowMicroscans
     {
-      get { return (Microscans > 1) || (m_parent.UserRole == UserRole.LocalAdmin); }
+      get { return (Microscans > 1) || (m_parent.UserRole == UserRole.Advanced); }
     }
 
     [DisplayName("Microscans")]
@@ -227,7 +227,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
     [Browsable(false)]
     internal bool ShowRangeCount
     {
-      get { return (RangeCount > 1) || (m_parent.UserRole == UserRole.LocalAdmin); }
+      get { return (RangeCount > 1) || (m_parent.UserRole == UserRole.Advanced); }
     }
 
     [DisplayName("Number of scan ranges")]
@@ -339,7 +339,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
     [Browsable(false)]
     internal bool ShowSpectrumDataType
     {
-      get { return (m_parent.UserRole == UserRole.LocalAdmin) || (SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault); }
+      get { return (m_parent.UserRole == UserRole.Advanced) || (SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault); }
     }
 
     [DisplayName("Spectrum data type")]
@@ -469,7 +469,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         // listed in other reports.
         if (!reporter.SupportsCfr21)
         {
-          reporter.AddValue(viewMsms, "TopN_CountMsMs");
+          reporter.AddValue(viewMsms, "TopN_CountMsMs", (decimal?)null, null);
         }
         reporter.AddValue(viewMsms, "IsolationWindowMsMs", prometheusActionMsms.IsolationRange.End, prometheusActionMsms.IsolationRangeBackup.End, viewMsms.IsolationWindowMinimum, viewMsms.IsolationWindowMaximum);
 
@@ -496,7 +496,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         reporter.AddValue(viewMsms, "MinimumAgcTarget", prometheusActionMsms.MinimumAgcTarget, prometheusActionMsms.MinimumAgcTargetBackup);
         if (!reporter.SupportsCfr21)
         {
-          reporter.AddValue(viewMsms, "IntensityThreshold");
+          reporter.AddValue(viewMsms, "IntensityThreshold", (decimal?)null, null);
         }
         reporter.AddValue(prometheusActionMsms, "LcHoldoff", PrometheusElements.TopN_Holdoff);
 

@@ -29,11 +29,11 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         {
             base.DeserializeValues(values);            
 
-            //Collision energies must be of type "Percent"
+            //Collision energies must be of type "Nce"
             if (HcdEnergies != null)
             {
                 // Null energies stay null; stored ones become percentage energies.
-                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.Percent);
+                HcdEnergies = new CollisionEnergies(HcdEnergies, CollisionEnergies.EnergyType.Nce);
             }           
         }
 

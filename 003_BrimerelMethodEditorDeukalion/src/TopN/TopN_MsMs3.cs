@@ -1,4 +1,3 @@
-using Brimerel.MethodEditor.Deukalion.Data.Enums;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;

@@ -9,10 +9,7 @@ using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Editors;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.DeviceConfiguration;
-using Brimerel.MethodEditor.Link.ModuleSupport;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Link.PropertyGrids.Descriptors;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 
@@ -133,7 +130,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         {
             // Kept visible whenever a non-zero value exists, so a value set earlier is not hidden
             // from users without the Feature role.
-            get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Feature; }
+            get { return SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Category("General"), DisplayName("In-source CID"), DescriptionName("In-source CID"), NumericCheck("0", "100", 1, Units = "eV"), ShowIf("ShowSourceEnergy"), Lend(typeof(TopN_FullscanView), ParentCollect = true)]
@@ -183,7 +180,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         {
             // Shown to Feature users, or whenever the count is above the default of 1, so a
             // non-default value stays visible.
-            get { return MicroscansMsMs > 1 || m_parent.UserRole == UserRole.Feature; }
+            get { return MicroscansMsMs > 1 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Category("dd-MS² / dd-SIM"), DisplayName("Microscans"), DescriptionName("Microscans"), NumericCheck("1", "10", 0), Lend(typeof(TopN_FullscanView), ParentCollect = true), ShowIf("ShowMicroscansMsMs")]
@@ -245,7 +242,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         [Browsable(false)]
         internal bool ShowMsxCount
         {
-            get { return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Feature; }
+            get { return MsxCountMsMs > 1 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Browsable(false)]
@@ -310,7 +307,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         private bool ShowIsolationOffset
         {
             // Any non-zero offset stays visible regardless of role.
-            get { return IsolationOffsetMsMs != 0 || m_parent.UserRole == UserRole.Feature; }
+            get { return IsolationOffsetMsMs != 0 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Category("dd-MS² / dd-SIM"), DisplayName("Isolation offset"), DescriptionName("Isolation offset"), Lend(typeof(TopN_FullscanView), ParentCollect = true), NumericCheck("IsolationOffsetMinimum", "IsolationOffsetMaximum", 1, Units = "m/z"), ShowIf("ShowIsolationOffset")]
@@ -385,7 +382,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         internal bool ShowSpectrumDataType
         {
             // Shown to Feature users, or when the value differs from the instrument default.
-            get { return m_parent.UserRole == UserRole.Feature || SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault; }
+            get { return m_parent.UserRole == UserRole.Advanced || SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault; }
         }
 
         [Category("dd-MS² / dd-SIM"), DisplayName("Spectrum data type"), DescriptionName("Spectrum data type"), ShowIf("ShowSpectrumDataType"), Lend(typeof(TopN_FullscanView), ParentCollect = true)]
@@ -446,7 +443,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
             get { return m_instrumentValues.ChargeExclusionMaskMaximum; }
         }
 
-        [Category("dd Settings"), DisplayName("Charge exclusion"), DescriptionName("Charge exclusion"), Lend(typeof(TopN_FullscanView), ParentCollect = true), NumericCheck("0", "ChargeExclusionMaskMaximum", 0), Editor(typeof(ChargeSetEditor), typeof(UITypeEditor)), Editor(typeof(ChargeSetConverter), typeof(TypeConverter))]
+        [Category("dd Settings"), DisplayName("Charge exclusion"), DescriptionName("Charge exclusion"), Lend(typeof(TopN_FullscanView), ParentCollect = true), NumericCheck("0", "ChargeExclusionMaskMaximum", 0), Editor(typeof(Editors.ChargeSetEditor), typeof(UITypeEditor)), Editor(typeof(Editors.ChargeSetConverter), typeof(TypeConverter))]
         public int ChargeExclusionMask
         {
             get { return m_parent.ChargeExclusionMask; }
@@ -458,7 +455,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         {
             // Requires Letterbox hardware. Beyond that, it follows the same rule: visible for
             // Feature users or a non-None value.
-            get { return m_instrumentValues.InstrumentProperties.HasLetterbox && (m_parent.MultipleChargeStates != MultipleChargeStatesType.None || m_parent.UserRole == UserRole.Feature); }
+            get { return m_instrumentValues.InstrumentProperties.HasLetterbox && (m_parent.MultipleChargeStates != MultipleChargeStatesType.All || m_parent.UserRole == UserRole.Advanced); }
         }
 
         [Category("dd Settings"), DisplayName("Multiple charge states"), DescriptionName("Multiple charge states"), Lend(typeof(TopN_FullscanView), ParentCollect = true), ShowIf("MultipleChargeStatesVisible")]

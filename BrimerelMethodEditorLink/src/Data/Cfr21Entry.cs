@@ -39,7 +39,24 @@ namespace Brimerel.MethodEditor.Link.Data
             Modified = Changed,
             NewState = Changed,
             Trail = Changed,
-            Audit = Changed
+            Audit = Changed,
+            ParametersChanged = Changed,
+            FeaturesChanged = FeatureErrorCondition,
+            /// <summary>A note, such as a tune file option that the method runs with.</summary>
+            Notify = Information,
+            /// <summary>The kinds of the warnings that the experiments give about their lists, e.g.
+            /// an empty inclusion list, and the masks they are asked with.</summary>
+            Verification = Warning,
+            Attention = Warning,
+            Notice = Warning,
+            CanManipulateAndShow = Warning,
+            RisksDataGeneration = Warning,
+            Entity = Warning,
+            INCOMPLETE_SETTING = Warning,
+            Approved = Warning,
+            InterpretationImpossible = Warning,
+            HistoricRequirementsRulemodMask = Warning,
+            HistoricRequirementsConfigMask = Warning
         }
 
         public const string CauseAdded = "Added";

@@ -38,12 +38,19 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 
         /// <param name="increment">The step, a number in invariant notation.</param>
         public NumericCheckAttribute(string minimum, string maximum, int fractionalDigits, string increment)
+            : this(minimum, maximum, fractionalDigits, increment, LastDigit(fractionalDigits).ToString(NumberFormatInfo.InvariantInfo))
+        {
+        }
+
+        /// <param name="increment">The step, a number in invariant notation.</param>
+        /// <param name="minimumIncrement">The step up from the minimum, a number or the name of a numeric property.</param>
+        public NumericCheckAttribute(string minimum, string maximum, int fractionalDigits, string increment, string minimumIncrement)
         {
             m_minimum = minimum;
             m_maximum = maximum;
             m_fractionalDigits = fractionalDigits;
             m_increment = decimal.Parse(increment, NumberStyles.Float, NumberFormatInfo.InvariantInfo);
-            m_minimumIncrement = LastDigit(fractionalDigits).ToString(NumberFormatInfo.InvariantInfo);
+            m_minimumIncrement = minimumIncrement;
         }
 
         /// <summary>

@@ -5,8 +5,8 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 {
     /// <summary>
     /// Shows a property only while a bool property of the container is true, or, with a
-    /// comparison, while the relation between two sides holds. Each side is a number or the name
-    /// of a numeric property of the container.
+    /// comparison, while the relation between two sides holds. Each side is a number, True or
+    /// False (1 or 0), or the name of a numeric or bool property of the container.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
     public sealed class ShowIfAttribute : Attribute

@@ -2,7 +2,8 @@
 namespace Brimerel.MethodEditor.Link.PropertyGrids
 {
     /// <summary>
-    /// How the left side of a condition is compared with its right side.
+    /// How the left side of a condition is compared with its right side. The code names most
+    /// relations in more than one way; those names are the same value.
     /// </summary>
     public enum ShowIfComparison
     {
@@ -15,7 +16,19 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 
         Equal = Equals,
         EqualTo = Equals,
+        EqualsTo = Equals,
+        IsEqual = Equals,
+        Like = Equals,
         NotEqual = NotEquals,
         NotEqualTo = NotEquals,
+        IsNotEqual = NotEquals,
+        Different = NotEquals,
+        IsDifferent = NotEquals,
+        Unlike = NotEquals,
+        Greater = GreaterThan,
+        GreaterEqual = GreaterOrEqual,
+        GreaterThanOrEqualTo = GreaterOrEqual,
+        LessEqual = LessOrEqual,
+        LessThanOrEqualTo = LessOrEqual,
     }
 }

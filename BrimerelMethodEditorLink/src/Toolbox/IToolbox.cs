@@ -46,6 +46,12 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         IMethod GetMethod();
 
         /// <summary>
+        /// The node itself or the nearest node above it, through parents and compound masters,
+        /// that is a T; the default of T when there is none.
+        /// </summary>
+        T FindUp<T>(INode node);
+
+        /// <summary>
         /// Links child below parent: as a compound child when compound is true, as a child or leaf
         /// when it is false, and as a compound child if the parent takes it so when it is null.
         /// Returns false when the parent does not accept the child.
@@ -85,8 +91,8 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         /// A presenter of time ranges in the base unit "min", "h" or "s". never and always are
         /// ';'-separated names of the empty and the whole range; null adds none.
         /// </summary>
-        IUiRange CreateTimeRangePresenter(decimal minimum, decimal maximum, int displayDigits, decimal minimumDistance, bool supportCenterWidth,
-                                          string baseUnit, string never, string always);
+        IUiRange CreateTimeRangePresenter(decimal minimum, decimal maximum, int displayDigits, decimal minimumDistance, bool supportCenterWidth = false,
+                                          string baseUnit = "min", string never = null, string always = null);
 
         /// <summary>
         /// A presenter of ranges with the given units and names of values; never and always are
@@ -94,7 +100,7 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         /// </summary>
         IUiRange CreateRangePresenter(decimal minimum, decimal maximum, int fractionalDigits, decimal minimumDistance, bool supportCenterWidth,
                                       IList<IUnit> units, IList<IValueReplacement> minimumReplacements, IList<IValueReplacement> maximumReplacements,
-                                      string never, string always);
+                                      string never = null, string always = null);
 
         IUiNumberWithUnitDefinition CreateNumberWithUnitDefinition(string name, decimal increment, decimal minimumIncrement, int fractionalDigits,
                                                                    decimal minimum, decimal maximum, IEnumerable<IValueReplacement> substitutes,

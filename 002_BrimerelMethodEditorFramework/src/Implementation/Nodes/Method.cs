@@ -541,6 +541,11 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 			return Children.OfType<T>().FirstOrDefault();
 		}
 
+		public T FindLeaf<T>()
+		{
+			return Leaves.OfType<T>().FirstOrDefault();
+		}
+
 		public virtual ICompoundMaster CompoundMaster
 		{
 			get

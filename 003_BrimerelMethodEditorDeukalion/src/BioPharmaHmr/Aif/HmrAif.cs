@@ -12,7 +12,6 @@ using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Link.Util;
 
 #endregion
 
@@ -222,7 +221,7 @@ internal class HmrAif : CannedExperiment
 		using (GetDelayedUpdate())
 		{
 			base.New();
-			HcdEnergies = new CollisionEnergies(new List<decimal> { DefaultNce }, CollisionEnergies.EnergyType.NCE);
+			HcdEnergies = new CollisionEnergies(new List<decimal> { DefaultNce }, CollisionEnergies.EnergyType.Nce);
 			AgcTarget = AgcTargetDefault;
 			// Starting at the minimum makes the injection time default to "auto".
 			MaxInjectTime = MaxInjectTimeMinimum;

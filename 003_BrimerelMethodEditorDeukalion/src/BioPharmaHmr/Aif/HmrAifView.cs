@@ -115,7 +115,7 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
             {
                 // SourceEnergy never returns null, since its getter maps null to 0, so this
                 // comparison reduces to a plain test against zero.
-                return SourceEnergy > 0m || this.m_parent.UserRole == UserRole.Service;
+                return SourceEnergy > 0m || this.m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -159,7 +159,7 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
         {
             get
             {
-                return this.Microscans > 1 || this.m_parent.UserRole == UserRole.Service;
+                return this.Microscans > 1 || this.m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -251,7 +251,7 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
         {
             get
             {
-                return (this.AgcTarget != 3000000 || this.m_parent.UserRole == UserRole.Service);
+                return (this.AgcTarget != 3000000 || this.m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -291,7 +291,7 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
         {
             get
             {
-                return (this.MaxInjectTime != MaxInjectTimeMinimum || this.m_parent.UserRole == UserRole.Service);
+                return (this.MaxInjectTime != MaxInjectTimeMinimum || this.m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -359,7 +359,7 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
         [RefreshProperties ( RefreshProperties.Repaint )]
         [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+        [Editor(typeof(Exactive.Editors.CollisionEnergyConverter), typeof(TypeConverter))]
         [ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEqual, "True")]
         public CollisionEnergies HcdEnergy
         {
@@ -415,7 +415,7 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
         {
             get
             {
-                return this.m_parent.UserRole == UserRole.Service ||
+                return this.m_parent.UserRole == UserRole.Advanced ||
                     this.SpectrumDataType != this.m_instrumentValues.SpectrumDataTypeDefault;
             }
         }

@@ -1,5 +1,4 @@
 #region Using directives
-using Brimerel.MethodEditor.Axis.Definitions;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Editors;
 using Brimerel.MethodEditor.Generic.Reporter;

@@ -4,13 +4,11 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.FS
 
 using System.ComponentModel;
 
-using Brimerel.MethodEditor.Control;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Link.Util;
 
 #endregion
 
@@ -113,7 +111,7 @@ internal class HmrFullscanView : PrometheusActionView
 	[Browsable(false)]
 	internal bool ShowSourceEnergy
 	{
-		get { return SourceEnergy > decimal.Zero || m_parent.UserRole == UserRole.Guru; }
+		get { return SourceEnergy > decimal.Zero || m_parent.UserRole == UserRole.Advanced; }
 	}
 
 	[Browsable(false)]
@@ -138,7 +136,7 @@ internal class HmrFullscanView : PrometheusActionView
 	[Browsable(false)]
 	internal bool ShowMicroscans
 	{
-		get { return Microscans > 1 || m_parent.UserRole == UserRole.Guru; }
+		get { return Microscans > 1 || m_parent.UserRole == UserRole.Advanced; }
 	}
 
 	[Category(FS)]
@@ -195,7 +193,7 @@ internal class HmrFullscanView : PrometheusActionView
 	[Browsable(false)]
 	internal bool ShowAgcTarget
 	{
-		get { return AgcTarget != 3000000 || m_parent.UserRole == UserRole.Guru; }
+		get { return AgcTarget != 3000000 || m_parent.UserRole == UserRole.Advanced; }
 	}
 
 	[Category(FS)]
@@ -219,7 +217,7 @@ internal class HmrFullscanView : PrometheusActionView
 	[Browsable(false)]
 	internal bool ShowMaxInjectTime
 	{
-		get { return MaxInjectTime != MaxInjectTimeMinimum || m_parent.UserRole == UserRole.Guru; }
+		get { return MaxInjectTime != MaxInjectTimeMinimum || m_parent.UserRole == UserRole.Advanced; }
 	}
 
 	[Browsable(false)]
@@ -261,7 +259,7 @@ internal class HmrFullscanView : PrometheusActionView
 	[Browsable(false)]
 	internal bool ShowSpectrumDataType
 	{
-		get { return m_parent.UserRole == UserRole.Guru || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
+		get { return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
 	}
 
 	[Category(FS)]

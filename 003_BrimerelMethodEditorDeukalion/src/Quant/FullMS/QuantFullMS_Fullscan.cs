@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Text;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.Assert;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.Toolbox;
 
@@ -460,12 +459,12 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                 QuantFullMS_Fullscan parentAsFullscan= Parent as QuantFullMS_Fullscan;
                 if(parentAsFullscan != null)
                 {
-                    return PolarityState.CompoundSwitchingHead;
+                    return PolarityState.NegativeSlave;
                 }
 
                 if(PolarityCopy != null)
                 {
-                    return PolarityState.Switching;
+                    return PolarityState.PositiveMaster;
                 }
 
                 parentAsFullscan= CompoundMaster as QuantFullMS_Fullscan;
@@ -497,11 +496,11 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                                 return;
                             }
                             break;
-                        case PolarityState.CompoundSwitchingHead:
+                        case PolarityState.NegativeSlave:
                             return;
                     }
                     // A copy cannot become the head of a switching pair.
-                    if(PolarityState == PolarityState.CompoundSwitchingHead)
+                    if(PolarityState == PolarityState.NegativeSlave)
                         return;
                     using(GetDelayedUpdate())
                     {
@@ -544,8 +543,8 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
 	                    case PolaritySwitching.Negative:
 	                        PolarityState= PolarityState.Negative;
 	                        break;
-	                    case PolaritySwitching.Alternating:
-	                        PolarityState= PolarityState.Switching;
+	                    case PolaritySwitching.Switching:
+	                        PolarityState= PolarityState.PositiveMaster;
 	                        break;
 	                }
 				}
@@ -563,13 +562,13 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                 QuantFullMS_Fullscan parentAsFullscan= Parent as QuantFullMS_Fullscan;
                 if(parentAsFullscan != null)
                 {
-                    return PolaritySwitching.Alternating;
+                    return PolaritySwitching.Switching;
                 }
 
                 foreach(IAction child in ChildrenBackup)
                 {
                     if(child is QuantFullMS_Fullscan)
-                        return PolaritySwitching.Alternating;
+                        return PolaritySwitching.Switching;
                 }
 
                 parentAsFullscan= CompoundMaster as QuantFullMS_Fullscan;
@@ -713,7 +712,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                 ITableInclusion includeList= NodeTools.FindLeaf<ITableInclusion>(Toolbox.FindUp<IMethod>(this));
                 if(includeList != null && MsMs != null &&  includeList.DataRows < 1)
                 {
-                    string name= Get(DescriptionType.CfrName) + ".General." + this.SummaryHelperInvariant.GetName(typeof(QuantFullMS_MsMsView), "MsMsConfirmation");
+                    string name= Get(DescriptionType.CfrName) + ".General." + this.SummaryHelperInvariant.GetName(typeof(QuantFullMS_FullscanView), "MsMsConfirmation");
                     items.Add(new Cfr21Entry(Cfr21Entry.Type.Warning, "Inclusion list is empty", name));
                 }
             }
@@ -746,7 +745,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                 PrometheusAction compoundComponentPrometheusAction= compoundComponent as PrometheusAction;
                 result+= ctc.DefaultCycleTime(compoundComponentPrometheusAction);
             }
-            if(PolarityState == PolarityState.Switching)
+            if(PolarityState == PolarityState.PositiveMaster)
             {
                 result+= ctc.CurrentCycleTimeInfo.PolaritySwitchingTime;
                 // Alternation adds a switch time and then doubles, since each polarity runs its
@@ -760,7 +759,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                 PrometheusAction prometheusChild= child as PrometheusAction;
                 // A copy adds no MS/MS share of its own, because the head already counts both
                 // polarities.
-                if(prometheusChild != null && PolarityState != PolarityState.CompoundSwitchingHead)
+                if(prometheusChild != null && PolarityState != PolarityState.NegativeSlave)
                 {
                     int entriesAtMax= 0;
                     switch(PolarityState)
@@ -771,7 +770,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                         case PolarityState.Negative:
                             entriesAtMax= ctc.MaxNumIncEntries[1];
                             break;
-                        case PolarityState.Switching:
+                        case PolarityState.PositiveMaster:
                             entriesAtMax= ctc.TotalEntriesAtMax;
                             break;
                     }

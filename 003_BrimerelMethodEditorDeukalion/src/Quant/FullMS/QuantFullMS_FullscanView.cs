@@ -312,7 +312,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                 // The AGC target is hidden while it equals the default, unless the user has the
                 // research/developer role. The same pattern applies to the other Show* properties
                 // below.
-                return AgcTarget != m_parent.DefaultAgcTarget || m_parent.UserRole == UserRole.ResearchDeveloper;
+                return AgcTarget != m_parent.DefaultAgcTarget || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -353,7 +353,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
             {
                 // Maximum IT stays hidden at its minimum, which the UI displays as "auto" through
                 // MinimumSubstitutes.
-                return m_parent.UserRole == UserRole.ResearchDeveloper || MaxInjectTime != MaxInjectTimeMinimum;
+                return m_parent.UserRole == UserRole.Advanced || MaxInjectTime != MaxInjectTimeMinimum;
             }
         }
 
@@ -386,7 +386,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         {
             get
             {
-                return RangeCount > 1 || m_parent.UserRole == UserRole.ResearchDeveloper;
+                return RangeCount > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -415,7 +415,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         {
             get
             {
-                return Microscans > 1 || m_parent.UserRole == UserRole.ResearchDeveloper;
+                return Microscans > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -443,7 +443,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                 // A null energy compares as false against 0, so this shows the field only for a
                 // positive value. The getter below already maps null to 0.
                 return (sourceEnergy > 0m && sourceEnergy.HasValue) || 
-                       m_parent.UserRole == UserRole.ResearchDeveloper;
+                       m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -469,7 +469,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         {
             get
             {
-                return m_parent.UserRole == UserRole.ResearchDeveloper || !(SpectrumDataType == m_instrumentValues.SpectrumDataTypeDefault);
+                return m_parent.UserRole == UserRole.Advanced || !(SpectrumDataType == m_instrumentValues.SpectrumDataTypeDefault);
             }
         }
 
@@ -573,7 +573,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
             reporter.AddValue(this, "Polarity", (object)m_parent.PolaritySwitching, (object)m_parent.PolaritySwitchingBackup);
             if (!reporter.SupportsCfr21)
             {
-                reporter.AddValue(this, "NominalCycleTime", NominalCycleTime);
+                reporter.AddValue(this, "NominalCycleTime", NominalCycleTime, null);
             }
             reporter.PopStackNewGroups(FS);
 

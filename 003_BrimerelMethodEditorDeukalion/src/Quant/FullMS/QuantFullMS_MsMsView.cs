@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Deukalion.ExtendedSupport;
 using Brimerel.MethodEditor.Generic.Editors;
 using Brimerel.MethodEditor.Deukalion.Editors;
 
@@ -234,7 +233,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         /// is never hidden from an ordinary user.
         /// </summary>
         [Browsable(false)]
-        private bool ShowIsolationOffset { get { return (this.IsolationOffsetMsMs != 0M) || (m_parent.UserRole == UserRole.Service); } }
+        private bool ShowIsolationOffset { get { return (this.IsolationOffsetMsMs != 0M) || (m_parent.UserRole == UserRole.Advanced); } }
 
         [Category("MS/MS Confirmation")]
         [DisplayName("Isolation offset")]
@@ -263,7 +262,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         [RefreshProperties(RefreshProperties.Repaint)]
         [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor), typeof(System.Drawing.Design.UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
+        [Editor(typeof(Editors.CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
         [ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEquals, "True")]
         public CollisionEnergies HcdEnergyMsMs
         {
@@ -344,7 +343,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
 
         #region AgcTargetMsMs
         [Browsable(false)]
-        private bool ShowAgcTarget { get { return (this.AgcTargetMsMs != m_parent.DefaultAgcTarget) || (m_parent.UserRole == UserRole.Service); } }
+        private bool ShowAgcTarget { get { return (this.AgcTargetMsMs != m_parent.DefaultAgcTarget) || (m_parent.UserRole == UserRole.Advanced); } }
 
         [Category("MS/MS Confirmation")]
         [DisplayName("AGC target")]
@@ -379,7 +378,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         {
             // The minimum value is displayed as "auto" (see MinimumSubstitutes), so the row stays
             // hidden from ordinary users while the injection time is automatic.
-            get { return m_parent.UserRole == UserRole.Service || MaxInjectTimeMsMs != MaxInjectTimeMinimum; }
+            get { return m_parent.UserRole == UserRole.Advanced || MaxInjectTimeMsMs != MaxInjectTimeMinimum; }
         }
 
         [Browsable(false)]
@@ -432,7 +431,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         }
 
         [Browsable(false)]
-        public bool ShowUnderfillRatio { get { return ((this.UnderfillRatio != this.UnderFillMinimum) || (m_parent.UserRole == UserRole.Service)); } }
+        public bool ShowUnderfillRatio { get { return ((this.UnderfillRatio != this.UnderFillMinimum) || (m_parent.UserRole == UserRole.Advanced)); } }
 
         [Category("MS/MS Confirmation")]
         [DisplayName("Underfill ratio")]
@@ -463,7 +462,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         {
             // Hidden only while both ends are the "auto" marker. Because -1 has already been
             // normalized by the getter, this comparison covers both ways of storing "auto".
-            get { return LcHoldoff.Low != LcHoldoffRangeMinimum || LcHoldoff.High != LcHoldoffRangeMinimum || m_parent.UserRole == UserRole.Service; }
+            get { return LcHoldoff.Low != LcHoldoffRangeMinimum || LcHoldoff.High != LcHoldoffRangeMinimum || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Category("MS/MS Confirmation")]
@@ -529,7 +528,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         }
 
         [Browsable(false)]
-        public bool ShowDynamicExclusion { get { return ((this.DynamicExclusion != this.DynamicExclusionMinimum) || (m_parent.UserRole == UserRole.Service)); } }
+        public bool ShowDynamicExclusion { get { return ((this.DynamicExclusion != this.DynamicExclusionMinimum) || (m_parent.UserRole == UserRole.Advanced)); } }
 
         [Category("MS/MS Confirmation")]
         [DisplayName("Dynamic exclusion")]
@@ -552,7 +551,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
 
         #region LoopCountMsMs
         [Browsable(false)]
-        public bool ShowLoop_Count { get { return (m_parent.UserRole == UserRole.Service); } }
+        public bool ShowLoop_Count { get { return (m_parent.UserRole == UserRole.Advanced); } }
 
         [Category("MS/MS Confirmation")]
         [DisplayName("Loop count")]
@@ -572,7 +571,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         #region SpectrumDataTypeMsMs
 
         [Browsable(false)]
-        internal bool ShowSpectrumDataType { get { return ((m_parent.UserRole == UserRole.Service) || (this.SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault)); } }
+        internal bool ShowSpectrumDataType { get { return ((m_parent.UserRole == UserRole.Advanced) || (this.SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault)); } }
 
         [Category("MS/MS Confirmation")]
         [DisplayName("Spectrum data type")]

@@ -325,9 +325,9 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
 
         public override PolarityState PolarityState
         {
-            // A polarity copy always reports Saved. A head that has a copy reports Switched.
+            // A polarity copy always reports NegativeSlave. A head that has a copy reports PositiveMaster.
             // Otherwise the base state applies.
-            get { return Parent is QuantSim_Fullscan ? PolarityState.Saved : PolarityCopy != null ? PolarityState.Switched : base.PolarityState; }
+            get { return Parent is QuantSim_Fullscan ? PolarityState.NegativeSlave : PolarityCopy != null ? PolarityState.PositiveMaster : base.PolarityState; }
             set
             {
                 // Only the head experiment can change polarity; setting it on a copy is ignored.
@@ -342,7 +342,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
                             {
                                 var oldPolarity = PolarityState;
                                 // Changing directly between Positive and Negative needs no child.
-                                // Moving away from Switched falls through, so the copy is
+                                // Moving away from PositiveMaster falls through, so the copy is
                                 // destroyed.
                                 if (oldPolarity == PolarityState.Positive || oldPolarity == PolarityState.Negative)
                                 {
@@ -351,10 +351,10 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
                                 }
                                 break;
                             }
-                            case PolarityState.Saved:
+                            case PolarityState.NegativeSlave:
                                 return; // not allowed
                         }
-                        if (PolarityState == PolarityState.Saved)
+                        if (PolarityState == PolarityState.NegativeSlave)
                         {
                             return;
                         }
@@ -398,8 +398,8 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
                         case PolaritySwitching.Negative:
                             PolarityState = PolarityState.Negative;
                             break;
-                        case PolaritySwitching.Switched:
-                            PolarityState = PolarityState.Switched;
+                        case PolaritySwitching.Switching:
+                            PolarityState = PolarityState.PositiveMaster;
                             break;
                     }
                 }
@@ -413,14 +413,14 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
                 if (Parent is QuantSim_Fullscan)
                 {
                     // A copy always counts as switched, which matches the live PolarityState
-                    // getter that reports Saved for copies.
-                    return PolaritySwitching.Switched; // this child of a polarity switched experiment switches itself
+                    // getter that reports NegativeSlave for copies.
+                    return PolaritySwitching.Switching; // this child of a polarity switched experiment switches itself
                 }
                 foreach (var child in ChildrenBackup)
                 {
                     if (child is QuantSim_Fullscan)
                     {
-                        return PolaritySwitching.Switched; // child is a polarity switched experiment, thus we should return this as polarity state
+                        return PolaritySwitching.Switching; // child is a polarity switched experiment, thus we should return this as polarity state
                     }
                 }
                 return PolarityHelper.AsSwitching(PolarityBackup); // no childs, no parent, return it
@@ -674,15 +674,15 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
                         case PolarityState.Negative:
                             iMaxScans = ctc.MaxNumIncEntries[1]; // calc only negative scans
                             break;
-                        case PolarityState.Switched:
+                        case PolarityState.PositiveMaster:
                             iMaxScans = ctc.TotalEntriesAtMax; // calc both scans
                             break;
                     }
 
                     var spm = child as PrometheusAction;
-                    // Polarity copies report Saved and are skipped, so their time is not counted
+                    // Polarity copies report NegativeSlave and are skipped, so their time is not counted
                     // twice here.
-                    if (spm != null && spm.PolarityState != PolarityState.Saved)
+                    if (spm != null && spm.PolarityState != PolarityState.NegativeSlave)
                     {
                         var child_cycleTime = ctc.DefaultCycleTime(spm);
                         if (spm.DynamicExclusion == 0)

@@ -142,7 +142,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         {
             // Hidden while zero unless the user has the BSC role, so a non-default offset always
             // stays visible.
-            get { return IsolationOffset != decimal.Zero || m_parent.UserRole == UserRole.BSC; }
+            get { return IsolationOffset != decimal.Zero || m_parent.UserRole == UserRole.Advanced; }
         }
 
 
@@ -178,7 +178,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         {
             // Stays visible whenever the value differs from the default, so a changed setting is
             // never hidden from users without the BSC role.
-            get { return AgcTarget != m_parent.DefaultAgcTarget || m_parent.UserRole == UserRole.BSC; }
+            get { return AgcTarget != m_parent.DefaultAgcTarget || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Category(TSIM)]
@@ -206,7 +206,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         {
             // The minimum is shown as "auto", so the setting is hidden for other roles only while
             // it is left at auto.
-            get { return m_parent.UserRole == UserRole.BSC || MaxInjectTime != MaxInjectTimeMinimum; }
+            get { return m_parent.UserRole == UserRole.Advanced || MaxInjectTime != MaxInjectTimeMinimum; }
         }
 
         [Browsable(false)]
@@ -230,7 +230,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         internal bool ShowMicroscans
         {
             // Hidden at the default of one microscan unless the user has the BSC role.
-            get { return Microscans > 1 || m_parent.UserRole == UserRole.BSC; }
+            get { return Microscans > 1 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Category(TSIM)]
@@ -249,7 +249,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         [Browsable(false)]
         internal bool ShowSourceEnergy
         {
-            get { return SourceEnergy > decimal.Zero || m_parent.UserRole == UserRole.BSC; }
+            get { return SourceEnergy > decimal.Zero || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Category(TSIM)]
@@ -272,7 +272,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         {
             // Hidden only at exactly one, the value new steps use, unless the user has the BSC
             // role.
-            get { return MsxCount != 1 || m_parent.UserRole == UserRole.BSC; }
+            get { return MsxCount != 1 || m_parent.UserRole == UserRole.Advanced; }
         }
 
         [Browsable(false)]
@@ -297,7 +297,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         [Browsable(false)]
         internal bool ShowSpectrumDataType
         {
-            get { return m_parent.UserRole == UserRole.BSC || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
+            get { return m_parent.UserRole == UserRole.Advanced || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault; }
         }
 
         [Category(TSIM)]
@@ -338,7 +338,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
             // Under CFR 21 reporting the estimated cycle time is left out.
             if (!reporter.SupportsCfr21)
             {
-                reporter.AddValue(this, "NominalCycleTime", NominalCycleTime);
+                reporter.AddValue(this, "NominalCycleTime", NominalCycleTime, null);
             }
             reporter.PopStackNewGroups(TSIM);
             // Reports whichever resolution property is visible, based on HasD20.

@@ -6,10 +6,7 @@ using System.Drawing.Design;
 using Brimerel.MethodEditor;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
-using Brimerel.MethodEditor.Link.DeviceProvider;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Link.TrlManager;
-using Brimerel.MethodEditor.Generic.UnitSet;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Generic.Editors;
 using Brimerel.MethodEditor.Deukalion.Editors;
@@ -109,7 +106,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         /// </summary>
         [Browsable(false)]
         internal bool ShowSourceEnergy
-            => SourceEnergy > 0 || m_parent.UserRole == UserRole.Sirius;
+            => SourceEnergy > 0 || m_parent.UserRole == UserRole.Advanced;
 
         [Category("General"), DisplayName("In-source CID"), DescriptionName("In-source CID")]
         [NumericCheck("0", "100", 1, Units = "eV"), ShowIf("ShowSourceEnergy")]
@@ -124,7 +121,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
 
         [Browsable(false)]
         internal bool ShowMicroscansMsMs
-            => (Microscans > 1) || (m_parent.UserRole == UserRole.Sirius);
+            => (Microscans > 1) || (m_parent.UserRole == UserRole.Advanced);
 
         [Category("Targeted-SIM"), DisplayName("Microscans"), DescriptionName("Microscans")]
         [NumericCheck("1", "10", 0), Lend(typeof(QuantSim_FullscanView), ParentCollect = true)]
@@ -201,7 +198,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
 
         [Browsable(false)]
         private bool ShowIsolationOffset
-            => (IsolationOffsetMsMs != 0) || (m_parent.UserRole == UserRole.Sirius);
+            => (IsolationOffsetMsMs != 0) || (m_parent.UserRole == UserRole.Advanced);
 
         [Category("MS/MS Confirmation"), DisplayName("Isolation offset"), DescriptionName("Isolation offset")]
         [NumericCheck("IsolationOffsetMinimum", "IsolationOffsetMaximum", 1, Units = "m/z")]
@@ -298,7 +295,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
 
         [Browsable(false)]
         private bool ShowAgcTarget
-            => (AgcTargetMsMs != m_parent.DefaultAgcTarget) || m_parent.UserRole == UserRole.Sirius;
+            => (AgcTargetMsMs != m_parent.DefaultAgcTarget) || m_parent.UserRole == UserRole.Advanced;
 
         [Category("MS/MS Confirmation"), DisplayName("AGC target"), DescriptionName("AGC target")]
         [NumericSelection(20000, "{0:0e0}"), NumericSelection(50000, "{0:0e0}"), NumericSelection(100000, "{0:0e0}")]
@@ -323,7 +320,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         /// </summary>
         [Browsable(false)]
         internal bool ShowMaxInjectTime
-            => m_parent.UserRole == UserRole.Sirius
+            => m_parent.UserRole == UserRole.Advanced
                 || MaxInjectTimeMsMs != MaxInjectTimeMinimum;
 
         [Browsable(false)]
@@ -363,7 +360,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
 
         [Browsable(false)]
         public bool ShowUnderfillRatio
-            => (UnderfillRatio != UnderFillMinimum) || m_parent.UserRole == UserRole.Sirius;
+            => (UnderfillRatio != UnderFillMinimum) || m_parent.UserRole == UserRole.Advanced;
 
         [Category("MS/MS Confirmation"), DisplayName("Underfill ratio"), DescriptionName("Underfill ratio")]
         [Lend(typeof(QuantSim_FullscanView), ParentCollect = true)]
@@ -396,7 +393,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
                 // The field is hidden only while both ends equal the "auto" marker. Changing
                 // either end reveals it.
                 return (LcHoldoff.Low != LcHoldoffRangeMinimum) ||
-                       (LcHoldoff.High != LcHoldoffRangeMinimum) || m_parent.UserRole == UserRole.Sirius;
+                       (LcHoldoff.High != LcHoldoffRangeMinimum) || m_parent.UserRole == UserRole.Advanced;
             }
         } // . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . . ShowApexTrigger
 
@@ -444,7 +441,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
 
         [Browsable(false)]
         public bool ShowDynamicExclusion
-            => (DynamicExclusion != DynamicExclusionMinimum) || m_parent.UserRole == UserRole.Sirius;
+            => (DynamicExclusion != DynamicExclusionMinimum) || m_parent.UserRole == UserRole.Advanced;
 
         [Category("MS/MS Confirmation"), DisplayName("Dynamic exclusion"), DescriptionName("Dynamic exclusion")]
         [Lend(typeof(QuantSim_FullscanView), ParentCollect = true)]
@@ -463,7 +460,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         // Loop count has minumum value 1 and 0 is invalid
         [Browsable(false)]
         public bool ShowLoop_Count
-            => m_parent.UserRole == UserRole.Sirius;
+            => m_parent.UserRole == UserRole.Advanced;
 
         [Category("MS/MS Confirmation"), DisplayName("Loop count"), DescriptionName("Loop count")]
         [NumericCheck("1", "100", 0), Lend(typeof(QuantSim_FullscanView), ParentCollect = true)]
@@ -485,7 +482,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
             {
                 // Compared with the instrument's default data type, so a changed type stays
                 // visible for every role.
-                return (m_parent.UserRole == UserRole.Sirius) || SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault;
+                return (m_parent.UserRole == UserRole.Advanced) || SpectrumDataTypeMsMs != m_instrumentValues.SpectrumDataTypeDefault;
             }
         } // ------------------------------------------------- ShowSpectrumDataType
 

@@ -5,7 +5,6 @@ using System.Text;
 
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
-using Brimerel.MethodEditor.Link.Dialogs;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 
@@ -135,11 +134,11 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 			get
 			{
 				if (Parent is QuantTargetedHcd_Fullscan)
-					return PolarityState.Chained;
+					return PolarityState.NegativeSlave;
 				else
 				{
 					if (PolarityCopy != null)
-						return PolarityState.Alternating;
+						return PolarityState.PositiveMaster;
 					else
 						return base.PolarityState;
 				}
@@ -164,10 +163,10 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 									return;
 							}
 							break;
-						case PolarityState.Chained:
+						case PolarityState.NegativeSlave:
 							return;
 					}
-					if (PolarityState == PolarityState.Chained)
+					if (PolarityState == PolarityState.NegativeSlave)
 						return;
 					using (GetDelayedUpdate())
 					{
@@ -211,7 +210,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 						PolarityState = PolarityState.Positive;
 						return;
 					case PolaritySwitching.Switching:
-						PolarityState = PolarityState.Alternating;
+						PolarityState = PolarityState.PositiveMaster;
 						return;
 				}
 			}

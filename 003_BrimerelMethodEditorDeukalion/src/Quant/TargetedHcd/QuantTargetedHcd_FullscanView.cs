@@ -209,7 +209,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
                 // Advanced rows are hidden for other roles only while they still hold their
                 // neutral value; once a non-default value is stored the row is shown so it cannot
                 // be silently kept.
-                return (IsolationOffset != 0m) || (m_parent.UserRole == UserRole.QualAuthor);
+                return (IsolationOffset != 0m) || (m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -247,7 +247,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
         RefreshProperties(RefreshProperties.Repaint),
         DefaultValueFor(typeof(Decimal), "DefaultValueHcd", Indirect = true),
         Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor)),
-        Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter)),
+        Editor(typeof(Editors.CollisionEnergyConverter), typeof(TypeConverter)),
         ShowIf("HasLabileCompoundSupport", ShowIfComparison.NotEqual, "True")]
         public CollisionEnergies HcdEnergy
         {
@@ -327,7 +327,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
         {
             get
             {
-                return (AgcTarget != m_parent.DefaultAgcTarget) || (m_parent.UserRole == UserRole.QualAuthor);
+                return (AgcTarget != m_parent.DefaultAgcTarget) || (m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -379,7 +379,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
                 // The view's minimum inject time is the parent's own value, not an instrument
                 // limit; at the minimum the grid shows "auto" and the row is hidden for
                 // non-QualAuthor users.
-                return (m_parent.UserRole == UserRole.QualAuthor) || (MaxInjectTime != MaxInjectTimeMinimum);
+                return (m_parent.UserRole == UserRole.Advanced) || (MaxInjectTime != MaxInjectTimeMinimum);
             }
         }
 
@@ -405,7 +405,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
         {
             get
             {
-                return Microscans > 1 || m_parent.UserRole == UserRole.QualAuthor;
+                return Microscans > 1 || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -433,7 +433,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
             {
                 // Because the getter turns null into 0, a parent with no source energy hides this
                 // row for every role except QualAuthor.
-                return SourceEnergy > 0m || m_parent.UserRole == UserRole.QualAuthor;
+                return SourceEnergy > 0m || m_parent.UserRole == UserRole.Advanced;
             }
         }
 
@@ -483,7 +483,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
         {
             get
             {
-                return (m_parent.UserRole == UserRole.QualAuthor) || (SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault);
+                return (m_parent.UserRole == UserRole.Advanced) || (SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault);
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the instrument software (Brimerel.Prometheus.Data.Experiment): the choice of experiments an instrument
-// offers. No member is used yet.
+// offers.
 namespace Brimerel.Prometheus.Data.Experiment
 {
     /// <summary>
@@ -7,5 +7,13 @@ namespace Brimerel.Prometheus.Data.Experiment
     /// </summary>
     public enum Selection
     {
+        /// <summary>The general experiments.</summary>
+        Standard,
+
+        /// <summary>The quantification experiments.</summary>
+        Quant,
+
+        /// <summary>The experiments of a calibration.</summary>
+        Calibration
     }
 }
