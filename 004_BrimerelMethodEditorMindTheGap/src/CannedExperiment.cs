@@ -2,10 +2,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using Brimerel.MethodEditor.Link;
-using Brimerel.MethodEditor.Link.Business;
 using Brimerel.MethodEditor.Link.Management;
 using Brimerel.MethodEditor.Link.Toolbox;
-using Brimerel.MethodEditor.Link.Attributes;
 
 using Brimerel.MethodEditor.Generic;
 

@@ -19,8 +19,8 @@ namespace Brimerel.MethodEditor.MindTheGap
     {
     }
 
-    [DescriptionResourceKey(MEGeneric.InstrumentDescriptions.KeyMaxInjectTimeAutoGui)]
-    [LocalizedDisplayName(MEGeneric.InstrumentDescriptions.KeyMaxInjectTimeAuto)]
+    [DescriptionResourceKey("Maximum IT")]
+    [LocalizedDisplayName("Maximum IT")]
     public virtual decimal MaxInjectTimeAutoGui 
     { 
       // The value -1 marks the automatic setting and is shown as the minimum; for example, a
@@ -43,8 +43,8 @@ namespace Brimerel.MethodEditor.MindTheGap
 
     #region DynamicExclusion members
 
-    [DescriptionResourceKey(MEGeneric.InstrumentDescriptions.KeyDynamicExclusion)]
-    [LocalizedDisplayName(MEGeneric.InstrumentDescriptions.KeyDynamicExclusion)]
+    [DescriptionResourceKey("Dynamic exclusion")]
+    [LocalizedDisplayName("Dynamic exclusion")]
     public override decimal DynamicExclusion 
     { 
       get { return base.DynamicExclusion; } 
@@ -60,11 +60,12 @@ namespace Brimerel.MethodEditor.MindTheGap
     { 
       get 
       {
-        // In EI mode the polarity is always shown as negative, whatever value is stored; in any
-        // other mode, or with other instrument values, the stored polarity is shown.
+        // In EI mode the polarity is always positive, as electron ionization makes positive ions,
+        // whatever value is stored; in any other mode, or with other instrument values, the stored
+        // polarity is shown.
         return InstrumentValues is MindTheGapValues
           && ((MindTheGapValues)InstrumentValues).IonizationModeValue == MindTheGapValues.IonizationModeType.EI 
-          ? MEGeneric.InstrumentPolarity.Negative // EI mode set -> show '-', otherwise '+'
+          ? MEGeneric.InstrumentPolarity.Positive // EI mode set -> show '+'
           : base.Polarity; 
       } 
       // The stored value is kept even while the getter overrides it in EI mode.

@@ -5,7 +5,6 @@ using Brimerel.MethodEditor.Link.Management;
 using Brimerel.MethodEditor.Link.Toolbox;
 
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Generic.Interface;
 
 using Brimerel.MethodEditor.MindTheGap.FS;
 using Brimerel.MethodEditor.MindTheGap.TargetedSim;
