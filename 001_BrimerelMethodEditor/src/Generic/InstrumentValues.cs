@@ -463,10 +463,10 @@ namespace Brimerel.MethodEditor.Generic
         {
             this.GlobalSettings.CopyTo(o.GlobalSettings);
             o.SystemTemplatePath = this.SystemTemplatePath;
-            // A null on this side does not overwrite a list o already has.
+            // A null on this side does not overwrite a list or selection o already has.
             o.SelectableTunefileReferences = this.SelectableTunefileReferences ?? o.SelectableTunefileReferences;
             o.SelectableLicenses = this.SelectableLicenses ?? o.SelectableLicenses;
-            o.ExperimentSelection = this.ExperimentSelection;
+            o.ExperimentSelection = this.ExperimentSelection ?? o.ExperimentSelection;
             o.m_resolutions = this.m_resolutions;
             o.m_agcTargets = this.m_agcTargets;
             o.m_maxInjectTimes = this.m_maxInjectTimes;

@@ -25,18 +25,18 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
             // Relevant lists every element this experiment owns; derived classes remove entries
             // from it, as PlainAif1 does for the data type.
             Relevant =
-                PrometheusElements.ExperimentNativeParameterA |
-                PrometheusElements.ExperimentNativeParameterB |
-                PrometheusElements.ExperimentNativeParameterC |
-                PrometheusElements.ExperimentNativeParameterD |
-                PrometheusElements.ExperimentNativeParameterE |
-                PrometheusElements.IsolationWindow |
+                PrometheusElements.Polarity |
+                PrometheusElements.Microscans |
+                PrometheusElements.SourceEnergy |
+                PrometheusElements.AgcTarget |
+                PrometheusElements.SteppedCollisionEnergy |
+                PrometheusElements.IsolationRange |
                 PrometheusElements.DefaultChargeState |
-                PrometheusElements.ScanRange |
-                PrometheusElements.CollisionEnergy |
-                PrometheusElements.RunTime |
+                PrometheusElements.MassRange |
+                PrometheusElements.HcdEnergy |
+                PrometheusElements.Runtime |
                 PrometheusElements.Resolution |
-                PrometheusElements.InjectTime |
+                PrometheusElements.MaxInjectTime |
                 PrometheusElements.SpectrumDataType;
 
             // The view must exist before the event hookup and any use of CoreView; the handler
@@ -127,7 +127,7 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
             {
                 // Collision energy is kept out of the check set, though it stays relevant for
                 // reporting.
-                return this.Relevant & ~PrometheusElements.CollisionEnergy;
+                return this.Relevant & ~PrometheusElements.HcdEnergy;
             }
         }
 

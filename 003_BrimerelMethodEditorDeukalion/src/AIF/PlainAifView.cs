@@ -39,8 +39,8 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
             m_timeFactory = m_parent.Toolbox.CreateTimeRangePresenter(0.0m,
                 m_instrumentValues.MethodTimeMaximum,
                 displayDigits: 2,
-                minimumSpan: m_instrumentValues.ScanEventTimeMinimumDuration,
-                hertz: false);
+                minimumDistance: m_instrumentValues.ScanEventTimeMinimumDuration,
+                supportCenterWidth: false);
             // The bounds are passed as method groups rather than values, so the presenter can read
             // the instrument values when it needs them. The matching methods above are kept
             // private and hidden from the grid for that use.
@@ -371,23 +371,23 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
         public override void Inform(Reporter reporter)
         {
             reporter.StackNewGroups(GEN);
-            reporter.AddValue("TimeRange", PrometheusElements.TimeRange);
+            reporter.AddValue("TimeRange", PrometheusElements.Runtime);
             reporter.PopStackNewGroups(GEN);
 
-            reporter.AddValue("Polarity", PrometheusElements.ScanStatePolarity);
+            reporter.AddValue("Polarity", PrometheusElements.Polarity);
             reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
 
             reporter.PopStackNewGroups(AIF);
             reporter.AddValue("Microscans", PrometheusElements.Microscans);
             // Reporter keys are property names as strings, so renaming a property needs the
             // matching string changed here.
-            reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.ResolutionMasterScan);
-            reporter.AddValue("AgcTarget", PrometheusElements.Agc);
+            reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution);
+            reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
             reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime);
             // The key must follow the same flag as the ShowIf attributes. Otherwise the report
             // would name the hidden twin property.
-            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", PrometheusElements.HcdCollisionEnergy);
-            reporter.AddValue("MassRange", PrometheusElements.MsRange);
+            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", PrometheusElements.HcdEnergy);
+            reporter.AddValue("MassRange", PrometheusElements.MassRange);
             reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
         }
 

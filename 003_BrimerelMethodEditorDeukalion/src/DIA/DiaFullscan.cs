@@ -57,11 +57,12 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
 		internal DiaFullscan(Link.Toolbox.IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues, Brimerel.Prometheus.Resources.MethodDia)
 		{
-			Relevant = PrometheusElements.ME_ |
-												 PrometheusElements.LoopCount | PrometheusElements.Activation |
-												 PrometheusElements.FmsTable | PrometheusElements.Inclusion | PrometheusElements.Range | PrometheusElements.FmsInReporter |
-												 PrometheusElements.MassResolution | PrometheusElements.AgcTarget | PrometheusElements.MaxInjectTime |
-												 PrometheusElements.IsolationWindow | PrometheusElements.TargetSorting | PrometheusElements.MsxInjection | PrometheusElements.MsxIsochronous;
+			Relevant = PrometheusElements.MasterId |
+												 PrometheusElements.LoopCount | PrometheusElements.HcdEnergy | PrometheusElements.SteppedCollisionEnergy |
+												 PrometheusElements.Runtime | PrometheusElements.Inclusion | PrometheusElements.MassRange | PrometheusElements.Polarity | PrometheusElements.SourceEnergy |
+												 PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans |
+												 PrometheusElements.IsolationRange | PrometheusElements.TargetSorting | PrometheusElements.MsxCount | PrometheusElements.MsxIsochronousInjections |
+												 PrometheusElements.DefaultChargeState | PrometheusElements.IsolationOffset | PrometheusElements.DdFirstMass | PrometheusElements.SpectrumDataType;
 
 			// Instantiate the associated view object.
 			m_view = new DiaFullscanView(this);
@@ -218,16 +219,16 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
 		/// <summary>
 		/// Gets the elements to be checked for errors.
 		/// </summary>
-		/// <remarks>Never contains ME_ or MasterScanRole.</remarks>
+		/// <remarks>Never contains MasterId.</remarks>
 		public override PrometheusElements Check
 		{
-			// Range, LoopCount and MsxIsochronous stay relevant for display but are masked out of
-			// error checking, and ME_ is removed so the check set never contains it.
+			// MassRange, LoopCount and MsxIsochronousInjections stay relevant for display but are masked out of
+			// error checking, and MasterId is removed so the check set never contains it.
 			get { return Relevant &
-													~PrometheusElements.ME_ &
-													~PrometheusElements.Range &
+													~PrometheusElements.MasterId &
+													~PrometheusElements.MassRange &
 													~PrometheusElements.LoopCount &
-													~PrometheusElements.MsxIsochronous; }
+													~PrometheusElements.MsxIsochronousInjections; }
 		}
 
 		/// <summary>

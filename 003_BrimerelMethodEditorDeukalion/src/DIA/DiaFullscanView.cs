@@ -347,7 +347,7 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
       // Runtime is reported within its own General group, which is closed again before the other
       // general values.
       reporter.StackNewGroups(GEN);
-      reporter.AddValue("TimeRange", PrometheusElements.RunTime);
+      reporter.AddValue("TimeRange", PrometheusElements.Runtime);
       reporter.PopStackNewGroups(GEN);
       reporter.AddValue("Polarity", PrometheusElements.Polarity);
       reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
@@ -355,24 +355,24 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
 
       // Values after this call are reported under the DIA group.
       reporter.PopStackNewGroups(DIA);
-      reporter.AddValue("Microscans", PrometheusElements.DeukalionDdMicroscans);
+      reporter.AddValue("Microscans", PrometheusElements.Microscans);
       // Reports whichever resolution property is currently visible, so the entry matches what the
       // user sees.
       reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution);
       reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
-      reporter.AddValue("MaxInjectTime", PrometheusElements.MaximumIT, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
-      reporter.AddValue("Loop_Count", PrometheusElements.DeukalionDdLoopCount);
+      reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
+      reporter.AddValue("Loop_Count", PrometheusElements.Loop_Count);
       reporter.AddValue("MsxCount", PrometheusElements.MsxCount, MsxCountMinimum, MsxCountMaximum);
       // Isochronous injections are left out of reports that support Cfr21.
       if (!reporter.SupportsCfr21) reporter.AddValue("MsxIsochronousInjections", PrometheusElements.MsxIsochronousInjections);
       // Reported against the backup isolation range end, so changes to the window can be shown
       // against it.
       reporter.AddValue(this, "IsolationWindow", m_parent.IsolationRange.End, m_parent.IsolationRangeBackup.End, IsolationWindowMinimum, IsolationWindowMaximum);
-      reporter.AddValue("IsolationOffset", PrometheusElements.DeukalionDdIsolationOffset, IsolationOffsetMinimum, IsolationOffsetMaximum);
-      reporter.AddValue("DdFirstMass", PrometheusElements.DeukalionDdFirstMass);
+      reporter.AddValue("IsolationOffset", PrometheusElements.IsolationOffset, IsolationOffsetMinimum, IsolationOffsetMaximum);
+      reporter.AddValue("DdFirstMass", PrometheusElements.DdFirstMass);
       // Picks the energy property that is visible for this instrument, as the grid does.
       reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", PrometheusElements.HcdEnergy);
-      reporter.AddValue("SpectrumDataType", PrometheusElements.CentroidMode);
+      reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
     }
 
     [Browsable(false)]

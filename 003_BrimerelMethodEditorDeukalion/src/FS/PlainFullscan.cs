@@ -35,12 +35,12 @@ namespace Brimerel.MethodEditor.Deukalion.FS
       {
         Relevant =
                 PrometheusElements.Polarity
-              | PrometheusElements.CIDEV           | PrometheusElements.HCDEV
+              | PrometheusElements.SourceEnergy    | PrometheusElements.HcdEnergy
               | PrometheusElements.Microscans      | PrometheusElements.Resolution
-              | PrometheusElements.AgcTargetIon    | PrometheusElements.MaxIT
-              | PrometheusElements.MassRangeSingle | PrometheusElements.IsolationRange
-              | PrometheusElements.MassRange       | PrometheusElements.RunTime
-              | PrometheusElements.SpectrumAcquisitionMode
+              | PrometheusElements.AgcTarget       | PrometheusElements.MaxInjectTime
+              | PrometheusElements.MasterId        | PrometheusElements.IsolationRange
+              | PrometheusElements.MassRange       | PrometheusElements.Runtime
+              | PrometheusElements.SpectrumDataType
               ;
 
         m_view = new PlainFullscanView(this);
@@ -134,8 +134,8 @@ namespace Brimerel.MethodEditor.Deukalion.FS
 
       public override PrometheusElements Check
       {
-        // The single mass range and HCD energy are not checked for the full scan.
-        get { return Relevant & ~(PrometheusElements.MassRangeSingle | PrometheusElements.HCDEV); }
+        // The master id and HCD energy are not checked for the full scan.
+        get { return Relevant & ~(PrometheusElements.MasterId | PrometheusElements.HcdEnergy); }
       }
 
 #region abstract methods to work with compounds
@@ -242,7 +242,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
         base(toolbox, instrumentValues)
       {
         // This older component variant does not store the spectrum data type.
-        Relevant &= ~PrometheusElements.SpectrumAcquisitionMode;
+        Relevant &= ~PrometheusElements.SpectrumDataType;
       }
 
 #region PrometheusAction overrides
@@ -271,7 +271,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS
         base(toolbox, instrumentValues)
       {
         // This older variant also leaves out the spectrum data type, matching its components.
-        Relevant &= ~ PrometheusElements.SpectrumAcquisitionMode;
+        Relevant &= ~ PrometheusElements.SpectrumDataType;
       }
 
 // --------------------------------------------------------------------------------------------------------------

@@ -536,18 +536,18 @@ namespace Brimerel.MethodEditor.Deukalion.FS
             // The runtime is reported inside the general group, then that group is popped before
             // polarity and source energy.
             reporter.StackNewGroups(TM);
-            reporter.AddValue("TimeRange", PrometheusElements.MethodTime);
+            reporter.AddValue("TimeRange", PrometheusElements.Runtime);
             reporter.PopStackNewGroups(TM);
             reporter.AddValue("Polarity", PrometheusElements.Polarity); 
             reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy); 
             // The following entries belong to the full-scan category.
             reporter.PopStackNewGroups(FS);
-            reporter.AddValue("Microscans", PrometheusElements.Microscan); 
+            reporter.AddValue("Microscans", PrometheusElements.Microscans); 
             // Only the resolution property visible for this instrument is reported, to avoid a
             // duplicate entry.
             reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution); 
             reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget); 
-            reporter.AddValue("MaxInjectTime", PrometheusElements.MaximumInjectionTime); 
+            reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime); 
             // The count is compared as current children plus one against backup children plus one,
             // matching RangeCount.
             reporter.AddValue(this, "RangeCount", (decimal?)(m_parent.CompoundChildren.Count + 1), (decimal?)(m_parent.CompoundChildrenBackup.Count + 1)); 

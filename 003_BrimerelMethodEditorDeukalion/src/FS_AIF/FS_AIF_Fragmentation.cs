@@ -15,7 +15,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
         {
             // As with the version 1 full scan, the MS selector setting is left out of this format
             // version.
-            Relevant &= ~PrometheusElements.MsSelectorAt;
+            Relevant &= ~PrometheusElements.Choose_MS1_Or_MS2;
         }
 
         protected override PrometheusAction CreateNewInstance() {
@@ -35,7 +35,10 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
 
         internal FsAifFragmentation(IToolbox toolbox, InstrumentValues instrumentValues) : base(toolbox, instrumentValues)
         {
-            Relevant = PrometheusElements.RuntimeAtMethodTop | PrometheusElements.PolarityAtMethodTop | PrometheusElements.TargetMzIonAt | PrometheusElements.MsSelectorAt;
+            Relevant = PrometheusElements.Runtime | PrometheusElements.Polarity | PrometheusElements.MassRange | PrometheusElements.Choose_MS1_Or_MS2 |
+                PrometheusElements.IsolationRange | PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.HcdEnergy |
+                PrometheusElements.SteppedCollisionEnergy | PrometheusElements.SourceEnergy | PrometheusElements.MaxInjectTime |
+                PrometheusElements.Microscans | PrometheusElements.DefaultChargeState | PrometheusElements.SpectrumDataType;
             // The view has to exist before the first sync, so Recheck is able to run on the range
             // defaults.
             m_view=new FsAifFragmentationView(this);

@@ -257,11 +257,11 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
           aifView = aif.PropertyContent as FsAifFragmentationView;
 
         reporter.StackNewGroups(GEN);
-        reporter.AddValue(nameof(TimeRange), PrometheusElements.RunTime);
+        reporter.AddValue(nameof(TimeRange), PrometheusElements.Runtime);
         reporter.PopStackNewGroups(GEN);
 
         reporter.AddValue(nameof(Polarity), PrometheusElements.Polarity);
-        reporter.AddValue(nameof(SourceEnergy), PrometheusElements.CIDEV);
+        reporter.AddValue(nameof(SourceEnergy), PrometheusElements.SourceEnergy);
 
         // The report groups are opened and closed by name; the Full MS and AIF groups follow the
         // General group in the same order as the CategorySort attribute.
@@ -270,10 +270,10 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
         // The report names whichever resolution property is currently visible, matching the HasD20
         // switch in the grid.
         reporter.AddValue(HasD20 ? nameof(ResolutionD20) : nameof(Resolution), PrometheusElements.Resolution);
-        reporter.AddValue(nameof(AgcTarget), PrometheusElements.AgcTargetIon);
-        reporter.AddValue(nameof(MaxInjectTime), PrometheusElements.MaxIT);
+        reporter.AddValue(nameof(AgcTarget), PrometheusElements.AgcTarget);
+        reporter.AddValue(nameof(MaxInjectTime), PrometheusElements.MaxInjectTime);
         reporter.AddValue(nameof(MassRange), PrometheusElements.MassRange);
-        reporter.AddValue(nameof(SpectrumDataType), PrometheusElements.SpectrumAcquisitionMode);
+        reporter.AddValue(nameof(SpectrumDataType), PrometheusElements.SpectrumDataType);
 
         if (null != aifView)
         {
@@ -281,13 +281,13 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
           reporter.PopStackNewGroups(AIF);
           reporter.AddValue(aif, nameof(aifView.MicroscansAif), PrometheusElements.Microscans);
           reporter.AddValue(aif, HasD20 ? nameof(aifView.ResolutionD20Aif) : nameof(aifView.ResolutionAif), PrometheusElements.Resolution);
-          reporter.AddValue(aif, nameof(aifView.AgcTargetAif), PrometheusElements.AgcTargetIon);
-          reporter.AddValue(aif, nameof(aifView.MaxInjectTimeAif), PrometheusElements.MaxIT);
+          reporter.AddValue(aif, nameof(aifView.AgcTargetAif), PrometheusElements.AgcTarget);
+          reporter.AddValue(aif, nameof(aifView.MaxInjectTimeAif), PrometheusElements.MaxInjectTime);
           // With labile compound support the low-energy HCD property is reported instead of the
           // standard one.
-          reporter.AddValue(aif, HasLabileCompoundSupport ? nameof(aifView.HcdEnergyAifLow) : nameof(aifView.HcdEnergyAif), PrometheusElements.HCDEV);
+          reporter.AddValue(aif, HasLabileCompoundSupport ? nameof(aifView.HcdEnergyAifLow) : nameof(aifView.HcdEnergyAif), PrometheusElements.HcdEnergy);
           reporter.AddValue(aif, nameof(aifView.MassRangeAif), PrometheusElements.MassRange);
-          reporter.AddValue(aif, nameof(aifView.SpectrumDataTypeAif), PrometheusElements.SpectrumAcquisitionMode);
+          reporter.AddValue(aif, nameof(aifView.SpectrumDataTypeAif), PrometheusElements.SpectrumDataType);
         }
       }
 
@@ -326,15 +326,15 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
       internal FsAifFullscan(Link.Toolbox.IToolbox toolbox, InstrumentValues instrumentValues) :
         base(toolbox, instrumentValues, Resources.MethodFullMs_Aif)
       {
-        // HCDEV is listed as relevant so the AIF child's energy is stored, but Check leaves it out
+        // HcdEnergy is listed as relevant so the AIF child's energy is stored, but Check leaves it out
         // for this scan.
         Relevant =
             PrometheusElements.Polarity
-          | PrometheusElements.CIDEV | PrometheusElements.HCDEV
+          | PrometheusElements.SourceEnergy | PrometheusElements.HcdEnergy
           | PrometheusElements.Microscans | PrometheusElements.Resolution
-          | PrometheusElements.AgcTargetIon | PrometheusElements.MaxIT
-          | PrometheusElements.IsolationRange | PrometheusElements.MassRange | PrometheusElements.RunTime
-          | PrometheusElements.SpectrumAcquisitionMode
+          | PrometheusElements.AgcTarget | PrometheusElements.MaxInjectTime
+          | PrometheusElements.IsolationRange | PrometheusElements.MassRange | PrometheusElements.Runtime
+          | PrometheusElements.SpectrumDataType
           ;
 
         m_view = new FsAifFullscanView(this);
@@ -407,7 +407,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
       public override PrometheusElements Check
       {
         // HCD energy is not checked for the full scan itself.
-        get { return Relevant & ~PrometheusElements.HCDEV; }
+        get { return Relevant & ~PrometheusElements.HcdEnergy; }
       }
 
 #region abstract methods to work with compounds

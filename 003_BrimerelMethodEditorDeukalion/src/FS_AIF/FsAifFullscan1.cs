@@ -11,7 +11,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
         {
             // Version 1 of the full scan does not carry the MS selector setting, so that element
             // is cleared from the relevant set.
-            Relevant &= ~PrometheusElements.MsSelectorAt;
+            Relevant &= ~PrometheusElements.Choose_MS1_Or_MS2;
         }
 
         protected override PrometheusAction CreateNewInstance() {

@@ -15,9 +15,11 @@ internal class NlTriggerAif : DeukalionAction
     private NlTriggerAifView m_view;
     internal NlTriggerAif(IToolbox toolbox, InstrumentValues instrumentValues) : base(toolbox, instrumentValues)
     {
-        Relevant = (PrometheusElements.ExactiveAifGeneral 
-                        | PrometheusElements.ExactiveAif 
-                            | PrometheusElements.ExactiveNl);
+        Relevant = (PrometheusElements.MasterId | PrometheusElements.Runtime | PrometheusElements.Polarity | PrometheusElements.SourceEnergy
+                        | PrometheusElements.MassRange | PrometheusElements.IsolationRange | PrometheusElements.Resolution | PrometheusElements.AgcTarget
+                        | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans | PrometheusElements.HcdEnergy
+                        | PrometheusElements.SteppedCollisionEnergy | PrometheusElements.SpectrumDataType
+                            | PrometheusElements.NeutralLoss);
 
         m_view = new NlTriggerAifView(this);
         CompoundMaster_ContentChanged();
@@ -91,8 +93,8 @@ internal class NlTriggerAif : DeukalionAction
     
     public override PrometheusElements Check
     {
-        // Relevant includes ExactiveNl, but this node is checked only against the AIF elements.
-        get { return Relevant & ~PrometheusElements.ExactiveNl; }
+        // Relevant includes NeutralLoss, but this node is checked only against the AIF elements.
+        get { return Relevant & ~PrometheusElements.NeutralLoss; }
     }
     
     public override void CollectedFeatureRequirements(HashSet<string> requiredFeatures, HashSet<string> errorCausingFeatures)
@@ -213,7 +215,7 @@ internal class NlTriggerAif1 : NlTriggerAif2
     internal NlTriggerAif1(IToolbox toolbox, InstrumentValues instrumentValues) : base(
         toolbox, instrumentValues)
     {
-        Relevant &= ~PrometheusElements.StackedHcdCollisionEnergies;
+        Relevant &= ~PrometheusElements.SteppedCollisionEnergy;
     }
     
     protected override PrometheusAction CreateNewInstance()

@@ -18,7 +18,9 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 
 		internal NlTriggerFullscan(Link.Toolbox.IToolbox toolbox,
 			Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues, null) {
-			Relevant = PrometheusElements.Ms | PrometheusElements.Ultimate | PrometheusElements.Exactive_Hcd;
+			Relevant = PrometheusElements.MasterId | PrometheusElements.Runtime | PrometheusElements.MassRange | PrometheusElements.IsolationRange |
+				PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.HcdEnergy | PrometheusElements.SourceEnergy |
+				PrometheusElements.Polarity | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans | PrometheusElements.SpectrumDataType;
 			m_view = new NlTriggerFullscanView(this);
 			MassRange.Changed += MassRange_Changed;
 		}
@@ -138,7 +140,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		protected override bool InheritParentsMasterId { get { return false; } }
 
 		public override PrometheusElements Check {
-			get { return Relevant & ~PrometheusElements.Maintenance; }
+			get { return Relevant & ~PrometheusElements.MasterId; }
 		}
 
 		protected override PrometheusAction CreateNewInstance() {

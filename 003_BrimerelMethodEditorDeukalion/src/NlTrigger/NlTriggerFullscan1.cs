@@ -12,7 +12,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger {
 			: base(toolbox, instrumentValues) {
 			// This legacy variant drops the Qer element from whatever the base constructors made
 			// relevant.
-			Relevant &= ~PrometheusElements.Qer;
+			Relevant &= ~PrometheusElements.None;
 		}
 
 		#endregion Constructors

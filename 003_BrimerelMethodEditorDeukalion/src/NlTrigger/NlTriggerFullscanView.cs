@@ -357,25 +357,25 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             }
             // General
             reporter.StackNewGroups(TM);
-            reporter.AddValue("TimeRange", PrometheusElements.MethodTimeMaximum);
+            reporter.AddValue("TimeRange", PrometheusElements.Runtime);
 
             // Pops the TM group right after opening it; the following polarity and charge rows are
             // reported under the same "General" heading.
             reporter.PopStackNewGroups(TM);
 
             reporter.AddValue("Polarity", PrometheusElements.Polarity);
-            reporter.AddValue("SourceEnergy", PrometheusElements.SourceCidAxial);
+            reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
             if (msmsView != null)
             {
                 // Charge state is reported within the range 1 to the maximum the MS² view allows.
-                reporter.AddValue(msms, "DefaultChargeState", PrometheusElements.ChargeStateExcludeMask, 1m, msmsView.DefaultChargeStateMaximum);
+                reporter.AddValue(msms, "DefaultChargeState", PrometheusElements.DefaultChargeState, 1m, msmsView.DefaultChargeStateMaximum);
                 // Neutral loss, TopN and intensity threshold rows are left out of reports that
                 // support CFR 21.
                 if (!reporter.SupportsCfr21)
                 {
-                    reporter.AddValue(msms, "NeutralLoss", PrometheusElements.NeutralLossSelection);
+                    reporter.AddValue(msms, "NeutralLoss", PrometheusElements.NeutralLoss);
                 }
-                reporter.AddValue(msms, "Exclusion", PrometheusElements.ExclusionTolerance);
+                reporter.AddValue(msms, "Exclusion", PrometheusElements.Exclusion);
             }
 
             // Full MS
@@ -383,25 +383,25 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             reporter.AddValue("Microscans", PrometheusElements.Microscans);
             // Reports whichever resolution property is visible for this instrument, so the report
             // matches the grid.
-            reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.FtResolution);
-            reporter.AddValue("AgcTarget", PrometheusElements.FtAgcTarget);
-            reporter.AddValue("MaxInjectTime", PrometheusElements.FtMaximumInjectTime);
-            reporter.AddValue("MassRange", PrometheusElements.FtScanRange);
-            reporter.AddValue("SpectrumDataType", PrometheusElements.FtSpectrumDataType);
+            reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution);
+            reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+            reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime);
+            reporter.AddValue("MassRange", PrometheusElements.MassRange);
+            reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
 
             // AIF
             if (aifView != null)
             {
                 reporter.PopStackNewGroups(AIF);
                 reporter.AddValue(aif, "MicroscansAif", PrometheusElements.Microscans);
-                reporter.AddValue(aif, HasD20 ? "ResolutionD20Aif" : "ResolutionAif", PrometheusElements.FtResolution);
-                reporter.AddValue(aif, "AgcTargetAif", PrometheusElements.FtAgcTarget);
-                reporter.AddValue(aif, "MaxInjectTimeAif", PrometheusElements.FtMaximumInjectTime);
+                reporter.AddValue(aif, HasD20 ? "ResolutionD20Aif" : "ResolutionAif", PrometheusElements.Resolution);
+                reporter.AddValue(aif, "AgcTargetAif", PrometheusElements.AgcTarget);
+                reporter.AddValue(aif, "MaxInjectTimeAif", PrometheusElements.MaxInjectTime);
                 // With labile compound support the low HCD energy row is reported in place of the
                 // single energy.
-                reporter.AddValue(aif, HasLabileCompoundSupport ? "HcdEnergyAifLow" : "HcdEnergyAif", PrometheusElements.HcdCidNce);
-                reporter.AddValue(aif, "MassRangeAif", PrometheusElements.FtScanRange);
-                reporter.AddValue(aif, "SpectrumDataTypeAif", PrometheusElements.FtSpectrumDataType);
+                reporter.AddValue(aif, HasLabileCompoundSupport ? "HcdEnergyAifLow" : "HcdEnergyAif", PrometheusElements.HcdEnergy);
+                reporter.AddValue(aif, "MassRangeAif", PrometheusElements.MassRange);
+                reporter.AddValue(aif, "SpectrumDataTypeAif", PrometheusElements.SpectrumDataType);
             }
 
             // MS2
@@ -409,10 +409,10 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             {
                 reporter.PopStackNewGroups(MS2);
                 reporter.AddValue(msms, "MicroscansMsMs", PrometheusElements.Microscans);
-                reporter.AddValue(msms, HasD20 ? "ResolutionD20MsMs" : "ResolutionMsMs", PrometheusElements.FtResolution);
-                reporter.AddValue(msms, "AgcTargetMsMs", PrometheusElements.FtAgcTarget);
-                reporter.AddValue(msms, "MaxInjectTimeMsMs", PrometheusElements.FtMaximumInjectTime);
-                reporter.AddValue(msms, "Loop_CountMsMs", PrometheusElements.OrbitrapLoopCount);
+                reporter.AddValue(msms, HasD20 ? "ResolutionD20MsMs" : "ResolutionMsMs", PrometheusElements.Resolution);
+                reporter.AddValue(msms, "AgcTargetMsMs", PrometheusElements.AgcTarget);
+                reporter.AddValue(msms, "MaxInjectTimeMsMs", PrometheusElements.MaxInjectTime);
+                reporter.AddValue(msms, "Loop_CountMsMs", PrometheusElements.Loop_Count);
                 reporter.AddValue(msms, "MsxCountMsMs", PrometheusElements.MsxCount, 1m, msmsView.MsxCountMaximum);
                 if (!reporter.SupportsCfr21)
                 {
@@ -421,10 +421,10 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
                 // Isolation window is reported from the range end, since the start only carries a
                 // placeholder width.
                 reporter.AddValue(msmsView, "IsolationWindowMsMs", msms.IsolationRange.End, msms.IsolationRangeBackup.End, msmsView.IsolationWindowMinimum, msmsView.IsolationWindowMaximum);
-                reporter.AddValue(msms, "IsolationOffsetMsMs", PrometheusElements.IsolationWindowOffset, msmsView.IsolationOffsetMinimum, msmsView.IsolationOffsetMaximum);
-                reporter.AddValue(msms, "DdFirstMassMsMs", PrometheusElements.OrbitrapMinMass);
-                reporter.AddValue(msms, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.HcdCidNce);
-                reporter.AddValue(msms, "SpectrumDataTypeMsMs", PrometheusElements.FtSpectrumDataType);
+                reporter.AddValue(msms, "IsolationOffsetMsMs", PrometheusElements.IsolationOffset, msmsView.IsolationOffsetMinimum, msmsView.IsolationOffsetMaximum);
+                reporter.AddValue(msms, "DdFirstMassMsMs", PrometheusElements.DdFirstMass);
+                reporter.AddValue(msms, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.HcdEnergy);
+                reporter.AddValue(msms, "SpectrumDataTypeMsMs", PrometheusElements.SpectrumDataType);
 
                 reporter.PopStackNewGroups(DD);
                 reporter.AddValue(msmsView, "MinimumAgcTarget", msms.MinimumAgcTarget, msms.MinimumAgcTargetBackup);
@@ -439,11 +439,11 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
                 string backupChargeExclusionMask = m_chargeStateConverter.ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, msms.ChargeExclusionMaskBackup);
                 string localizedChargeExclusionMask = m_chargeStateConverter.ConvertToString(null, reporter.Culture, msmsView.ChargeExclusionMask);
                 reporter.AddValue(msmsView, "ChargeExclusionMask", localizedChargeExclusionMask, null, chargeExclusionMask, backupChargeExclusionMask);
-                reporter.AddValue(msms, "MultipleChargeStates", PrometheusElements.SpmScanMultipleChargeState);
-                reporter.AddValue(msms, "RequirePeptideIsodistance", PrometheusElements.SpmPeptideIsodist);
+                reporter.AddValue(msms, "MultipleChargeStates", PrometheusElements.MultipleChargeStates);
+                reporter.AddValue(msms, "RequirePeptideIsodistance", PrometheusElements.RequirePeptideIsodistance);
 
                 // Dynamic exclusion ranges from 0 up to the view's maximum.
-                reporter.AddValue(msms, "DynamicExclusion", PrometheusElements.ExclusionLimitedDuration, 0m, msmsView.DynamicExclusionMaximum);
+                reporter.AddValue(msms, "DynamicExclusion", PrometheusElements.DynamicExclusion, 0m, msmsView.DynamicExclusionMaximum);
             }
         }
         #endregion

@@ -25,41 +25,36 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             : base(toolbox, instrumentValues)
         {
             // Set the relevant mask => possibly the mask is set even before the work is really done
-            Relevant = PrometheusElements.FtAgcTarget |
-                        PrometheusElements.FtResolution |
+            Relevant = PrometheusElements.AgcTarget |
+                        PrometheusElements.Resolution |
                         PrometheusElements.Microscans |
-                        PrometheusElements.HcdCidNce |
-                        PrometheusElements.IonisationSource |
-                        PrometheusElements.MethodTimeMaximum |
-                        PrometheusElements.SourceCidAxial |
+                        PrometheusElements.HcdEnergy |
+                        PrometheusElements.SteppedCollisionEnergy |
+                        PrometheusElements.Runtime |
+                        PrometheusElements.SourceEnergy |
                         PrometheusElements.Polarity |
 
-                        PrometheusElements.RepeatCountPreIs |
+                        PrometheusElements.DdMasterId |
+                        PrometheusElements.DdCompareId |
                         PrometheusElements.MsxCount |
-                        PrometheusElements.OrbitrapLoopCount |
-                        PrometheusElements.FtMaximumInjectTime |
-                        PrometheusElements.IlTopNTransientWavelth |
-                        PrometheusElements.IsolationMinimumCriteria |
-                        PrometheusElements.IlPiMinimumIsolation |
-                        PrometheusElements.IsolationWindowOffset |
-                        PrometheusElements.SeOffsetNormalized |
-                        PrometheusElements.OrbitrapMinMass |
-                        PrometheusElements.ChargeStateExcludeMask |
-                        PrometheusElements.NeutralLossSelection |
-                        PrometheusElements.SpmPeptideIsodist |
-                        PrometheusElements.SpmNloss |
+                        PrometheusElements.Loop_Count |
+                        PrometheusElements.MaxInjectTime |
+                        PrometheusElements.IsolationRange |
+                        PrometheusElements.IsolationOffset |
+                        PrometheusElements.DdFirstMass |
+                        PrometheusElements.DefaultChargeState |
+                        PrometheusElements.ChargeExclusionMask |
+                        PrometheusElements.NeutralLoss |
+                        PrometheusElements.RequirePeptideIsodistance |
 
-                        PrometheusElements.SchedulingControlMethodMonitoring |
-                        PrometheusElements.EfLimitPointsEndOfSpectrum |
-
-                        PrometheusElements.MsmsLhExcludeThreshold |
-                        PrometheusElements.ExclusionTolerance |
-                        PrometheusElements.ExclusionOverlap |
-                        PrometheusElements.ExclusionLimitedDuration |
+                        PrometheusElements.UnderfillRatio |
+                        PrometheusElements.IntensityThresholdMinimum |
+                        PrometheusElements.IntensityThresholdMaximum |
+                        PrometheusElements.Exclusion |
+                        PrometheusElements.DynamicExclusion |
                         PrometheusElements.LcHoldoff |
-                        PrometheusElements.SpmScanMultipleChargeState |
-                        PrometheusElements.FtSpectrumDataType |
-                        PrometheusElements.TopspeedDivisor;
+                        PrometheusElements.MultipleChargeStates |
+                        PrometheusElements.SpectrumDataType;
 
 
             // Associate the Prometheus action with a property view (just UI)
@@ -188,13 +183,8 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
         {
             get
             {
-                // Not checking "NeutralLossSelection" as we might be really empty
-                return Relevant & ~(PrometheusElements.RepeatCountPreIs |
-                                    PrometheusElements.EfLimitPointsEndOfSpectrum |
-                                    PrometheusElements.MsmsLhExcludeThreshold |
-                                    PrometheusElements.SchedulingControlMethodMonitoring |
-                                    PrometheusElements.NeutralLossSelection |
-                                    PrometheusElements.TopspeedDivisor);
+                // Not checking "NeutralLoss" as we might be really empty
+                return Relevant & ~PrometheusElements.NeutralLoss;
             }
         }
         #endregion

@@ -17,7 +17,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             : base(toolbox, instrumentValues)
         {
             // Reset the relevant mask => possibly the mask is set even before the work is really done
-            Relevant = Relevant & ~PrometheusElements.FtSpectrumDataType;
+            Relevant = Relevant & ~PrometheusElements.SpectrumDataType;
         }
         #endregion
 

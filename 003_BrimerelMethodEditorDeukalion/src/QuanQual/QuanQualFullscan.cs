@@ -36,7 +36,11 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual {
     /// <param name="instrumentValues">the instrument capabilities</param>
     internal QuanQualFullscan(IToolbox toolbox, InstrumentValues instrumentValues)
       : base(toolbox, instrumentValues, null) {
-      Relevant = PrometheusElements.MSMS | PrometheusElements.Group | PrometheusElements.Ion | PrometheusElements.Isolation | PrometheusElements.MSn | PrometheusElements.SingleAnalyzerMS | PrometheusElements.UsesRange1;
+      Relevant = PrometheusElements.MasterId | PrometheusElements.Runtime | PrometheusElements.MassRange | PrometheusElements.IsolationRange |
+        PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.HcdEnergy | PrometheusElements.SourceEnergy |
+        PrometheusElements.Polarity | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans | PrometheusElements.Loop_Count |
+        PrometheusElements.MsxCount | PrometheusElements.Inclusion | PrometheusElements.DdMasterId | PrometheusElements.SpectrumDataType |
+        PrometheusElements.TargetSorting | PrometheusElements.MsxCountSuggestion | PrometheusElements.IsolationOffset;
 
       m_view = new QuanQualFullscanView(this);
 
@@ -195,9 +199,9 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual {
     /// <value>The elements that need to be checked, filled or set by the user.</value>
     public override PrometheusElements Check { // this one is intensionally not marked with a condition attribute, since this knows it already and must not import further PrometheusElements flags into it
       get {
-        // Relevant is masked so UsesRange3 never shows up as a setting to check, even if a derived
+        // Relevant is masked so DdMasterId never shows up as a setting to check, even if a derived
         // class adds it to Relevant.
-        return Relevant & ~PrometheusElements.UsesRange3;
+        return Relevant & ~PrometheusElements.DdMasterId;
       }
     }
     #endregion
@@ -388,7 +392,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual {
   internal class QuanQualFullscan1 : QuanQualFullscan2 {
     internal QuanQualFullscan1(IToolbox toolbox, InstrumentValues instrumentValues) : base(toolbox, instrumentValues) {
       // This older storage version drops the Fno element from the relevant settings.
-      Relevant &= ~PrometheusElements.Fno; // no flags
+      Relevant &= ~PrometheusElements.None; // no flags
     }
     protected override PrometheusAction CreateNewInstance() {
       return new QuanQualFullscan1(Toolbox, InstrumentValues);

@@ -510,19 +510,19 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 			// The runtime is reported inside its own group that is pushed and popped at once, and
 			// the rest of the general values follow.
 			reporter.StackNewGroups(GEN);
-			reporter.AddValue( "TimeRange", PrometheusElements.MethodInteraction);
+			reporter.AddValue( "TimeRange", PrometheusElements.Runtime);
 			reporter.PopStackNewGroups(GEN);
-			reporter.AddValue( "Polarity", PrometheusElements.ScanScheduleReference);
+			reporter.AddValue( "Polarity", PrometheusElements.Polarity);
 			reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
 			if (msMsView != null) // hide if disabled
 			{
 				reporter.AddValue( msMs, "DefaultChargeState",
-					PrometheusElements.ChargeState,
+					PrometheusElements.DefaultChargeState,
 					decimal.One, msMsView.DefaultChargeStateMaximum);
 				if (!reporter.SupportsCfr21)
 				{
 					reporter.AddValue( msMs, "Inclusion",
-						PrometheusElements.ConditionalConfigurationData);
+						PrometheusElements.Inclusion);
 				}
 			}
 
@@ -531,15 +531,15 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 			// Reports whichever resolution property is visible, so that the reported name matches
 			// the grid.
 			reporter.AddValue( (HasD20? "ResolutionD20": "Resolution"),
-				PrometheusElements.ResolutionSetting);
+				PrometheusElements.Resolution);
 			reporter.AddValue( "AgcTarget", PrometheusElements.AgcTarget);
 
 			reporter.AddValue( "MaxInjectTime",
-				PrometheusElements.InjectionTime);
+				PrometheusElements.MaxInjectTime);
 
 			reporter.AddValue( "Loop_Count",
-				PrometheusElements.MaximumScheduleCycles);
-			reporter.AddValue( "MsxCount", PrometheusElements.MassRangeCount,
+				PrometheusElements.Loop_Count);
+			reporter.AddValue( "MsxCount", PrometheusElements.MsxCount,
 				decimal.One, MsxCountMaximum);
 			// The isolation window is reported with its current and backup values so the two can
 			// be compared, along with the limits that depend on the range.
@@ -547,7 +547,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 				m_parent.IsolationRangeBackup.End, IsolationWindowMinimum, IsolationWindowMaximum);
 	
 			reporter.AddValue( "IsolationOffset",
-				PrometheusElements.OffsetPosition,
+				PrometheusElements.IsolationOffset,
 				IsolationOffsetMinimum, IsolationOffsetMaximum);
 
 			reporter.AddValue( "MassRange", PrometheusElements.MassRange);
@@ -562,15 +562,15 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 				
 				reporter.AddValue( msMs,
 					(HasD20? "ResolutionD20MsMs": "ResolutionMsMs"),
-					PrometheusElements.ResolutionSetting);
+					PrometheusElements.Resolution);
 				reporter.AddValue( msMs, "AgcTargetMsMs",
 					PrometheusElements.AgcTarget);
 				reporter.AddValue( msMs, "MaxInjectTimeMsMs",
-					PrometheusElements.InjectionTime);
+					PrometheusElements.MaxInjectTime);
 				reporter.AddValue( msMs, "Loop_CountMsMs",
-					PrometheusElements.MaximumScheduleCycles);
+					PrometheusElements.Loop_Count);
 				reporter.AddValue( msMs, "MsxCountMsMs",
-					PrometheusElements.MassRangeCount,
+					PrometheusElements.MsxCount,
 					decimal.One, msMsView.MsxCountMaximum);
 				// dd-MS² items without an action view member are reported only when CFR-21 is not
 				// supported.
@@ -583,13 +583,13 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 					msMs.IsolationRange.End, msMs.IsolationRangeBackup.End, msMsView.IsolationWindowMinimum,
 					msMsView.IsolationWindowMaximum);
 				reporter.AddValue( msMsView, "IsolationOffsetMsMs",
-					PrometheusElements.OffsetPosition,
+					PrometheusElements.IsolationOffset,
 					msMsView.IsolationOffsetMinimum, msMsView.IsolationOffsetMaximum);
 				reporter.AddValue( msMs, "DdFirstMassMsMs",
-					PrometheusElements.TargetMass);
+					PrometheusElements.DdFirstMass);
 				reporter.AddValue( msMs,
 					(HasLabileCompoundSupport? "HcdEnergyMsMsLow": "HcdEnergyMsMs"),
-					PrometheusElements.CollisionEnergy);
+					PrometheusElements.HcdEnergy);
                 reporter.AddValue(msMs, "SpectrumDataTypeMsMs",
                     PrometheusElements.SpectrumDataType);
 				reporter.PopStackNewGroups(DD);
@@ -601,7 +601,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 						(decimal?)null, null); // no action view member
 				}
 				reporter.AddValue( msMs, "LcHoldoff",
-					PrometheusElements.ChromatographyReleaseDelay);
+					PrometheusElements.LcHoldoff);
 				// culture independent data format for version control
 				string oldExlusion = m_chargeStateConverter.ConvertToString(
 					null, CultureInfo.InvariantCulture, msMs.ChargeExclusionMask);
@@ -612,14 +612,14 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 				reporter.AddValue( msMsView, "ChargeExclusionMask",
 					exclusionDisplayValue, null, oldExlusion, newExlusion);
 				reporter.AddValue( msMs, "MultipleChargeStates",
-					PrometheusElements.SupplementalLowerChargedPeptideSelection);
+					PrometheusElements.MultipleChargeStates);
 				reporter.AddValue( msMs, "RequirePeptideIsodistance",
-					PrometheusElements.PeptideDetectionRequired);
+					PrometheusElements.RequirePeptideIsodistance);
                 reporter.AddValue( msMs, "ExcludeIsotopes",
-					PrometheusElements.IsotopicPeakExclusion);
+					PrometheusElements.ExcludeIsotopes);
 				// The lower bound is decimal zero, so no exclusion duration is valid.
 				reporter.AddValue( msMs, "DynamicExclusion",
-					PrometheusElements.ExclusionDuration,
+					PrometheusElements.DynamicExclusion,
 					0.0m, msMsView.DynamicExclusionMaximum);
 			}
 		}

@@ -41,7 +41,13 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 			base( toolbox, instrumentValues)
 		{
 			// Relevant must be set before the view is built and the first inheritance run happens.
-			Relevant= PrometheusElements.MsMsInit;
+			Relevant= PrometheusElements.Runtime | PrometheusElements.Polarity | PrometheusElements.SourceEnergy | PrometheusElements.DefaultChargeState |
+				PrometheusElements.Inclusion | PrometheusElements.Microscans | PrometheusElements.Resolution | PrometheusElements.AgcTarget |
+				PrometheusElements.MaxInjectTime | PrometheusElements.Loop_Count | PrometheusElements.MsxCount | PrometheusElements.IsolationRange |
+				PrometheusElements.IsolationOffset | PrometheusElements.DdFirstMass | PrometheusElements.HcdEnergy | PrometheusElements.SteppedCollisionEnergy |
+				PrometheusElements.SpectrumDataType | PrometheusElements.UnderfillRatio | PrometheusElements.IntensityThresholdMinimum | PrometheusElements.IntensityThresholdMaximum |
+				PrometheusElements.LcHoldoff | PrometheusElements.ChargeExclusionMask | PrometheusElements.MultipleChargeStates | PrometheusElements.RequirePeptideIsodistance |
+				PrometheusElements.ExcludeIsotopes | PrometheusElements.DynamicExclusion | PrometheusElements.DdMasterId;
 			m_view= new QuanQualMsMsView( this);
 			// Runs before any parent is attached, so only the view recheck happens here;
 			// inheritance waits for the Parent setter.
@@ -140,8 +146,8 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
 
 		public override PrometheusElements Check
 		{
-			// QualMode is never checked for this child.
-			get { return (Relevant & ~PrometheusElements.QualMode); }
+			// Choose_MS1_Or_MS2 is never checked for this child.
+			get { return (Relevant & ~PrometheusElements.Choose_MS1_Or_MS2); }
 		}
 
 		public override void CollectedFeatureRequirements(

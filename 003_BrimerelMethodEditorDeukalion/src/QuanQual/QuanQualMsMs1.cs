@@ -24,7 +24,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
     {
       // Parent ion activation is not relevant for version 1 content. Only that bit is cleared;
       // every other flag set by the base constructors stays.
-      this.Relevant &= ~PrometheusElements.ParentIonActivation;
+      this.Relevant &= ~PrometheusElements.None;
     }
 
     #endregion Constructor

@@ -29,7 +29,19 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         internal Tmt_Fullscan(IToolbox toolbox, InstrumentValues instrumentValues)
             : base(toolbox, instrumentValues, null)
         {
-            this.Relevant = PrometheusElements.GeneralDefaultCycleTimeAndFillTime;
+            this.Relevant = PrometheusElements.MasterId |
+                PrometheusElements.Runtime |
+                PrometheusElements.MassRange |
+                PrometheusElements.IsolationRange |
+                PrometheusElements.Resolution |
+                PrometheusElements.AgcTarget |
+                PrometheusElements.MaxInjectTime |
+                PrometheusElements.HcdEnergy |
+                PrometheusElements.SourceEnergy |
+                PrometheusElements.Polarity |
+                PrometheusElements.Microscans |
+                PrometheusElements.SpectrumDataType |
+                PrometheusElements.ChargeDetectionAlgorithm;
 
             m_view = new Tmt_FullscanView(this);
 
@@ -238,8 +250,8 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
             {
                 // Title and letterbox are excluded from validation for this compound experiment.
                 return this.Relevant & ~(
-                    PrometheusElements.CompoundTitle |
-                    PrometheusElements.CompoundLetterbox);
+                    PrometheusElements.MasterId |
+                    PrometheusElements.None);
             }
         }
 

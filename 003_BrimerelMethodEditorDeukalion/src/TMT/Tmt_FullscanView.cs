@@ -373,7 +373,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT {
 
       // Runtime goes in its own group, which is popped again before the general values.
       reporter.StackNewGroups ( TM ); {
-        reporter.AddValue ( "TimeRange", PrometheusElements.TimeRange );
+        reporter.AddValue ( "TimeRange", PrometheusElements.Runtime );
       }
       reporter.PopStackNewGroups ( TM );
       reporter.AddValue ( "Polarity", PrometheusElements.Polarity );

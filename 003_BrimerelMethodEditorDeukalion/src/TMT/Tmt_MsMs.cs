@@ -38,17 +38,38 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 			: base(toolbox, instrumentValues)
 		{
 			base.Relevant =
-                    PrometheusElements.Base
-                |   PrometheusElements.Ce
-                |   PrometheusElements.Detector
-                |   PrometheusElements.Filter
-                |   PrometheusElements.Intensity
-                |   PrometheusElements.PeakDetail
-                |   PrometheusElements.PeakProcessing
-                |   PrometheusElements.DdActivationType
-                |   PrometheusElements.DdIsolationMode
-                |   PrometheusElements.DdIsolationRange
-                |   PrometheusElements.DdMinimumSignalThreshold
+                    PrometheusElements.Runtime
+                |   PrometheusElements.Polarity
+                |   PrometheusElements.SourceEnergy
+                |   PrometheusElements.DefaultChargeState
+                |   PrometheusElements.Inclusion
+                |   PrometheusElements.Exclusion
+                |   PrometheusElements.Tags
+                |   PrometheusElements.Microscans
+                |   PrometheusElements.Resolution
+                |   PrometheusElements.AgcTarget
+                |   PrometheusElements.MaxInjectTime
+                |   PrometheusElements.Loop_Count
+                |   PrometheusElements.MsxCount
+                |   PrometheusElements.IsolationRange
+                |   PrometheusElements.IsolationOffset
+                |   PrometheusElements.MassRange
+                |   PrometheusElements.DdFirstMass
+                |   PrometheusElements.HcdEnergy
+                |   PrometheusElements.SteppedCollisionEnergy
+                |   PrometheusElements.SpectrumDataType
+                |   PrometheusElements.UnderfillRatio
+                |   PrometheusElements.IntensityThresholdMinimum
+                |   PrometheusElements.IntensityThresholdMaximum
+                |   PrometheusElements.LcHoldoff
+                |   PrometheusElements.ChargeExclusionMask
+                |   PrometheusElements.MultipleChargeStates
+                |   PrometheusElements.ChargeDetectionAlgorithm
+                |   PrometheusElements.RequirePeptideIsodistance
+                |   PrometheusElements.ExcludeIsotopes
+                |   PrometheusElements.DynamicExclusion
+                |   PrometheusElements.PickOtherIfIdle
+                |   PrometheusElements.DdMasterId
                 ;
 			m_view = new Tmt_MsMsView(this);
 
@@ -190,9 +211,9 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 		{
 			get
 			{
-				// The check reports the relevant flags minus FirstMass and PeakProcessing, so
+				// The check reports the relevant flags minus DdFirstMass and PeakProcessing, so
 				// PeakProcessing, though relevant, is never reported here.
-				return ((Relevant & ~PrometheusElements.FirstMass) & ~PrometheusElements.PeakProcessing);
+				return ((Relevant & ~PrometheusElements.DdFirstMass) & ~PrometheusElements.None);
 			}
 		}
 
@@ -409,7 +430,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 			// serializer leaves it out; the saved flags are put back right after.
 			if (HcdEnergies.Count > 0)
 			{
-				Relevant &= ~PrometheusElements.Ce;
+				Relevant &= ~PrometheusElements.None;
 			}
 
 			XmlNode node = base.Serialize(parent);

@@ -34,10 +34,12 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
 			: base(toolbox, instrumentValues, Prometheus.Resources.MethodQuanPrm) {
 			// Relevant lists the elements this experiment exposes; Check below drops the charge
 			// state from it.
-			Relevant = PrometheusElements.HcChargeState | PrometheusElements.HcMsAcquisition | PrometheusElements.HcTargetedMs
-				| PrometheusElements.HcNce | PrometheusElements.HcNceEnergies
-				| PrometheusElements.HcResolution | PrometheusElements.HcAgcTarget | PrometheusElements.HcMaxInjectTime
-				| PrometheusElements.HcDdMasterScanRef;
+			Relevant = PrometheusElements.DefaultChargeState | PrometheusElements.Runtime | PrometheusElements.Polarity | PrometheusElements.SourceEnergy
+				| PrometheusElements.MassRange | PrometheusElements.Inclusion | PrometheusElements.DynamicRt | PrometheusElements.HcdEnergy
+				| PrometheusElements.SteppedCollisionEnergy | PrometheusElements.Microscans | PrometheusElements.Loop_Count | PrometheusElements.MsxCount
+				| PrometheusElements.MsxIsochronousInjections | PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.MaxInjectTime
+				| PrometheusElements.IsolationRange | PrometheusElements.IsolationOffset | PrometheusElements.DdFirstMass | PrometheusElements.TargetSorting
+				| PrometheusElements.SpectrumDataType | PrometheusElements.DdMasterId;
 			m_view = new TargetedHcdFullscanView(this);
 			// Both ranges feed the view, so either change rebuilds it; Dispose removes these same
 			// handlers.
@@ -136,7 +138,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
 		#region Observables
 
 		public override PrometheusElements Check {
-			get { return Relevant & ~PrometheusElements.HcChargeState; }
+			get { return Relevant & ~PrometheusElements.DefaultChargeState; }
 		}
 
 		#endregion

@@ -13,7 +13,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
 
 		internal TargetedHcdFullscan1(IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues) {
-			Relevant &= ~PrometheusElements.TFsFixedLastMass;
+			Relevant &= ~PrometheusElements.None;
 		}
 
 		#endregion

@@ -12,7 +12,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
 
 		internal TargetedHcdFullscan2(IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues) {
-			Relevant &= ~PrometheusElements.GeExpectedScanCycleTime;
+			Relevant &= ~PrometheusElements.None;
 		}
 
 		protected override PrometheusAction CreateNewInstance() {

@@ -13,7 +13,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
 
 		internal TargetedHcdFullscan5(IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues) {
-			Relevant &= ~PrometheusElements.NeExclusiveMzScannerOutsideCycle;
+			Relevant &= ~PrometheusElements.None;
 		}
 
 		#endregion

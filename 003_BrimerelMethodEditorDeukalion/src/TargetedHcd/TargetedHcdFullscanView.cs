@@ -778,10 +778,10 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             reporter.StackNewGroups(GEN);
             // Runtime is reported inside its own pushed general group, which is popped before the
             // remaining general entries.
-            reporter.AddValue("TimeRange", PrometheusElements.RuntimeText);
+            reporter.AddValue("TimeRange", PrometheusElements.Runtime);
             reporter.PopStackNewGroups(GEN);
             reporter.AddValue("Polarity", PrometheusElements.Polarity);
-            reporter.AddValue("SourceEnergy", PrometheusElements.InSourceCid);
+            reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
 
             if (m_parent.IsDynamicRtInstrument)
             {
@@ -803,9 +803,9 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             // Reports whichever resolution property is visible for this instrument, matching the
             // ShowIf on Resolution and ResolutionD20, so the report lists exactly one of them.
             reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution);
-            reporter.AddValue("AgcTarget", PrometheusElements.TargetValue);
-            reporter.AddValue("MaxInjectTime", PrometheusElements.Injection);
-            reporter.AddValue("Loop_Count", PrometheusElements.Count);
+            reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+            reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime);
+            reporter.AddValue("Loop_Count", PrometheusElements.Loop_Count);
             reporter.AddValue("MsxCount", PrometheusElements.MsxCount, 1m, MsxCountMaximum);
             reporter.AddValue("MsxIsochronousInjections", PrometheusElements.MsxIsochronousInjections);
 
@@ -818,10 +818,10 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
                 IsolationWindowMinimum, IsolationWindowMaximum);
             reporter.AddValue("IsolationOffset", PrometheusElements.IsolationOffset,
                 IsolationOffsetMinimum, IsolationOffsetMaximum);
-            reporter.AddValue("DdFirstMassMsMs", PrometheusElements.DynamicFirstMass);
+            reporter.AddValue("DdFirstMassMsMs", PrometheusElements.DdFirstMass);
             // Reports the same energy property the grid shows, picked by labile compound support
             // as in the ShowIf attributes on HcdEnergy and HcdEnergyLow.
-            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", PrometheusElements.CollisionEnergy);
+            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", PrometheusElements.HcdEnergy);
             reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
             #endregion MS2
         }

@@ -47,13 +47,13 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 		internal TargetedSimFullscan(IToolbox toolbox, InstrumentValues instrumentValues) : base (toolbox, instrumentValues, Brimerel.Prometheus.Resources.MethodTargetedSimFullMs)
 		{
 			// These are the elements this experiment uses. Check reports the same set without
-			// DoDet, and TargetedSimFullscan1 clears SpectrumDataType after this constructor has
+			// DdMasterId, and TargetedSimFullscan1 clears SpectrumDataType after this constructor has
 			// run.
-			Relevant = PrometheusElements.MasterId | PrometheusElements.Ion | PrometheusElements.Runtime | PrometheusElements.MassRange
-				     | PrometheusElements.SpectrumDataType | PrometheusElements.Resolution | PrometheusElements.Microscans | PrometheusElements.AgcTarget
-			              | PrometheusElements.AgcTargetFtmsMsn | PrometheusElements.MaxInjectTime | PrometheusElements.SourceEnergy
-				        | PrometheusElements.Polarity | PrometheusElements.Inclusion
-				        | PrometheusElements.MsxCount | PrometheusElements.IsolationOffset | PrometheusElements.DoDet;
+			Relevant = PrometheusElements.MasterId | PrometheusElements.Runtime | PrometheusElements.MassRange | PrometheusElements.IsolationRange
+				     | PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.HcdEnergy | PrometheusElements.SourceEnergy
+			              | PrometheusElements.Polarity | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans | PrometheusElements.Loop_Count
+				        | PrometheusElements.MsxCount | PrometheusElements.Inclusion | PrometheusElements.DdMasterId | PrometheusElements.SpectrumDataType
+				        | PrometheusElements.TargetSorting | PrometheusElements.MsxCountSuggestion | PrometheusElements.IsolationOffset;
 
 			// The view must exist before the handlers below are attached, because Range_Changed
 			// calls into it.
@@ -146,7 +146,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedSim
 
 
 		/// <summary>Declare checks of the scan</summary>
-		public override PrometheusElements Check { get { return base.Relevant & ~PrometheusElements.DoDet; } }
+		public override PrometheusElements Check { get { return base.Relevant & ~PrometheusElements.DdMasterId; } }
 
 
 		/// <summary>

@@ -28,12 +28,19 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			: base(toolbox, instrumentValues, null)
 		{
 			Relevant =
-				PrometheusElements.AgcTarget |
-				PrometheusElements.InjectTimeUpperLimit |
+				PrometheusElements.MasterId |
+				PrometheusElements.Runtime |
 				PrometheusElements.MassRange |
-				PrometheusElements.DeukalionCollisionEnergiesList |
-				PrometheusElements.IsolationWindow |
-				PrometheusElements.AdvancedOffline |
+				PrometheusElements.IsolationRange |
+				PrometheusElements.Resolution |
+				PrometheusElements.AgcTarget |
+				PrometheusElements.MaxInjectTime |
+				PrometheusElements.HcdEnergy |
+				PrometheusElements.SourceEnergy |
+				PrometheusElements.Polarity |
+				PrometheusElements.Microscans |
+				PrometheusElements.SpectrumDataType |
+				PrometheusElements.DdSettings |
 				0;
 
 			m_view = new TopN_FullscanView(this);
@@ -253,7 +260,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			get
 			{
 				return
-					Relevant & ~PrometheusElements.AnalyzerTypeSelection;
+					Relevant & ~PrometheusElements.MasterId;
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 		{
 			// The old experiment version leaves out the advanced offline settings, like its
 			// component.
-			Relevant &= ~PrometheusElements.AdvancedOffline;
+			Relevant &= ~PrometheusElements.DdSettings;
 		}
 
 		protected override TopN_FullscanComponent CreateComponent()

@@ -11,7 +11,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			: base(toolbox, instrumentValues)
 		{
 			// This older component version leaves out the advanced offline settings.
-			Relevant &= ~PrometheusElements.AdvancedOffline;
+			Relevant &= ~PrometheusElements.DdSettings;
 		}
 
 		protected override PrometheusAction CreateNewInstance()

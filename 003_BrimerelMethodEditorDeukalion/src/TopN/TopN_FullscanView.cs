@@ -418,33 +418,33 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
       }
 
       reporter.StackNewGroups(TM);
-      reporter.AddValue("TimeRange", PrometheusElements.RuntimeRange);
+      reporter.AddValue("TimeRange", PrometheusElements.Runtime);
       reporter.PopStackNewGroups(TM);
 
-      reporter.AddValue("Polarity", PrometheusElements.TopN_Polarity);
-      reporter.AddValue("SourceEnergy", PrometheusElements.ScanEventSourceEnergy);
+      reporter.AddValue("Polarity", PrometheusElements.Polarity);
+      reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
 
       if (viewMsms != null)
       {
-        reporter.AddValue(prometheusActionMsms, "DefaultChargeState", PrometheusElements.TopN_DefaultChargeState1, 1.0m, viewMsms.DefaultChargeStateMaximum);
-        reporter.AddValue(prometheusActionMsms, "Inclusion", PrometheusElements.TopN_InclusionMassList);
-        reporter.AddValue(prometheusActionMsms, "Exclusion", PrometheusElements.TopN_ExclusionMassList);
-        reporter.AddValue(prometheusActionMsms, "Tags", PrometheusElements.TopN_TagList);
+        reporter.AddValue(prometheusActionMsms, "DefaultChargeState", PrometheusElements.DefaultChargeState, 1.0m, viewMsms.DefaultChargeStateMaximum);
+        reporter.AddValue(prometheusActionMsms, "Inclusion", PrometheusElements.Inclusion);
+        reporter.AddValue(prometheusActionMsms, "Exclusion", PrometheusElements.Exclusion);
+        reporter.AddValue(prometheusActionMsms, "Tags", PrometheusElements.Tags);
       }
 
       // From here on, entries are grouped under Full MS. The earlier entries stay in the General
       // group opened above.
       reporter.PopStackNewGroups(FS);
-      reporter.AddValue("Microscans", PrometheusElements.TopN_Microscans);
+      reporter.AddValue("Microscans", PrometheusElements.Microscans);
       // Only one of the two resolution properties is visible at a time, chosen by HasD20.
       // Reporting the other one would label a value that has no visible row.
-      reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.TopN_Resolution);
-      reporter.AddValue("AgcTarget", PrometheusElements.TopN_AGC);
-      reporter.AddValue("MaxInjectTime", PrometheusElements.TopN_MaxInjectTime);
+      reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution);
+      reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+      reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime);
       reporter.AddValue(this, "RangeCount", m_parent.CompoundChildren.Count + 1, m_parent.CompoundChildrenBackup.Count + 1);
       // Range 1 appears under a different property name depending on the count, matching the
       // ShowIf rules on MassRange and MassRange1.
-      reporter.AddValue((RangeCount <= 1) ? "MassRange" : "MassRange1", PrometheusElements.ScanRange);
+      reporter.AddValue((RangeCount <= 1) ? "MassRange" : "MassRange1", PrometheusElements.MassRange);
 
       // Seven iterations cover ranges 2 to 8. RangeCount allows at most 8 ranges, and the first
       // range is held by the parent.
@@ -458,13 +458,13 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
       if (viewMsms != null)
       {
         reporter.PopStackNewGroups(MSMS);
-        reporter.AddValue(prometheusActionMsms, "MicroscansMsMs", PrometheusElements.TopN_Microscans_MSMS);
-        reporter.AddValue(prometheusActionMsms, HasD20 ? "ResolutionD20MsMs" : "ResolutionMsMs", PrometheusElements.TopN_Resolution);
-        reporter.AddValue(prometheusActionMsms, "AgcTargetMsMs", PrometheusElements.TopN_AGC);
-        reporter.AddValue(prometheusActionMsms, "MaxInjectTimeMsMs", PrometheusElements.TopN_MaxInjectTime);
+        reporter.AddValue(prometheusActionMsms, "MicroscansMsMs", PrometheusElements.Microscans);
+        reporter.AddValue(prometheusActionMsms, HasD20 ? "ResolutionD20MsMs" : "ResolutionMsMs", PrometheusElements.Resolution);
+        reporter.AddValue(prometheusActionMsms, "AgcTargetMsMs", PrometheusElements.AgcTarget);
+        reporter.AddValue(prometheusActionMsms, "MaxInjectTimeMsMs", PrometheusElements.MaxInjectTime);
 
-        reporter.AddValue(prometheusActionMsms, "Loop_CountMsMs", PrometheusElements.TopN_Top_N);
-        reporter.AddValue(prometheusActionMsms, "MsxCountMsMs", PrometheusElements.TopN_MsMSxAcquisition, 1.0m, viewMsms.MsxCountMaximum);
+        reporter.AddValue(prometheusActionMsms, "Loop_CountMsMs", PrometheusElements.Loop_Count);
+        reporter.AddValue(prometheusActionMsms, "MsxCountMsMs", PrometheusElements.MsxCount, 1.0m, viewMsms.MsxCountMaximum);
         // TopN_CountMsMs and IntensityThreshold are left out of audit-trail reports. They are only
         // listed in other reports.
         if (!reporter.SupportsCfr21)
@@ -473,21 +473,21 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         }
         reporter.AddValue(viewMsms, "IsolationWindowMsMs", prometheusActionMsms.IsolationRange.End, prometheusActionMsms.IsolationRangeBackup.End, viewMsms.IsolationWindowMinimum, viewMsms.IsolationWindowMaximum);
 
-        reporter.AddValue(prometheusActionMsms, "IsolationOffsetMsMs", PrometheusElements.TopN_IsolationOffset, viewMsms.IsolationOffsetMinimum, viewMsms.IsolationOffsetMaximum);
+        reporter.AddValue(prometheusActionMsms, "IsolationOffsetMsMs", PrometheusElements.IsolationOffset, viewMsms.IsolationOffsetMinimum, viewMsms.IsolationOffsetMaximum);
 
         // The two branches report the same three values in a different order. Audit-trail reports
         // list HCD energy first.
         if (reporter.SupportsCfr21)
         {
-          reporter.AddValue(prometheusActionMsms, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.TopN_HCD);
-          reporter.AddValue(prometheusActionMsms, "MassRangeMsMs", PrometheusElements.ScanRange);
-          reporter.AddValue(prometheusActionMsms, "DdFirstMassMsMs", PrometheusElements.TopN_MinimumMass);
+          reporter.AddValue(prometheusActionMsms, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.HcdEnergy);
+          reporter.AddValue(prometheusActionMsms, "MassRangeMsMs", PrometheusElements.MassRange);
+          reporter.AddValue(prometheusActionMsms, "DdFirstMassMsMs", PrometheusElements.DdFirstMass);
         }
         else
         {
-          reporter.AddValue(prometheusActionMsms, "MassRangeMsMs", PrometheusElements.ScanRange);
-          reporter.AddValue(prometheusActionMsms, "DdFirstMassMsMs", PrometheusElements.TopN_MinimumMass);
-          reporter.AddValue(prometheusActionMsms, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.TopN_HCD);
+          reporter.AddValue(prometheusActionMsms, "MassRangeMsMs", PrometheusElements.MassRange);
+          reporter.AddValue(prometheusActionMsms, "DdFirstMassMsMs", PrometheusElements.DdFirstMass);
+          reporter.AddValue(prometheusActionMsms, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.HcdEnergy);
         }
 
         reporter.AddValue(prometheusActionMsms, "SpectrumDataTypeMsMs", PrometheusElements.SpectrumDataType);
@@ -498,7 +498,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         {
           reporter.AddValue(viewMsms, "IntensityThreshold", (decimal?)null, null);
         }
-        reporter.AddValue(prometheusActionMsms, "LcHoldoff", PrometheusElements.TopN_Holdoff);
+        reporter.AddValue(prometheusActionMsms, "LcHoldoff", PrometheusElements.LcHoldoff);
 
         // The stored masks are converted with the invariant culture, so the change comparison does
         // not depend on locale. Only the shown value uses the reporter's culture.
@@ -507,11 +507,11 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
                                                                prometheusActionMsms.ChargeExclusionMaskBackup);
         string value = m_chargeStateConverter.ConvertToString(null, reporter.Culture, viewMsms.ChargeExclusionMask);
         reporter.AddValue(viewMsms, "ChargeExclusionMask", value, null, valueA, valueB);
-        reporter.AddValue(prometheusActionMsms, "MultipleChargeStates", PrometheusElements.TopN_MeasureChargesFromPrecursors);
-        reporter.AddValue(prometheusActionMsms, "RequirePeptideIsodistance", PrometheusElements.TopN_RequireIsodistance);
-        reporter.AddValue(prometheusActionMsms, "ExcludeIsotopes", PrometheusElements.TopN_ExcludeIsotopes);
-        reporter.AddValue(prometheusActionMsms, "DynamicExclusion", PrometheusElements.TopN_DynamicExclusion, 0.0m, viewMsms.DynamicExclusionMaximum);
-        reporter.AddValue(prometheusActionMsms, "PickOtherIfIdle", PrometheusElements.TopN_PickSomething);
+        reporter.AddValue(prometheusActionMsms, "MultipleChargeStates", PrometheusElements.MultipleChargeStates);
+        reporter.AddValue(prometheusActionMsms, "RequirePeptideIsodistance", PrometheusElements.RequirePeptideIsodistance);
+        reporter.AddValue(prometheusActionMsms, "ExcludeIsotopes", PrometheusElements.ExcludeIsotopes);
+        reporter.AddValue(prometheusActionMsms, "DynamicExclusion", PrometheusElements.DynamicExclusion, 0.0m, viewMsms.DynamicExclusionMaximum);
+        reporter.AddValue(prometheusActionMsms, "PickOtherIfIdle", PrometheusElements.PickOtherIfIdle);
       }
     }
 

@@ -36,14 +36,37 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 		internal TopN_MsMs(IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues)
 		{
-			Relevant = PrometheusElements.IsolationRange |
+			Relevant = PrometheusElements.Runtime |
+				PrometheusElements.Polarity |
+				PrometheusElements.SourceEnergy |
+				PrometheusElements.DefaultChargeState |
+				PrometheusElements.Inclusion |
+				PrometheusElements.Exclusion |
+				PrometheusElements.Tags |
+				PrometheusElements.Microscans |
 				PrometheusElements.Resolution |
-				PrometheusElements.HcdEnergies |
-				PrometheusElements.MassRange |
-				PrometheusElements.Additional |
 				PrometheusElements.AgcTarget |
 				PrometheusElements.MaxInjectTime |
-				PrometheusElements.Loop_Count;
+				PrometheusElements.Loop_Count |
+				PrometheusElements.MsxCount |
+				PrometheusElements.IsolationRange |
+				PrometheusElements.IsolationOffset |
+				PrometheusElements.MassRange |
+				PrometheusElements.DdFirstMass |
+				PrometheusElements.HcdEnergy |
+				PrometheusElements.SteppedCollisionEnergy |
+				PrometheusElements.SpectrumDataType |
+				PrometheusElements.UnderfillRatio |
+				PrometheusElements.IntensityThresholdMinimum |
+				PrometheusElements.IntensityThresholdMaximum |
+				PrometheusElements.LcHoldoff |
+				PrometheusElements.ChargeExclusionMask |
+				PrometheusElements.MultipleChargeStates |
+				PrometheusElements.RequirePeptideIsodistance |
+				PrometheusElements.ExcludeIsotopes |
+				PrometheusElements.DynamicExclusion |
+				PrometheusElements.PickOtherIfIdle |
+				PrometheusElements.DdMasterId;
 
 			m_view = new TopN_MsMsView(this);
 
@@ -107,7 +130,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			{
 				// Isolation range and HCD energies are excluded from the check, while the other
 				// relevant sections are still checked.
-				return Relevant & ~(PrometheusElements.IsolationRange | PrometheusElements.HcdEnergies);
+				return Relevant & ~(PrometheusElements.IsolationRange | PrometheusElements.None);
 			}
 		}
 
@@ -295,7 +318,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			// is restored afterwards; an empty list keeps the section.
 			if (HcdEnergies.Count > 0)
 			{
-				Relevant &= ~PrometheusElements.HcdEnergies;
+				Relevant &= ~PrometheusElements.None;
 			}
 
 			XmlNode result = base.Serialize(parent);

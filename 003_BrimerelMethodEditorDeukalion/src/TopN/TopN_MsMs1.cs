@@ -5,7 +5,7 @@ using Brimerel.MethodEditor.Link.Toolbox;
 namespace Brimerel.MethodEditor.Deukalion.TopN
 {
 	/// <summary>
-	/// Variant saved under its own XML name that drops the Additional section but otherwise keeps
+	/// Variant saved under its own XML name that drops the IntensityThresholdMaximum section but otherwise keeps
 	/// the TopN_MsMs2 behaviour.
 	/// </summary>
 	internal class TopN_MsMs1 : TopN_MsMs2
@@ -16,7 +16,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 			: base(toolbox, instrumentValues)
 		{
 			// remove non-relevant sections from TopN_MsMs1
-			Relevant &= ~PrometheusElements.Additional;
+			Relevant &= ~PrometheusElements.IntensityThresholdMaximum;
 		}
 
 		#endregion

@@ -51,9 +51,11 @@ internal class HmrAif : CannedExperiment
 	internal HmrAif(IToolbox toolbox, InstrumentValues instrumentValues)
 		: base(toolbox, instrumentValues, Brimerel.Prometheus.Resources.MethodHmrAif)
 	{
-		// Chromatography data and the TricFilter are left out of what this experiment takes part
-		// in.
-		Relevant = PrometheusElements.All & ~PrometheusElements.ChromatographyData & ~PrometheusElements.TricFilter;
+		// The elements that the AIF view edits, with the isolation range that follows the scan
+		// range.
+		Relevant = PrometheusElements.Runtime | PrometheusElements.MassRange | PrometheusElements.IsolationRange | PrometheusElements.Resolution |
+		           PrometheusElements.AgcTarget | PrometheusElements.HcdEnergy | PrometheusElements.SteppedCollisionEnergy | PrometheusElements.SourceEnergy |
+		           PrometheusElements.Polarity | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans | PrometheusElements.SpectrumDataType;
 		
 		m_view = new HmrAifView(this);
 
@@ -133,8 +135,8 @@ internal class HmrAif : CannedExperiment
 		{
 			// These elements are excluded from checking because they are either derived, like the
 			// isolation range, or clamped when loading.
-			return Relevant & ~(PrometheusElements.NewExperimentSettings | PrometheusElements.MassRange | PrometheusElements.IsolationRange |
-			                    PrometheusElements.CollisionEnergy | PrometheusElements.SourceCid);
+			return Relevant & ~(PrometheusElements.MassRange | PrometheusElements.IsolationRange |
+			                    PrometheusElements.HcdEnergy | PrometheusElements.SourceEnergy);
 		}
 	}
 

@@ -454,29 +454,29 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
             // the pushes, and AIF is popped without a matching push in this method.
             reporter.StackNewGroups(GEN);
 
-            reporter.AddValue("TimeRange", g.PrometheusElements.RunTime);
+            reporter.AddValue("TimeRange", g.PrometheusElements.Runtime);
 
 
             reporter.PopStackNewGroups(GEN);
-            reporter.AddValue("Polarity", g.PrometheusElements.ExperimentNativeParameterA) ;
-            reporter.AddValue("SourceEnergy", g.PrometheusElements.ExperimentNativeParameterC);
+            reporter.AddValue("Polarity", g.PrometheusElements.Polarity) ;
+            reporter.AddValue("SourceEnergy", g.PrometheusElements.SourceEnergy);
 
 
             reporter.PopStackNewGroups(AIF);
 
 
 
-            reporter.AddValue("Microscans", g.PrometheusElements.ExperimentNativeParameterB);
+            reporter.AddValue("Microscans", g.PrometheusElements.Microscans);
             // Report the resolution property that is actually visible, so the text uses the right
             // step list.
             reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", g.PrometheusElements.Resolution);
-            reporter.AddValue("AgcTarget", g.PrometheusElements.ExperimentNativeParameterD); 
+            reporter.AddValue("AgcTarget", g.PrometheusElements.AgcTarget); 
             // The limits are passed so the report can render the minimum the way the grid does.
-            reporter.AddValue("MaxInjectTime", g.PrometheusElements.InjectTime,
+            reporter.AddValue("MaxInjectTime", g.PrometheusElements.MaxInjectTime,
                 MaxInjectTimeMinimum, MaxInjectTimeMaximum);
             // As with resolution, report only the collision energy property that is visible.
-            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", g.PrometheusElements.CollisionEnergy);
-            reporter.AddValue("MassRange", g.PrometheusElements.ScanRange);
+            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", g.PrometheusElements.HcdEnergy);
+            reporter.AddValue("MassRange", g.PrometheusElements.MassRange);
             reporter.AddValue("SpectrumDataType", g.PrometheusElements.SpectrumDataType);
         }
 

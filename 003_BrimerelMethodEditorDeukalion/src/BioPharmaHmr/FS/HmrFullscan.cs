@@ -26,9 +26,9 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.FS
     protected internal HmrFullscan(IToolbox toolbox, InstrumentValues instrumentValues)
       : base(toolbox, instrumentValues, Brimerel.Prometheus.Resources.MethodHmrFullMs)
     {
-      Relevant = PrometheusElements.MassRange | PrometheusElements.RunTime | PrometheusElements.Polarity | PrometheusElements.SourceEnergy | PrometheusElements.MaximumIT |
-        PrometheusElements.AgcTarget | PrometheusElements.Resolution | PrometheusElements.LoopCount | PrometheusElements.Microscans | PrometheusElements.DeukalionDdMicroscans |
-        PrometheusElements.HcdEnergy | PrometheusElements.CentroidMode;
+      Relevant = PrometheusElements.MassRange | PrometheusElements.Runtime | PrometheusElements.Polarity | PrometheusElements.SourceEnergy | PrometheusElements.MaxInjectTime |
+        PrometheusElements.AgcTarget | PrometheusElements.Resolution | PrometheusElements.LoopCount | PrometheusElements.Microscans | PrometheusElements.IsolationRange |
+        PrometheusElements.HcdEnergy | PrometheusElements.SpectrumDataType;
       m_view = new HmrFullscanView(this);
       ((IChanged)MassRange).Changed += MassRange_Changed;
     }

@@ -286,14 +286,14 @@ internal class HmrFullscanView : PrometheusActionView
 		reporter.AddValue("TimeRange", PrometheusElements.Runtime);
 		reporter.PopStackNewGroups(GEN);
 		reporter.AddValue("Polarity", PrometheusElements.Polarity);
-		reporter.AddValue("SourceEnergy", PrometheusElements.SourceCid);
+		reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
 
 		// PopStackNewGroups(FS) is called without a matching StackNewGroups(FS) here.
 		reporter.PopStackNewGroups(FS);
 		reporter.AddValue("Microscans", PrometheusElements.Microscans);
 		reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution);
 		reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
-		reporter.AddValue("MaxInjectTime", PrometheusElements.MaximumInjectTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
+		reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
 		reporter.AddValue("MassRange", PrometheusElements.MassRange);
 		reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
 	}

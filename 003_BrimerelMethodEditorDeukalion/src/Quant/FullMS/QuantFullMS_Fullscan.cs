@@ -33,12 +33,18 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         )
         {
             Relevant=
-                PrometheusElements.Start|
-                PrometheusElements.CycleTime|
-                PrometheusElements.ScanMode|
-                PrometheusElements.AutomaticGainControl|
-                PrometheusElements.MaxIonInjectTime|
-                PrometheusElements.MassRange
+                PrometheusElements.MasterId|
+                PrometheusElements.Runtime|
+                PrometheusElements.MassRange|
+                PrometheusElements.IsolationRange|
+                PrometheusElements.Resolution|
+                PrometheusElements.AgcTarget|
+                PrometheusElements.HcdEnergy|
+                PrometheusElements.SourceEnergy|
+                PrometheusElements.Polarity|
+                PrometheusElements.MaxInjectTime|
+                PrometheusElements.Microscans|
+                PrometheusElements.SpectrumDataType
                 ;
 
             CloneSource= null;
@@ -189,9 +195,9 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         {
             if(master != null && master == Parent)
             {
-                    // Position is excluded so the polarity copy keeps its own place on the
-                    // timeline while taking all other relevant settings from the master.
-                    master.CopyRelevantData(this, Relevant &~ PrometheusElements.Position);
+                    // MasterId is excluded so the polarity copy keeps its own identity while
+                    // taking all other relevant settings from the master.
+                    master.CopyRelevantData(this, Relevant &~ PrometheusElements.MasterId);
                     SetCompoundChildren(master.CompoundChildren.Count);
                     MsMsConfirmation= master.MsMsConfirmation;
                     // The linked copy always runs the opposite polarity of its master; this is
@@ -688,7 +694,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         {
             get
             {
-                return Relevant &~(PrometheusElements.Position|PrometheusElements.Comment);
+                return Relevant &~(PrometheusElements.MasterId|PrometheusElements.HcdEnergy);
             }
         }
 

@@ -588,7 +588,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
                                                       (decimal?)(m_parent.CompoundChildrenBackup.Count + 1));
                 // The key must match the property currently shown: "MassRange" when there is a
                 // single range, "MassRange1" when there are several.
-                reporter.AddValue(RangeCount <= 1 ? "MassRange" : "MassRange1", PrometheusElements.MainMass);
+                reporter.AddValue(RangeCount <= 1 ? "MassRange" : "MassRange1", PrometheusElements.MassRange);
                 // Seven iterations cover child indices 0 to 6, which are ranges 2 to 8; the first
                 // range is reported separately from the parent. This bound must stay in step with
                 // the eight MassRange properties and the RangeCount limit.
@@ -605,7 +605,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
             }
             else
             {
-                reporter.AddValue(RangeCount <= 1 ? "MassRange" : "MassRange1", PrometheusElements.MainMass);
+                reporter.AddValue(RangeCount <= 1 ? "MassRange" : "MassRange1", PrometheusElements.MassRange);
                 for (int i = 0; i < 7; i++)
                 {
                     CompoundChildrenModifications(reporter, i);
@@ -640,9 +640,9 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
             reporter.AddValue(ms2Action, "IsolationOffsetMsMs", PrometheusElements.IsolationOffset, 
                                                                 MsMs.IsolationOffsetMinimum, MsMs.IsolationOffsetMaximum);
 
-            reporter.AddValue(ms2Action, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.CollisionEnergy);
-            reporter.AddValue(ms2Action, "DdFirstMassMsMs", PrometheusElements.FirstMass);
-            reporter.AddValue(ms2Action, "DefaultChargeState", PrometheusElements.ChargeState, decimal.One, MsMs.DefaultChargeStateMaximum);
+            reporter.AddValue(ms2Action, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs", PrometheusElements.HcdEnergy);
+            reporter.AddValue(ms2Action, "DdFirstMassMsMs", PrometheusElements.DdFirstMass);
+            reporter.AddValue(ms2Action, "DefaultChargeState", PrometheusElements.DefaultChargeState, decimal.One, MsMs.DefaultChargeStateMaximum);
             reporter.AddValue(ms2Action, "AgcTargetMsMs", PrometheusElements.AgcTarget);
             reporter.AddValue(ms2Action, "MaxInjectTimeMsMs", PrometheusElements.MaxInjectTime, MsMs.MaxInjectTimeMinimum, MsMs.MaxInjectTimeMaximum);
             reporter.AddValue(ms2Action, "UnderfillRatio", PrometheusElements.UnderfillRatio, MsMs.UnderFillMinimum, MsMs.UnderFillMaximum);

@@ -22,32 +22,25 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
 		internal QuantFullMS_MsMs(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues)
 		{
 			Relevant =
-				Generic.PrometheusElements.L_MassRange |
-				Generic.PrometheusElements.G_IsolationWindow |
-				Generic.PrometheusElements.BL_ActivationType |
-				Generic.PrometheusElements.L_CollisionEnergy |
-				Generic.PrometheusElements.L_CollisionEnergy_Stepped |
-				Generic.PrometheusElements.L_CollisionEnergy_Normalization |
-				Generic.PrometheusElements.L_UvphdActivationTime |
-				Generic.PrometheusElements.L_ActivationQ |
-				Generic.PrometheusElements.L_Inclusion |
-
-				Generic.PrometheusElements.K_Resolution |
-
-				Generic.PrometheusElements.K_AgcTarget |
-				Generic.PrometheusElements.K_MaxInjectTime |
-				Generic.PrometheusElements.K_LoopCount |
-
-				Generic.PrometheusElements.L_DefaultCharge |
-				Generic.PrometheusElements.L_MicroscansOrFullScans |
-				Generic.PrometheusElements.L_TopN |
-
-				Generic.PrometheusElements.K_LcHoldoff |
-				Generic.PrometheusElements.I_DynamicProfiling_MinimumIntensity |
-				Generic.PrometheusElements.I_DynamicProfiling_Window |
-				Generic.PrometheusElements.I_DynamicExclusion |
-				Generic.PrometheusElements.I_DynamicExclusionExpiry |
-				Generic.PrometheusElements.I_IsolationWindowType;
+				Generic.PrometheusElements.MassRange |
+				Generic.PrometheusElements.IsolationRange |
+				Generic.PrometheusElements.HcdEnergy |
+				Generic.PrometheusElements.SteppedCollisionEnergy |
+				Generic.PrometheusElements.Inclusion |
+				Generic.PrometheusElements.Resolution |
+				Generic.PrometheusElements.AgcTarget |
+				Generic.PrometheusElements.MaxInjectTime |
+				Generic.PrometheusElements.Loop_Count |
+				Generic.PrometheusElements.DefaultChargeState |
+				Generic.PrometheusElements.Microscans |
+				Generic.PrometheusElements.MsxCount |
+				Generic.PrometheusElements.LcHoldoff |
+				Generic.PrometheusElements.UnderfillRatio |
+				Generic.PrometheusElements.DynamicExclusion |
+				Generic.PrometheusElements.IsolationOffset |
+				Generic.PrometheusElements.DdFirstMass |
+				Generic.PrometheusElements.SpectrumDataType |
+				Generic.PrometheusElements.DdMasterId;
 
 			m_view = new QuantFullMS_MsMsView(this);
 
@@ -171,7 +164,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
 			}
 
 			// The master ID is left out of the copy so this step keeps its own identity.
-			master.CopyRelevantData(this, Relevant & ~Generic.PrometheusElements.L_Master_ID);
+			master.CopyRelevantData(this, Relevant & ~Generic.PrometheusElements.MasterId);
 
 			// The copy always takes the opposite polarity of its source, so a positive source
 			// gives a negative copy and the reverse.
@@ -337,8 +330,8 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
 
 		public override Generic.PrometheusElements Check
 		{
-			// Every relevant element is validated except SMILES.
-			get { return Relevant & ~Generic.PrometheusElements.I_SMILES; }
+			// Every relevant element is validated except DdMasterId.
+			get { return Relevant & ~Generic.PrometheusElements.DdMasterId; }
 		}
 
 		public override void CollectedFeatureRequirements(HashSet<string> requiredFeatures, HashSet<string> errorCausingFeatures)

@@ -524,7 +524,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
                         String str = null;
                         for (int rows = 0; rows < method.DataRows; rows++)
                         {
-                            decimal? value = (decimal?)method.CellValueNeeded(rows, TableField.InclusionMass, ref str);
+                            decimal? value = (decimal?)method.CellValueNeeded(rows, TableField.InclusionMass, out str);
                             if (value != null)
                             {
                                 minimum = Math.Min(minimum, (decimal)value);

@@ -342,25 +342,25 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
             }
             reporter.PopStackNewGroups(TSIM);
             // Reports whichever resolution property is visible, based on HasD20.
-            reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.FullMs_Resolution);
+            reporter.AddValue(HasD20 ? "ResolutionD20" : "Resolution", PrometheusElements.Resolution);
             // Reports both the current window and its backup value, together with the limits in
             // force.
             reporter.AddValue(this, "IsolationWindow", m_parent.IsolationRange.End
                 , m_parent.IsolationRangeBackup.End
                 , IsolationWindowMinimum, IsolationWindowMaximum);
-            reporter.AddValue("IsolationOffset", PrometheusElements.FullMs_IsolationOffset
+            reporter.AddValue("IsolationOffset", PrometheusElements.IsolationOffset
                 , IsolationOffsetMinimum, IsolationOffsetMaximum);
             // The backup value goes into the report next to the current one.
             reporter.AddValue(this, "MsMsConfirmation", m_parent.MsMsConfirmation
                 , m_parent.MsMsConfirmationBackup);
-            reporter.AddValue("AgcTarget", PrometheusElements.FullMs_AgcTarget);
-            reporter.AddValue("MaxInjectTime", PrometheusElements.FullMs_MaxInjectTime
+            reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+            reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime
                 , MaxInjectTimeMinimum, MaxInjectTimeMaximum);
-            reporter.AddValue("Microscans", PrometheusElements.FullMs_MicroScans);
-            reporter.AddValue("SourceEnergy", PrometheusElements.FullMs_HcdEnergy);
-            reporter.AddValue("MsxCount", PrometheusElements.FullMs_MsxCount
+            reporter.AddValue("Microscans", PrometheusElements.Microscans);
+            reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
+            reporter.AddValue("MsxCount", PrometheusElements.MsxCount
                 , MsxCountMinimum, MsxCountMaximum);
-            reporter.AddValue("SpectrumDataType", PrometheusElements.FullMs_SpectrumDataType);
+            reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
 
             // add grouped MS/MS settings, too
             if (msmsView != null )
@@ -369,35 +369,35 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
 
                 // Pick the property name to match the one the MS/MS view shows.
                 reporter.AddValue(msms, HasD20 ? "ResolutionD20MsMs" : "ResolutionMsMs"
-                    , PrometheusElements.MsMs_Resolution);
+                    , PrometheusElements.Resolution);
                 reporter.AddValue(msmsView, "IsolationWindowMsMs", msms.IsolationRange.End
                     , msms.IsolationRangeBackup.End, msmsView.IsolationWindowMinimum, msmsView.IsolationWindowMaximum);
                 reporter.AddValue(msms, "IsolationOffsetMsMs"
-                    , PrometheusElements.FullMs_IsolationOffset
+                    , PrometheusElements.IsolationOffset
                     , msmsView.IsolationOffsetMinimum, msmsView.IsolationOffsetMaximum);
 
                 // Labile-compound support switches which energy property is reported.
                 reporter.AddValue(msms, HasLabileCompoundSupport ? "HcdEnergyMsMsLow" : "HcdEnergyMsMs"
-                    , PrometheusElements.MsMs_HcdEnergy);
-                reporter.AddValue(msms, "DdFirstMassMsMs", PrometheusElements.MsMs_DdFirstMass);
+                    , PrometheusElements.HcdEnergy);
+                reporter.AddValue(msms, "DdFirstMassMsMs", PrometheusElements.DdFirstMass);
 
-                reporter.AddValue(msms, "DefaultChargeState", PrometheusElements.MsMs_DefaultChargeState
+                reporter.AddValue(msms, "DefaultChargeState", PrometheusElements.DefaultChargeState
                     , 1, msmsView.DefaultChargeStateMaximum);
-                reporter.AddValue(msms, "AgcTargetMsMs", PrometheusElements.MsMs_AgcTarget);
-                reporter.AddValue(msms, "MaxInjectTimeMsMs", PrometheusElements.MsMs_MaxInjectTime
+                reporter.AddValue(msms, "AgcTargetMsMs", PrometheusElements.AgcTarget);
+                reporter.AddValue(msms, "MaxInjectTimeMsMs", PrometheusElements.MaxInjectTime
                     , msmsView.MaxInjectTimeMinimum, msmsView.MaxInjectTimeMaximum);
-                reporter.AddValue(msms, "UnderfillRatio", PrometheusElements.MsMs_UnderfillRatio
+                reporter.AddValue(msms, "UnderfillRatio", PrometheusElements.UnderfillRatio
                     , msmsView.UnderFillMinimum, msmsView.UnderFillMaximum);
-                reporter.AddValue(msms, "LcHoldoff", PrometheusElements.MsMs_LcHoldoffRange);
+                reporter.AddValue(msms, "LcHoldoff", PrometheusElements.LcHoldoff);
                 reporter.AddValue(msms, "DynamicExclusion"
-                    , PrometheusElements.MsMs_DynamicExclusionDuration
+                    , PrometheusElements.DynamicExclusion
                     , msmsView.DynamicExclusionMinimum, msmsView.DynamicExclusionMaximum);
                 // Loop count is left out under CFR 21 reporting, in the same way as cycle time.
                 if (!reporter.SupportsCfr21)
                 {
-                    reporter.AddValue(msms, "Loop_CountMsMs", PrometheusElements.MsMs_LoopCount);
+                    reporter.AddValue(msms, "Loop_CountMsMs", PrometheusElements.Loop_Count);
                 }
-                reporter.AddValue(msms, "SpectrumDataTypeMsMs", PrometheusElements.MsMs_SpectrumDataType);
+                reporter.AddValue(msms, "SpectrumDataTypeMsMs", PrometheusElements.SpectrumDataType);
             }
         }
 

@@ -29,13 +29,13 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
             : base(toolbox, instrumentValues)
         {
             // Marks the MS/MS elements this step owns; copying and checking are limited to these.
-            Relevant = PrometheusElements.MsMs_Resolution | PrometheusElements.MsMs_IsolationWidth
-                | PrometheusElements.MsMs_IsolationOffset | PrometheusElements.MsMs_HcdEnergy
-                | PrometheusElements.MsMs_DdFirstMass | PrometheusElements.MsMs_DefaultChargeState
-                | PrometheusElements.MsMs_AgcTarget | PrometheusElements.MsMs_MaxInjectTime
-                | PrometheusElements.MsMs_Loop_Count | PrometheusElements.MsMs_UnderfillRatio
-                | PrometheusElements.MsMs_LcHoldoffRange | PrometheusElements.MsMs_DynamicExclusionDuration
-                | PrometheusElements.MsMs_SpectrumDataType;
+            Relevant = PrometheusElements.Resolution | PrometheusElements.IsolationRange
+                | PrometheusElements.IsolationOffset | PrometheusElements.HcdEnergy | PrometheusElements.SteppedCollisionEnergy
+                | PrometheusElements.DdFirstMass | PrometheusElements.DefaultChargeState
+                | PrometheusElements.AgcTarget | PrometheusElements.MaxInjectTime
+                | PrometheusElements.Loop_Count | PrometheusElements.UnderfillRatio
+                | PrometheusElements.LcHoldoff | PrometheusElements.DynamicExclusion
+                | PrometheusElements.SpectrumDataType | PrometheusElements.DdMasterId;
 
             m_view = new QuantSim_MsMsView(this);
             // Clamp the defaults into instrument limits right after the view is created.
@@ -191,7 +191,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
             }
 
             // Copies every relevant element except microscans and the relationship-master flag.
-            master.CopyRelevantData(this, Relevant & (~(PrometheusElements.MicroScan | PrometheusElements.FullMs_RelationshipMaster)));
+            master.CopyRelevantData(this, Relevant & (~(PrometheusElements.Microscans | PrometheusElements.DdMasterId)));
 
             // force the inverse polarity of the master
             this.Polarity = master.Polarity == InstrumentPolarity.Positive ? InstrumentPolarity.Negative :
@@ -340,7 +340,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         public override PrometheusElements Check
         {
             // Leaves the relationship-master flag out of checking, since it is never copied.
-            get { return Relevant & (~PrometheusElements.FullMs_RelationshipMaster); }
+            get { return Relevant & (~PrometheusElements.DdMasterId); }
         }
 
         public override void CollectedFeatureRequirements(HashSet<string> requiredFeatures, 

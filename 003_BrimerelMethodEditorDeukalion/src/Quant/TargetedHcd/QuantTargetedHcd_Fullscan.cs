@@ -29,11 +29,12 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 		internal QuantTargetedHcd_Fullscan(IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues, Brimerel.Prometheus.Resources.MethodQuanPrm)
 		{
-			Relevant = PrometheusElements.AnalyzerMs1 | PrometheusElements.EntityAcquisition |
-				PrometheusElements.IntensityThreshold | PrometheusElements.IsolationWidthQuantitative |
-				PrometheusElements.IsolationOffset | PrometheusElements.QuantSmartList | PrometheusElements.NormColl |
-				PrometheusElements.HcdCollisionEnergy | PrometheusElements.PlcOrbitrapMolTrap |
-				PrometheusElements.DataDependentSettings;
+			Relevant = PrometheusElements.MasterId | PrometheusElements.Runtime | PrometheusElements.MassRange | PrometheusElements.IsolationRange |
+				PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.HcdEnergy | PrometheusElements.SteppedCollisionEnergy |
+				PrometheusElements.SourceEnergy | PrometheusElements.Polarity | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans |
+				PrometheusElements.Loop_Count | PrometheusElements.MsxCount | PrometheusElements.Inclusion | PrometheusElements.DdMasterId |
+				PrometheusElements.SpectrumDataType | PrometheusElements.TargetSorting | PrometheusElements.MsxCountSuggestion | PrometheusElements.IsolationOffset |
+				PrometheusElements.DefaultChargeState | PrometheusElements.DdFirstMass;
 
 			m_view = new QuantTargetedHcd_FullscanView(this);
 
@@ -263,7 +264,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 		/// </summary>
 		public override PrometheusElements Check
 		{
-			get { return Relevant & ~(PrometheusElements.CesSs01 | PrometheusElements.CesSs02); }
+			get { return Relevant & ~(PrometheusElements.IsolationOffset | PrometheusElements.HcdEnergy); }
 		}
 
 		public override void CollectedFeatureRequirements(HashSet<string> requiredFeatures, HashSet<string> errorCausingFeatures)
@@ -306,7 +307,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 			decimal cycleTime = 0; // per slice cycle might be int-rounded
 			decimal sumCycleTime = 0; // multiplied slice cycle
 
-			if (IsRelevant(PrometheusElements.IntensityThreshold)
+			if (IsRelevant(PrometheusElements.MsxCount)
 			    && ctc.MaxNumIncEntries[(int) ctc.PolarityOfMaxEntries] > 0)
 			{
 				sumCycleTime = cycleTime = ctc.DefaultCycleTime(this);
@@ -545,7 +546,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 				UnlinkCloneSource();
 				return;
 			}
-			master.CopyRelevantData(this, Relevant & ~PrometheusElements.OrbitrapFrequency); // synchronize all but frequency
+			master.CopyRelevantData(this, Relevant & ~PrometheusElements.MasterId); // synchronize all but MasterId
 			Polarity = master.Polarity == InstrumentPolarity.Positive ? InstrumentPolarity.Negative : InstrumentPolarity.Positive; // actually synchronize the polarity
 		}
 		private void CloneSource_ContentChanged(object sender, EventArgs e)

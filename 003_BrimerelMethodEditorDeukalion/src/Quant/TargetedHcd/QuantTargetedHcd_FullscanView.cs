@@ -536,16 +536,16 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
             // Only one of the two energy properties is visible, depending on
             // HasLabileCompoundSupport, and they share m_parent.HcdEnergies; the report follows
             // the same switch.
-            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", PrometheusElements.CollisionEnergy);
+            reporter.AddValue(HasLabileCompoundSupport ? "HcdEnergyLow" : "HcdEnergy", PrometheusElements.HcdEnergy);
 
             reporter.AddValue(
                 "DdFirstMassMsMs",
-                PrometheusElements.FirstMass);
+                PrometheusElements.DdFirstMass);
 
             // The report uses the same 1 to DefaultChargeStateMaximum range as the grid check.
             reporter.AddValue(
                 "DefaultChargeState",
-                PrometheusElements.ChargeState,
+                PrometheusElements.DefaultChargeState,
                 decimal.One, DefaultChargeStateMaximum);
 
             reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
