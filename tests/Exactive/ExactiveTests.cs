@@ -97,14 +97,18 @@ namespace MethodEditor.Tests.Exactive
             var values = (PrometheusValues)editor.Toolbox.InstrumentValues;
             values.GlobalSettings.HonourLockMasses = HonourLockMass.Off;
             values.GlobalSettings.ChromPeakWidth = 12m;
+            values.GlobalSettings.LockMassTolerance = new Brimerel.MethodEditor.Generic.NumberWithUnit(5m, "ppm");
             string xml = Xml(editor, editor.Method);
             values.GlobalSettings.HonourLockMasses = HonourLockMass.Best;
             values.GlobalSettings.ChromPeakWidth = 3m;
+            values.GlobalSettings.LockMassTolerance = new Brimerel.MethodEditor.Generic.NumberWithUnit(0m, "default");
 
             Read(editor, xml);
 
             Assert.Equal(HonourLockMass.Off, values.GlobalSettings.HonourLockMasses);
             Assert.Equal(12m, values.GlobalSettings.ChromPeakWidth);
+            Assert.Equal(5m, values.GlobalSettings.LockMassTolerance.Number);
+            Assert.Equal("ppm", values.GlobalSettings.LockMassTolerance.Unit);
         }
 
         [Fact]
