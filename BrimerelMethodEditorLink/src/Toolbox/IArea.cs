@@ -7,10 +7,7 @@ namespace Brimerel.MethodEditor.Link.Toolbox
     /// </summary>
     public interface IArea
     {
-        event EventHandler<MovedEventArgs> Moved;
-        IPosition Start { get; set; }
         IPosition Location { get; set; }
-        IPosition End { get; set; }
         IRange RangeX { get; set; }
         IRange RangeY { get; set; }
         ISpan Span { get; set; }
@@ -26,10 +23,7 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         IArea Clone();
         void Inflate(decimal x, decimal y);
         void Inflate(double x, double y);
-        void Offset(decimal x, decimal y);
         bool Contains(IPosition position);
-        bool Contains(IArea area);
-        bool IntersectsWith(IArea area);
         System.Drawing.Rectangle ToRectangle();
         System.Drawing.RectangleF ToRectangeF();
     }

@@ -7,7 +7,6 @@ namespace Brimerel.MethodEditor.Link.Toolbox
     {
         decimal X { get; set; }
         decimal Y { get; set; }
-        IPosition Clone();
         System.Drawing.Point Round();
         System.Drawing.PointF ToPointF();
     }

@@ -13,7 +13,6 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         decimal End { get; set; }
         decimal Width { get; }
         decimal Height { get; }
-        decimal Center { get; }
         float StartF { get; }
         float EndF { get; }
         float WidthF { get; }
@@ -22,13 +21,10 @@ namespace Brimerel.MethodEditor.Link.Toolbox
         double WidthD { get; }
         bool Exists { get; }
         bool Contains(decimal value);
-        bool Contains(double value);
         bool Encloses(decimal value);
         IRange Intersection(IRange other);
         IRange Union(IRange other);
-        bool IntersectsWith(IRange other);
         IRange Reverse();
-        IRange Gap(IRange other);
         void Inflate(decimal value);
         void Set(IRange reference);
         void Set(IUiRange reference);

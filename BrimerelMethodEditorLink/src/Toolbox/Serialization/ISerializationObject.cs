@@ -10,10 +10,8 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
         string Name { get; }
         string Text { get; set; }
         object Value { get; }
-        string TypeCode { get; }
-        Type Type { get; }
-        bool Present { get; }
         ISerializationAttributes Attributes { get; }
+        Type Type { get; }
         void Serialize(System.Xml.XmlNode parent);
     }
 }
