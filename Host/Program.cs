@@ -54,7 +54,8 @@ namespace Brimerel.MethodEditor.Host
             }
 
             Application.EnableVisualStyles();
-            using (IFormsMethodEditor editor = new EditorProvider().CreateFormsEditor(values))
+            IFramework framework = new EditorProvider();
+            using (IFormsMethodEditor editor = framework.CreateFormsEditor(values))
             using (Form window = new Form())
             {
                 window.Text = "Method editor - " + args[0];

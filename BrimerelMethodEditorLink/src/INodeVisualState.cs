@@ -8,7 +8,6 @@ namespace Brimerel.MethodEditor.Link
     {
         bool Selected { get; set; }
         bool Hovered { get; set; }
-        bool Compound { get; set; }
         ActivityNodeState State { get; set; }
     }
 }

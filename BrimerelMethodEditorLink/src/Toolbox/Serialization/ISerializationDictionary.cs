@@ -14,7 +14,6 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
         int? OptRetrieveOptInt(String name, out ISerializationAttributes attributes, IList<IUnit> units);
         int? OptRetrieveInt(String name, out ISerializationAttributes attributes, IList<IUnit> units);
         bool RetrieveBool(String name, out ISerializationAttributes attributes);
-        int RetrieveInt(String name, out ISerializationAttributes attributes, IList<IUnit> units);
         decimal RetrieveDecimal(String name, out ISerializationAttributes attributes, IList<IUnit> units);
         decimal? OptRetrieveDecimal(String name, out ISerializationAttributes attributes, IList<IUnit> units);
         String RetrieveString(String name, out ISerializationAttributes attributes);
