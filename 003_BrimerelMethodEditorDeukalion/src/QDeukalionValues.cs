@@ -254,7 +254,13 @@ namespace Brimerel.MethodEditor.Deukalion
 		{
 			get
 			{
+				// The editor's panes, the tune files and the global lists that the experiments read,
+				// and the instrument's features.
 				EditorElements visible =
+					EditorElements.Summary | EditorElements.Method | EditorElements.Events |
+					EditorElements.ExperimentsList | EditorElements.ExperimentsParameters | EditorElements.NodeSketch |
+					EditorElements.Palette | EditorElements.Templates | EditorElements.Tunefile |
+					EditorElements.InclusionList | EditorElements.ExclusionList | EditorElements.NeutralLoss | EditorElements.TagMasses |
 					EditorElements.EditPanelForInjection |
 					EditorElements.Rt |
 					EditorElements.VialPosition |
@@ -290,7 +296,7 @@ namespace Brimerel.MethodEditor.Deukalion
 		{
 			get
 			{
-				return EditorProperties.SimpleMode;
+				return EditorProperties.ToolStripMask;
 			}
 		}
 

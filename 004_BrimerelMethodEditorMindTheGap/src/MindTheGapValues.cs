@@ -189,14 +189,17 @@ namespace Brimerel.MethodEditor.MindTheGap
     }
 
     /// <summary>
-    /// Full MS and targeted SIM with its inclusion list.
+    /// The editor's panes, full MS and targeted SIM with its inclusion list.
     /// </summary>
     public override EditorElements Visible
     {
       get
       {
         return
-            EditorElements.FullScan
+            EditorElements.Summary | EditorElements.Method | EditorElements.Events
+          | EditorElements.ExperimentsList | EditorElements.ExperimentsParameters | EditorElements.NodeSketch
+          | EditorElements.Palette | EditorElements.Templates
+          | EditorElements.FullScan
           | EditorElements.Rt
           | EditorElements.SelectedIonMonitoring
           | EditorElements.InclusionList;
@@ -205,7 +208,7 @@ namespace Brimerel.MethodEditor.MindTheGap
 
     public override EditorProperties Properties
     {
-      get { return EditorProperties.None; }
+      get { return EditorProperties.ToolStripMask; }
     }
 
     public override CollisionEnergyMode CollisionEnergyMode

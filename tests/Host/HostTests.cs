@@ -1,6 +1,11 @@
 using System;
+using System.Linq;
+using System.Text;
 using Brimerel.MethodEditor.Framework.Editor;
+using Brimerel.MethodEditor.Framework.Editor.Internal;
 using Brimerel.MethodEditor.Framework.Implementation;
+using Brimerel.MethodEditor.Framework.Implementation.Nodes;
+using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists;
 using Brimerel.MethodEditor.Host;
 using Brimerel.MethodEditor.Link;
 using Xunit;
@@ -33,6 +38,45 @@ namespace MethodEditor.Tests.Host
             }
             SetupPreparationDelegate none;
             Assert.Null(Program.Prepare("Other", out none));
+        }
+
+        /// <summary>
+        /// Each instrument's editor shows its panes, and saves, summarizes and reads back the global lists and the
+        /// timed switches that its experiments read (Deukalion's tune files), and no others.
+        /// </summary>
+        [Theory]
+        [InlineData("Exactive", EditorElements.InclusionList | EditorElements.ExclusionList | EditorElements.TagMasses, false)]
+        [InlineData("Deukalion", EditorElements.GlobalLists, true)]
+        [InlineData("ExactiveGC", EditorElements.InclusionList, false)]
+        public void TheEditorOfEachInstrumentShowsItsPanesAndKeepsTheListsAndSwitchesItsExperimentsRead(string instrument, EditorElements lists, bool tuneFiles)
+        {
+            SetupPreparationDelegate factories;
+            IInstrumentValues values = Program.Prepare(instrument, out factories);
+            var host = (EditorHost)new EditorProvider().CreateEditor(values);
+            host.Instantiate(factories);
+            Editor editor = host.Editor;
+            const EditorElements panes = EditorElements.Summary | EditorElements.Method | EditorElements.Events | EditorElements.ExperimentsList
+                | EditorElements.NodeSketch | EditorElements.Palette | EditorElements.Templates;
+            Assert.Equal(panes, values.Visible & panes);
+            Assert.Equal(EditorProperties.ToolStripMask, values.Properties & EditorProperties.ToolStripMask);
+            Assert.Equal(!tuneFiles ? new string[0] : new[] { "Framework.TimedSwitchTunefiles" }, editor.Method.Leaves.OfType<TimedSwitch>().Select(s => s.FullInternalName));
+
+            var tables = editor.Method.Leaves.OfType<TablePresenter>().ToList();
+            Assert.Equal(5, tables.Count);
+            for (int i = 0; i < tables.Count; i++)
+                tables[i].CellValuePushed(0, TableField.Mass, 500.1234m + i);
+            string xml = Encoding.UTF8.GetString(Serializer.Serialize(editor.Method, editor.Toolbox));
+            var summary = (string)new TextSummaryDataProcessor().Process(new TextSummaryDataProcessorInput { Method = editor.Method, LineLength = 80, Font = System.Drawing.SystemFonts.DefaultFont });
+            var read = (IMethod)Serializer.Deserialize(Encoding.UTF8.GetBytes(xml), editor.Toolbox);
+
+            for (int i = 0; i < tables.Count; i++)
+            {
+                bool kept = (tables[i].SerializableFlag & lists) != 0;
+                string mass = (500.1234m + i).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                Assert.True(kept == xml.Contains(mass), tables[i].Title + " saved");
+                Assert.True(kept == summary.Contains(mass), tables[i].Title + " summarized");
+                Assert.Equal(kept ? 1 : 0, read.Leaves.OfType<TablePresenter>().Where(t => t.GetType() == tables[i].GetType()).Sum(t => t.DataRows));
+            }
         }
     }
 }

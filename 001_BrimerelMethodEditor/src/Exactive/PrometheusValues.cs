@@ -171,10 +171,14 @@ namespace Brimerel.MethodEditor.Exactive
 		{
 			get
 			{
-				// These elements are always shown. Data dependent scans and SIM are added only
-				// when the instrument properties report HCD.
+				// These elements are always shown: the editor's panes and the instrument's
+				// features. Data dependent scans with the exclusion and tag lists that TopN reads,
+				// and SIM, are added only when the instrument properties report HCD.
 				EditorElements visible =
-					EditorElements.FullScan
+					EditorElements.Summary | EditorElements.Method | EditorElements.Events
+					| EditorElements.ExperimentsList | EditorElements.ExperimentsParameters | EditorElements.NodeSketch
+					| EditorElements.Palette | EditorElements.Templates
+					| EditorElements.FullScan
 					| EditorElements.Rt
 					| EditorElements.Fragmentation
 					| EditorElements.Ncd
@@ -182,7 +186,8 @@ namespace Brimerel.MethodEditor.Exactive
 
 				if (null != this.InstrumentProperties && this.InstrumentProperties.HasHcd)
 				{
-					visible |= EditorElements.DataDependentScans | EditorElements.SelectedIonMonitoring;
+					visible |= EditorElements.DataDependentScans | EditorElements.ExclusionList | EditorElements.TagMasses
+						| EditorElements.SelectedIonMonitoring;
 				}
 
 				return visible;
@@ -235,7 +240,7 @@ namespace Brimerel.MethodEditor.Exactive
 		{
 			get
 			{
-				return EditorProperties.AbsoluteCollisionEnergy;
+				return EditorProperties.AbsoluteCollisionEnergy | EditorProperties.ToolStripMask;
 			}
 		}
 

@@ -53,12 +53,14 @@ namespace Brimerel.MethodEditor.Framework.Editor
 			Register(segment);
 			m_toolbox.EstablishLink(m_method, segment);
 
+			// A timed switch whose device the instrument doesn't name gets no presenter, and its view stays hidden.
 			InstanceData data = m_toolbox.InstanceData;
-			Add(EditorElements.EventTunFile, new FrameworkElement<TimedSwitchTunefiles, ITunefilesView>(new TimedSwitchTunefiles(m_toolbox), null));
-			Add(EditorElements.EventSyringe, new FrameworkElement<TimedSwitchSyringePump, ISyringeView>(new TimedSwitchSyringePump(m_toolbox), null));
-			Add(EditorElements.EventSwitchCloser, new FrameworkElement<TimedSwitchContactClosure, ITimedSwitchView>(new TimedSwitchContactClosure(m_toolbox), null));
-			Add(EditorElements.EventCustom, new FrameworkElement<TimedSwitchValve, ITimedSwitchView>(new TimedSwitchValve(m_toolbox, 0), null));
-			Add(EditorElements.EventCustomB, new FrameworkElement<TimedSwitchValve, ITimedSwitchView>(new TimedSwitchValve(m_toolbox, 1), null));
+			EditorElements visible = instrumentValues.Visible;
+			Add(EditorElements.EventTunFile, new FrameworkElement<TimedSwitchTunefiles, ITunefilesView>((visible & EditorElements.Tunefile) == 0 ? null : new TimedSwitchTunefiles(m_toolbox), null));
+			Add(EditorElements.EventSyringe, new FrameworkElement<TimedSwitchSyringePump, ISyringeView>((visible & EditorElements.SyringePump) == 0 ? null : new TimedSwitchSyringePump(m_toolbox), null));
+			Add(EditorElements.EventSwitchCloser, new FrameworkElement<TimedSwitchContactClosure, ITimedSwitchView>((visible & EditorElements.ContactClosure) == 0 ? null : new TimedSwitchContactClosure(m_toolbox), null));
+			Add(EditorElements.EventCustom, new FrameworkElement<TimedSwitchValve, ITimedSwitchView>((visible & EditorElements.TimedSwitchValve) == 0 ? null : new TimedSwitchValve(m_toolbox, 0), null));
+			Add(EditorElements.EventCustomB, new FrameworkElement<TimedSwitchValve, ITimedSwitchView>((visible & EditorElements.TimedSwitchValve2) == 0 ? null : new TimedSwitchValve(m_toolbox, 1), null));
 			Add(EditorElements.LockMassesList, new FrameworkElement<LockMassPresenter, ITableView>(new LockMassPresenter(m_toolbox, data), null));
 			Add(EditorElements.InclusionList, new FrameworkElement<InclusionListPresenter, ITableView>(new InclusionListPresenter(m_toolbox, data), null));
 			Add(EditorElements.ExclusionList, new FrameworkElement<ExclusionListPresenter, ITableView>(new ExclusionListPresenter(m_toolbox, data), null));
@@ -129,8 +131,11 @@ namespace Brimerel.MethodEditor.Framework.Editor
 		private void Add(EditorElements element, IFrameworkElement frameworkElement)
 		{
 			m_elements[element] = frameworkElement;
-			Register(frameworkElement.Presenter);
-			m_toolbox.EstablishLink(m_method, frameworkElement.Presenter);
+			if (frameworkElement.Presenter != null)
+			{
+				Register(frameworkElement.Presenter);
+				m_toolbox.EstablishLink(m_method, frameworkElement.Presenter);
+			}
 		}
 
 		private void Register(INode node)
