@@ -7,7 +7,7 @@ namespace Brimerel.MethodEditor.Link
     /// <summary>
     /// The Windows Forms version of the method editor: instantiated, it hands the host its control.
     /// </summary>
-    public interface IFormsMethodEditor : IDisposable
+    public interface IFormsMethodEditor : IMethodEditorBase, IDisposable
     {
         Control Instantiate(SetupPreparationDelegate preparationDelegate);
     }

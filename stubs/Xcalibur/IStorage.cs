@@ -7,8 +7,9 @@ namespace Brimerel.Xcalibur.VI_1_0
 
     /// <summary>
     /// The COM interface IStorage of ole32 (IID 0000000B-0000-0000-C000-000000000046). The methods keep their
-    /// vtable slots; CreateStorage, which nothing calls, is left as a gap, and the slots after OpenStorage are
-    /// not declared. Each call returns its HRESULT.
+    /// vtable slots; CreateStorage, which nothing calls, is declared rather than left as a gap (_VtblGap), which
+    /// the C# compiler lets a class leave out and Mono then can't load the class; the slots after OpenStorage
+    /// are not declared. Each call returns its HRESULT.
     /// </summary>
     [ComImport]
     [Guid("0000000B-0000-0000-C000-000000000046")]
@@ -30,9 +31,11 @@ namespace Brimerel.Xcalibur.VI_1_0
                         [MarshalAs(UnmanagedType.Interface)] out IStream ppstm);
 
         /// <summary>
-        /// Slot of CreateStorage.
+        /// Creates a substorage of this storage.
         /// </summary>
-        void _VtblGap1_1();
+        [PreserveSig]
+        uint CreateStorage([In, MarshalAs(UnmanagedType.LPWStr)] string pwcsName, [In] int grfMode, [In] int reserved1, [In] int reserved2,
+                           [MarshalAs(UnmanagedType.Interface)] out IStorage ppstg);
 
         /// <summary>
         /// Opens a substorage of this storage.
