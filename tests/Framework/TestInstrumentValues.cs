@@ -24,7 +24,7 @@ namespace MethodEditor.Tests.Framework
         public string InstrumentNameMethod => "TestInstrument";
         public string InstrumentNameUi => "Test instrument";
         public EditorElements Visible => (EditorElements)(-1L);
-        public EditorElements Serialized => (EditorElements)(-1L);
+        public EditorElements Serialized { get; set; } = (EditorElements)(-1L);
         public EditorProperties Properties => EditorProperties.None;
         public bool SerializeFlat => false;
         public string TemplateName => "Templates";

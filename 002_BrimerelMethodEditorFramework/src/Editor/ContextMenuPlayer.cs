@@ -8,7 +8,7 @@ using Brimerel.MethodEditor.Link;
 namespace Brimerel.MethodEditor.Framework.Editor
 {
     /// <summary>
-    /// Plays a list of menu entries as a context menu: Show opens it at a point of the owner, a
+    /// Plays a list of menu entries as a context menu: Show opens it at a screen point, a
     /// click on an entry calls its OnItemHit, and Closed is raised with this player as sender when
     /// the menu closes. An entry without a header is a separator; an entry with sub-entries opens
     /// them.
@@ -20,7 +20,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
         private ContextMenuStrip m_menu;
 
         /// <summary>
-        /// Builds the menu; position is in client coordinates of the owner.
+        /// Builds the menu; position is in screen coordinates, as every caller passes it.
         /// </summary>
         public ContextMenuPlayer(Control owner, List<IMenuItem> items, PointF position)
         {
@@ -40,7 +40,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
 
         public void Show()
         {
-            m_menu.Show(m_owner, m_position);
+            m_menu.Show(m_owner, m_owner.PointToClient(m_position));
         }
 
         public void Close()

@@ -1,6 +1,7 @@
 // Editor: one run of the method editor, from the instrument values to the user interface.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Brimerel.MethodEditor.Framework.Editor.Helper;
 using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Framework.Implementation.Nodes;
@@ -8,6 +9,7 @@ using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presenter;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Management;
 using Brimerel.MethodEditor.Link.Toolbox;
+using Brimerel.MethodEditor.Link.Toolbox.Axis;
 using Brimerel.MethodEditor.Link.View;
 using Brimerel.MethodEditor.Link.Views;
 
@@ -123,6 +125,12 @@ namespace Brimerel.MethodEditor.Framework.Editor
 			EditorUi ui = new EditorUi(m_toolbox, this);
 			m_ui = ui;
 			m_toolbox.SetEditorUi(ui);
+			// The switches were built before the user interface: they now take its time ranges, which
+			// the Gantt and the chromatogram share.
+			IRange visible, total;
+			m_toolbox.GetMethodTimeCoreRanges(out visible, out total);
+			foreach (IAxisPresenter axis in m_method.Leaves.OfType<IAxisPresenter>())
+				axis.Model = m_toolbox.CreateAxisModel(new Range(0M, 0M), new Range(0M, 0M), visible, total);
 			ui.SetParent(parentHandle);
 			ui.SetupInitialize(m_elements);
 			ui.SetupFinished(m_templates, m_tools);

@@ -413,6 +413,10 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls
             {
                 elements = EditorElements.Tunefile;
             }
+            else if (hosted is ChromatogramView)
+            {
+                elements = EditorElements.Chromatogram;
+            }
             else if (hosted is GlobalButtonBar && this.m_toolbox != null)
             {
                 elements = this.m_toolbox.InstrumentValues.Visible & GlobalListElements;

@@ -217,10 +217,9 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                 // formatted output.
                 builder.AppendFormat(culture, "{{\\b Element {0}}}\t\u000C\t\u000C\r\n", loop + 1);
                 builder.AppendFormat(culture, "At\t{0:F2}\tmin\n", Model.SwitchPoints[loop]);
-                // Switch points alternate the state starting from the first label, so odd elements
-                // go to Labels[1] and even ones back to Labels[0], e.g. Element 1 to Labels[1],
-                // Element 2 to Labels[0].
-                builder.AppendFormat(culture, "Switches to\t{0}\t\n", Labels[(loop + 1) % 2]);
+                // Switch points alternate the state starting from the start state, e.g. with a low
+                // start Element 1 goes to Labels[1] and Element 2 back to Labels[0].
+                builder.AppendFormat(culture, "Switches to\t{0}\t\n", Labels[(loop + (Model.StartInLow ? 1 : 0)) % 2]);
             }
         }
 
@@ -237,7 +236,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                 using (Toolbox.Chromeleon.Object(culture, builder, "Element", "Element " + (loop + 1).ToString(culture), (loop + 1).ToString(CultureInfo.InvariantCulture), indentionLevel))
                 {
                     Toolbox.Chromeleon.Property(culture, builder, "At", Model.SwitchPoints[loop], "min", "Switching time to a different state", "SwitchingTime", (loop + 1).ToString(CultureInfo.InvariantCulture), indentionLevel + 1);
-                    Toolbox.Chromeleon.Property(culture, builder, "Switches to", Labels[(loop + 1) % 2], null, "New state", "State", (loop + 1).ToString(CultureInfo.InvariantCulture), indentionLevel + 1);
+                    Toolbox.Chromeleon.Property(culture, builder, "Switches to", Labels[(loop + (Model.StartInLow ? 1 : 0)) % 2], null, "New state", "State", (loop + 1).ToString(CultureInfo.InvariantCulture), indentionLevel + 1);
                 }
             }
         }

@@ -245,10 +245,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
         builder.AppendFormat(culture, "{{\\b Element {0}}}\t\f\t\f\r\n",i+1);
         builder.AppendFormat(culture, "At\t{0:F2}\tmin\n",
                    Model.SwitchPoints[i]);
-        // Switch points alternate the state, starting after the start state. Element 1 (i = 0)
-        // switches to "ON", element 2 to "OFF", element 3 to "ON" again.
+        // Switch points alternate the state, starting after the start state. With an "OFF" start
+        // element 1 (i = 0) switches to "ON", element 2 to "OFF", element 3 to "ON" again.
         builder.AppendFormat(culture,
-                   "Switches to\t{0}\t\n", Labels[(i + 1) %
+                   "Switches to\t{0}\t\n", Labels[(i + (Model.StartInLow ? 1 : 0)) %
           2]);
       }
     }
@@ -295,7 +295,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
           Toolbox.Chromeleon.Property(culture, builder, "At",
                      Model.SwitchPoints[i], "min", "Switching time to a different state", "SwitchingTime", (i +1).ToString(CultureInfo.InvariantCulture), indentionLevel +	1);
           Toolbox.Chromeleon.Property(culture, builder,
-                     "Switches to", Labels[(i + 1) %	2], null, "New state",
+                     "Switches to", Labels[(i + (Model.StartInLow ? 1 : 0)) %	2], null, "New state",
             "State", (i + 1).ToString(CultureInfo.InvariantCulture),
                      indentionLevel	+ 1);
         }
@@ -401,7 +401,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
     protected override string[]	Labels
     {
       // A new two-item array on every call. Index 0 is the start state "OFF" and index 1 is "ON";
-      // the report code indexes it with (i + 1) % 2.
+      // the report code indexes it from the start state.
       get	{ return new	[]{"OFF", "ON"};	}
     }
     #endregion properties

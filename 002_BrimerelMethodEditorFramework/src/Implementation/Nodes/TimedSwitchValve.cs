@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Xml;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using Brimerel.MethodEditor.Link.Toolbox;
@@ -227,7 +228,20 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
       set
       {
         base.Id = value;
+        // The valve is the one of its ID, with that ID's name and element.
+        m_valveId = int.Parse(value, NumberFormatInfo.CurrentInfo);
+        m_name = "Divert Valve " + ((char)((byte)'A' + m_valveId)).ToString();
       }
+    }
+
+    /// <summary>
+    /// Every valve is read through the one registered for the type, so the read valve takes the ID it
+    /// was written with before the base asks whether the instrument serializes it.
+    /// </summary>
+    public override INode Deserialize(XmlNode node)
+    {
+      Id = Serializer.GetAttributes(node)["id"];
+      return base.Deserialize(node);
     }
     #endregion
   }
