@@ -2,11 +2,14 @@
 namespace Brimerel.MethodEditor.Link
 {
     /// <summary>
-    /// Replace swaps the whole table content; InsertOverwrite writes the rows at the current cell.
+    /// Replace puts the rows in: a single pasted cell goes into the current cell, anything else replaces
+    /// the whole table content.
     /// </summary>
     public enum CopyOperation
     {
         Replace,
-        InsertOverwrite
+
+        /// <summary>Replace under the name that the list view's import and paste use.</summary>
+        InsertOverwrite = Replace
     }
 }

@@ -23,7 +23,6 @@ namespace Brimerel.MethodEditor.Link
         Tooltip,
         Electronic,
         Technical,
-        UserDefined,
         toolTipText,
         headerText,
         imageText,
@@ -77,6 +76,7 @@ namespace Brimerel.MethodEditor.Link
         Nomenclature = Verbose,
         Addressing = Verbose,
         Action = Verbose,
-        Title = Verbose
+        Title = Verbose,
+        UserDefined = Verbose
     }
 }

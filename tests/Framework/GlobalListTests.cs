@@ -1,9 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Brimerel.MethodEditor.Exactive.TopN;
 using Brimerel.MethodEditor.Framework.Editor;
+using Brimerel.MethodEditor.Framework.Editor.Internal;
+using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presenter;
+using Brimerel.MethodEditor.Host;
 using Brimerel.MethodEditor.Link;
+using MethodEditor.Tests.Exactive;
 using Xunit;
 
 namespace MethodEditor.Tests.Framework
@@ -32,6 +37,66 @@ namespace MethodEditor.Tests.Framework
             {
                 File.Delete(file);
             }
+        }
+
+        /// <summary>
+        /// The editor of an instrument as the host builds it, without a user interface.
+        /// </summary>
+        internal static Editor NewEditor(string instrument)
+        {
+            SetupPreparationDelegate factories;
+            IInstrumentValues values = Program.Prepare(instrument, out factories);
+            var host = (EditorHost)new EditorProvider().CreateEditor(values);
+            host.Instantiate(factories);
+            return host.Editor;
+        }
+
+        /// <summary>
+        /// The list view's Import... menu and its paste hand the presenter InsertOverwrite.
+        /// </summary>
+        [Fact]
+        public void TheListViewsImportPutsTheFilesRowsIntoTheList()
+        {
+            var exclusion = NewEditor("Exactive").Method.Leaves.OfType<ExclusionListPresenter>().Single();
+            exclusion.CellValuePushed(0, TableField.Mass, 445.12m);
+            string file = Path.Combine(Path.GetTempPath(), "exclusion-" + System.Guid.NewGuid() + ".csv");
+            try
+            {
+                File.WriteAllText(file, "Value,Start\r\n500.1,1\r\n600.2,2\r\n");
+                Assert.True(exclusion.Import(file, new List<int>(), 0, TableField.Mass, CopyOperation.InsertOverwrite, null));
+                string warning;
+                Assert.Equal(2, exclusion.DataRows);
+                Assert.Equal(600.2m, exclusion.CellValueNeeded(1, TableField.Mass, out warning));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// An MSX group of the inclusion list with more masses than the TopN's MS² multiplexes is flagged.
+        /// </summary>
+        [Fact]
+        public void AnInclusionGroupLargerThanTheMsxCountOfTheTopNIsFlagged()
+        {
+            Editor editor = NewEditor("Exactive");
+            var fullscan = ExactiveTests.Add(editor, editor.Templates.Single(t => ((ITemplate)t.Node).Children[0] is TopN_Fullscan));
+            var msms = (TopN_MsMs)fullscan.Children.Single();
+            msms.MsxCount = 2;
+            var inclusion = editor.Method.Leaves.OfType<InclusionListPresenter>().Single();
+            for (int row = 0; row < 3; row++)
+            {
+                inclusion.CellValuePushed(row, TableField.Mass, 500m + row);
+                inclusion.CellValuePushed(row, TableField.MsxGroupId, 1);
+            }
+
+            string warning;
+            inclusion.CellValueNeeded(0, TableField.MsxGroupId, out warning);
+            Assert.NotNull(warning);
+            msms.MsxCount = 3;
+            inclusion.CellValueNeeded(0, TableField.MsxGroupId, out warning);
+            Assert.Null(warning);
         }
     }
 }

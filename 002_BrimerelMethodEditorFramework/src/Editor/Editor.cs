@@ -27,13 +27,17 @@ namespace Brimerel.MethodEditor.Framework.Editor
 		private IEditorImplementation m_ui;
 
 		/// <summary>
-		/// The factories get the toolbox once the method exists and before anything is linked into it, so
-		/// that the plug-ins' instrument values follow the method from its first segment on.
+		/// The segment is linked before the toolbox takes the method as its own, so that it pushes no settings
+		/// into instrument values that have no toolbox yet; then the factories get the toolbox, so that the
+		/// plug-ins' instrument values follow the segment's experiments and all that is linked after it.
 		/// </summary>
 		internal Editor(IInstrumentValues instrumentValues, SetupPreparationDelegate preparationDelegate, bool uiAvailable)
 		{
 			m_toolbox = new Toolbox(instrumentValues, uiAvailable);
 			m_method = new Method(m_toolbox);
+			Segment segment = new Segment(m_toolbox);
+			Register(segment);
+			m_toolbox.EstablishLink(m_method, segment);
 			m_toolbox.SetMethod(m_method);
 			Register(m_method);
 			List<IFactory> factories = new List<IFactory>();
@@ -49,9 +53,6 @@ namespace Brimerel.MethodEditor.Framework.Editor
 					}
 				}
 			}
-			Segment segment = new Segment(m_toolbox);
-			Register(segment);
-			m_toolbox.EstablishLink(m_method, segment);
 
 			// A timed switch whose device the instrument doesn't name gets no presenter, and its view stays hidden.
 			InstanceData data = m_toolbox.InstanceData;

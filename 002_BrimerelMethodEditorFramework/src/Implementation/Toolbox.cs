@@ -74,7 +74,6 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 			m_paintToolbox = new PaintToolbox(this);
 			m_instanceData = new InstanceData(instrumentValues);
 			m_serializeToolbox = new SerializeToolbox(this);
-			m_selectionList = m_scanEventSelectionList;
 		}
 
 		#region Setup
@@ -387,7 +386,8 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 
 		/// <summary>
 		/// Removes the node from the lists of its compound master and its parent and clears both
-		/// links.
+		/// links. The parent link is cleared after the node left the list, so that the segment's
+		/// audit baseline clones a removed experiment while it is still in the method, with its Guid.
 		/// </summary>
 		private static void Unlink(INode node)
 		{
@@ -402,7 +402,6 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 			IActivityNode parent = node.Parent;
 			if (parent == null)
 				return;
-			node.Parent = null;
 			IAction parentAction = parent as IAction;
 			if (action != null && parentAction != null)
 				parentAction.Children.Remove(action);
@@ -410,6 +409,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 				parent.Children.Remove((IActivityNode)node);
 			else
 				parent.Leaves.Remove(node);
+			node.Parent = null;
 		}
 
 		#endregion
