@@ -185,7 +185,7 @@ namespace Brimerel.MethodEditor.MindTheGap
 
     public override string InstrumentNameUi
     {
-      get { return SpecificInstrument.GetName(InstrumentProperties.InstrumentType); }
+      get { return InstrumentName; }
     }
 
     /// <summary>

@@ -67,8 +67,8 @@ namespace Brimerel.MethodEditor.Framework.Editor
 			Add(EditorElements.NeutralLoss, new FrameworkElement<NeutralLossListPresenter, ITableView>(new NeutralLossListPresenter(m_toolbox, data), null));
 			Add(EditorElements.TagMasses, new FrameworkElement<TagsListPresenter, ITableView>(new TagsListPresenter(m_toolbox, data), null));
 
-			// The factories' nodes are sorted into templates and tools; every node becomes a type that the
-			// serializer knows.
+			// The factories' nodes are sorted into templates and the tools that are visible; every node,
+			// a hidden one too, becomes a type that the serializer knows.
 			foreach (IFactory factory in factories)
 			{
 				foreach (INodeInfo info in factory.GetNodes())
@@ -78,7 +78,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
 					{
 						m_templates.Add(info);
 					}
-					else
+					else if (info.Visible)
 					{
 						m_tools.Add(info);
 					}

@@ -182,8 +182,9 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             m_node.AppendChild(output); // so we can save children as siblings
             Serializer.AttachAttributes(m_doc, output, mine);
             // This check runs after the id check, so even a method, template or segment that has
-            // an id still nests its own descendants.
-            if (inode is IMethod || inode is ITemplate || inode is ISegment)
+            // an id still nests its own descendants; so does a node that is the document's root,
+            // which can have no siblings.
+            if (inode is IMethod || inode is ITemplate || inode is ISegment || m_node is XmlDocument)
                 isFlat = false; // Method is always standalone; Template[null] doesn't appear alone; Segment is standalone in a Template only.
             IActivityNode activity = inode as IActivityNode;
             if (activity != null)

@@ -359,7 +359,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 					return false;
 				Unlink(child);
 				action.CompoundMaster = master;
-				master.CompoundChildren.Add(action);
+				// The parent's events wait until the list change is over, so that no handler lays
+				// out or selects the child while the list is still changing.
+				using (parent.GetDelayedUpdate())
+					master.CompoundChildren.Add(action);
 				return true;
 			}
 
@@ -368,12 +371,15 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 				return false;
 			Unlink(child);
 			child.Parent = parent;
-			if (action != null && parentAction != null)
-				parentAction.Children.Add(action);
-			else if (child is IActivityNode)
-				parent.Children.Add((IActivityNode)child);
-			else
-				parent.Leaves.Add(child);
+			using (parent.GetDelayedUpdate())
+			{
+				if (action != null && parentAction != null)
+					parentAction.Children.Add(action);
+				else if (child is IActivityNode)
+					parent.Children.Add((IActivityNode)child);
+				else
+					parent.Leaves.Add(child);
+			}
 			return true;
 		}
 

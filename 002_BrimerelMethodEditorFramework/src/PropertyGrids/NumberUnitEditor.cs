@@ -442,9 +442,9 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids {
 
             if (decimal.TryParse(numberText, System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite | System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowThousands | System.Globalization.NumberStyles.AllowExponent, culture, out number)) {
                 if (factor != null) {
-                    // The typed value is in the translated unit, and dividing gives the
-                    // definition's unit. For example, with factor 1000, "2500" gives 2.5.
-                    number = number / factor.Value;
+                    // The typed value is in the translated unit, and multiplying gives the
+                    // definition's unit. For example, with factor 1000, "2.5" gives 2500.
+                    number = number * factor.Value;
                 }
                 unitName = definition2.Name;
                 // Clamping happens before rounding. With Maximum 10 and FractionalDigits 1, 12.34
