@@ -107,6 +107,8 @@ namespace MethodEditor.Tests.Host
             Editor second;
             NewEditor("Deukalion", out second).Load(storage);
             Assert.Equal(WithoutStamps(storage.Text("Data")), WithoutStamps(ExactiveTests.Xml(second, second.Method)));
+            host.Load(storage);
+            Assert.Equal(WithoutStamps(storage.Text("Data")), WithoutStamps(ExactiveTests.Xml(editor, editor.Method)));
 
             Editor other;
             IMethodEditor otherHost = NewEditor("Exactive", out other);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Framework.Translator;
@@ -49,7 +50,13 @@ namespace Brimerel.MethodEditor.Framework.Editor
 		public void Load(object storage)
 		{
 			byte[] data = Encoding.Unicode.GetBytes(MethodFile.Read((VI.IStorage)storage));
-			Serializer.Deserialize(data, Editor.Toolbox).CopyTo(Editor.Method);
+			INode read = Serializer.Deserialize(data, Editor.Toolbox);
+			// The segment's copy adds the read experiments to those it holds, so the editor's go first.
+			foreach (IAction experiment in Editor.Method.Children[0].Children.ToArray())
+			{
+				Editor.Toolbox.Destroy(experiment);
+			}
+			read.CopyTo(Editor.Method);
 			TakeSavePoint();
 		}
 
