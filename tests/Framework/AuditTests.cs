@@ -4,6 +4,7 @@ using Brimerel.MethodEditor.Framework.Editor;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using MethodEditor.Tests.Exactive;
+using MethodEditor.Tests.Host;
 using Xunit;
 
 namespace MethodEditor.Tests.Framework
@@ -16,7 +17,7 @@ namespace MethodEditor.Tests.Framework
         [Fact]
         public void TheAuditNamesTheAddedAndTheDeletedExperiment()
         {
-            Editor editor = GlobalListTests.NewEditor("Exactive");
+            Editor editor = HostTests.NewHost("Exactive").Editor;
             var items = new List<Cfr21Entry>();
             editor.Method.GetStorageState(Cfr21Entry.Type.Changed, items, Cfr21Entry.Type.Changed);
             IAction experiment = ExactiveTests.Add(editor, editor.Templates[0]);

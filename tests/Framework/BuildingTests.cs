@@ -27,25 +27,8 @@ namespace MethodEditor.Tests.Framework
             return new Editor(values, factories, true);
         }
 
-        /// <summary>
-        /// Runs in an application domain of its own: once EditorUi has failed to load under Mono (the start's test
-        /// does that), EditorSketch, which holds one, fails to load too in the same domain.
-        /// </summary>
         [Fact]
         public void AnExperimentPlacedInTheSketchStaysAliveAndSelected()
-        {
-            AppDomain domain = AppDomain.CreateDomain("sketch", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(PlaceEachTemplateInTheSketch);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        private static void PlaceEachTemplateInTheSketch()
         {
             Editor editor = NewEditor("Exactive");
             using (var sketch = new EditorSketch())

@@ -3,12 +3,10 @@ using System.IO;
 using System.Linq;
 using Brimerel.MethodEditor.Exactive.TopN;
 using Brimerel.MethodEditor.Framework.Editor;
-using Brimerel.MethodEditor.Framework.Editor.Internal;
-using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presenter;
-using Brimerel.MethodEditor.Host;
 using Brimerel.MethodEditor.Link;
 using MethodEditor.Tests.Exactive;
+using MethodEditor.Tests.Host;
 using Xunit;
 
 namespace MethodEditor.Tests.Framework
@@ -40,24 +38,12 @@ namespace MethodEditor.Tests.Framework
         }
 
         /// <summary>
-        /// The editor of an instrument as the host builds it, without a user interface.
-        /// </summary>
-        internal static Editor NewEditor(string instrument)
-        {
-            SetupPreparationDelegate factories;
-            IInstrumentValues values = Program.Prepare(instrument, out factories);
-            var host = (EditorHost)new EditorProvider().CreateEditor(values);
-            host.Instantiate(factories);
-            return host.Editor;
-        }
-
-        /// <summary>
         /// The list view's Import... menu and its paste hand the presenter InsertOverwrite.
         /// </summary>
         [Fact]
         public void TheListViewsImportPutsTheFilesRowsIntoTheList()
         {
-            var exclusion = NewEditor("Exactive").Method.Leaves.OfType<ExclusionListPresenter>().Single();
+            var exclusion = HostTests.NewHost("Exactive").Editor.Method.Leaves.OfType<ExclusionListPresenter>().Single();
             exclusion.CellValuePushed(0, TableField.Mass, 445.12m);
             string file = Path.Combine(Path.GetTempPath(), "exclusion-" + System.Guid.NewGuid() + ".csv");
             try
@@ -80,7 +66,7 @@ namespace MethodEditor.Tests.Framework
         [Fact]
         public void AnInclusionGroupLargerThanTheMsxCountOfTheTopNIsFlagged()
         {
-            Editor editor = NewEditor("Exactive");
+            Editor editor = HostTests.NewHost("Exactive").Editor;
             var fullscan = ExactiveTests.Add(editor, editor.Templates.Single(t => ((ITemplate)t.Node).Children[0] is TopN_Fullscan));
             var msms = (TopN_MsMs)fullscan.Children.Single();
             msms.MsxCount = 2;

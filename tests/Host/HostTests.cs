@@ -14,8 +14,36 @@ namespace MethodEditor.Tests.Host
 {
     public class HostTests
     {
+        /// <summary>
+        /// The editor of the instrument as the start builds it, without a user interface.
+        /// </summary>
+        internal static EditorHost NewHost(string instrument)
+        {
+            SetupPreparationDelegate factories;
+            var host = (EditorHost)new EditorProvider().CreateEditor(Program.Prepare(instrument, out factories));
+            host.Instantiate(factories);
+            return host;
+        }
+
+        /// <summary>
+        /// Runs in an application domain of its own: once EditorUi has failed to load under Mono, the classes that hold
+        /// one (EditorSketch, PropertyContainer) fail to load too in the same domain, and other tests use them.
+        /// </summary>
         [Fact]
         public void TheHostOpensTheEditorOfEachInstrumentUpToItsUserInterface()
+        {
+            AppDomain domain = AppDomain.CreateDomain("editor window", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(OpenTheEditorOfEachInstrument);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void OpenTheEditorOfEachInstrument()
         {
             foreach (var instrument in new[] { Tuple.Create("Exactive", 4), Tuple.Create("Deukalion", 9), Tuple.Create("ExactiveGC", 2) })
             {
@@ -50,11 +78,8 @@ namespace MethodEditor.Tests.Host
         [InlineData("ExactiveGC", EditorElements.InclusionList, false)]
         public void TheEditorOfEachInstrumentShowsItsPanesAndKeepsTheListsAndSwitchesItsExperimentsRead(string instrument, EditorElements lists, bool tuneFiles)
         {
-            SetupPreparationDelegate factories;
-            IInstrumentValues values = Program.Prepare(instrument, out factories);
-            var host = (EditorHost)new EditorProvider().CreateEditor(values);
-            host.Instantiate(factories);
-            Editor editor = host.Editor;
+            Editor editor = NewHost(instrument).Editor;
+            IInstrumentValues values = editor.Toolbox.InstrumentValues;
             const EditorElements panes = EditorElements.Summary | EditorElements.Method | EditorElements.Events | EditorElements.ExperimentsList
                 | EditorElements.NodeSketch | EditorElements.Palette | EditorElements.Templates;
             Assert.Equal(panes, values.Visible & panes);

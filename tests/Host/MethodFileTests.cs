@@ -7,9 +7,7 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Text;
 using System.Text.RegularExpressions;
 using Brimerel.MethodEditor.Framework.Editor;
-using Brimerel.MethodEditor.Framework.Implementation;
 using Brimerel.MethodEditor.Framework.Implementation.Nodes;
-using Brimerel.MethodEditor.Host;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;
 using MethodEditor.Tests.Exactive;
@@ -78,9 +76,7 @@ namespace MethodEditor.Tests.Host
 
         private static IMethodEditor NewEditor(string instrument, out Editor editor)
         {
-            SetupPreparationDelegate factories;
-            var host = (EditorHost)new EditorProvider().CreateEditor(Program.Prepare(instrument, out factories));
-            host.Instantiate(factories);
+            EditorHost host = HostTests.NewHost(instrument);
             editor = host.Editor;
             return host;
         }
