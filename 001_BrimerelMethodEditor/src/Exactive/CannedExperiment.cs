@@ -77,9 +77,8 @@ namespace Brimerel.MethodEditor.Exactive
 		/// <override/>
 		public void PaintTextForAdapter(Graphics g, IArea inner, decimal scale)
 		{
-			// Because PaintText is overridden to do nothing here, this call draws nothing unless a
-			// subclass overrides PaintText.
-			PaintText(g, inner, scale);
+			// PaintText is overridden to do nothing here, so this call goes to the base painting.
+			base.PaintText(g, inner, scale);
 		}
 
 		/// <override/>
