@@ -862,7 +862,8 @@ namespace Brimerel.MethodEditor.Generic
                 f = new NumberFormatter(formattingContainer, propertyName, m_toolbox);
                 if (!f.IsValid)
                     return "";
-                m_numberFormatter[key] = f;
+                if (f.IsNumeric || f.IsNumericSelection)
+                    m_numberFormatter[key] = f;
             }
 
             // This uses the number formatter cache, so an enum or converter property without
