@@ -331,9 +331,10 @@ namespace Brimerel.MethodEditor.Framework.Editor
         Decimal scale = Math.Min(scaleX, scaleY);
 
         Area area = new Area(0, 0, w, h);
-        // The area is offset by the slack left on the axis whose scale was not used. This keeps
-        // the icon placed when the bitmap's aspect differs from the double-wide item shape.
-        area.Move((scaleX - scale) * w * 2, (scaleY - scale) * h * 2);
+        // The area is offset by half the slack left on the axis whose scale was not used, in the
+        // unscaled units that the painter scales. This keeps the icon centred when the bitmap's
+        // aspect differs from the double-wide item shape.
+        area.Move((scaleX - scale) * w / (2 * scale), (scaleY - scale) * h / (2 * scale));
 
         node.Painter.PaintIcon(g, node, area, Toolbox.CreateVisualState(null), scale);
       }
