@@ -744,6 +744,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
          do
             {
             this.m_performingLayout = true;
+            this.m_layoutAgain = false;
             Toolbox tb = this.Toolbox;
             if(tb != null)
                {
