@@ -886,7 +886,7 @@ namespace Brimerel.MethodEditor.Framework.Editor {
 					// The output is applied only when the event comes from a worker thread. A
 					// completion raised on the UI thread leaves the text unchanged.
 					if (RichTextBoxSummary.InvokeRequired) {
-						RichTextBoxSummary.Invoke(new Action<IDataProcessorState>((arg) => {
+						RichTextBoxSummary.BeginInvoke(new Action<IDataProcessorState>((arg) => {
 							ApplySummary(arg);
 						}), state);
 					}
