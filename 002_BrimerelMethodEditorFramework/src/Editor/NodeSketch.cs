@@ -82,6 +82,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
                 }
 
                 m_hoveredItem = null;
+                if (m_method != null) m_method.LayoutNeeded -= Method_LayoutNeeded;
                 m_method = null;
                 m_toolbox = null;
             }
