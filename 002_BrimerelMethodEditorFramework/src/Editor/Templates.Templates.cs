@@ -511,8 +511,10 @@ namespace Brimerel.MethodEditor.Framework.Editor
 					// template looking unsaved and it is picked up again on the next WriteNodes.
 					template.Filename = name;
 				}
-				catch
+				catch (Exception ex)
 				{
+					MessageBox.Show(this, "Could not save the " + m_template + " to " + name + ":\n" + ex.Message,
+						"Error saving " + m_template, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
 		}
