@@ -442,7 +442,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
                 String keyName = grp.Tag == null ? "" : grp.Tag.ToString();
                 // The two designer groups have no Tag, so they are never matched by name and never
                 // count as sort positions. Only dynamic folder groups are compared.
-                if ( String.Empty == keyName )
+                if ( null == grp.Tag )
                 {
                     continue;
                 }
