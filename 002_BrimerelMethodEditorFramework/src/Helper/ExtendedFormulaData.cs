@@ -373,7 +373,7 @@ namespace Brimerel.MethodEditor.Framework.Helper
 
                 // After expansion every field has already been asked once, so anything not in the
                 // cache is absent.
-                if (m_expanded)
+                if (m_expanded || m_missing.Contains(key))
                 {
                     return false;
                 }
@@ -388,9 +388,9 @@ namespace Brimerel.MethodEditor.Framework.Helper
                     m_all[key] = value;
                     return true;
                 }
-                // A miss is stored as a null entry so the parent is not asked again for that
+                // A miss is recorded separately so the parent is not asked again for that
                 // field.
-                m_all[key] = null;
+                m_missing.Add(key);
                 return false;
             }
 
@@ -523,6 +523,7 @@ namespace Brimerel.MethodEditor.Framework.Helper
             }
 
             private Dictionary<TableField, ICellData> m_all;
+            private HashSet<TableField> m_missing = new HashSet<TableField>();
             private bool m_expanded;
             private ExtendedFormulaData m_parent;
         }
