@@ -34,9 +34,9 @@ namespace Brimerel.MethodEditor.Framework.Helper
 
 			// LPARAM
 			long LongParam = (long)m.LParam;
-			// Both coordinates are read as unsigned 16-bit values, so negative screen positions on
-			// a multi-monitor setup come out as large positive numbers.
-			Point pt = new Point((int) ((uint) LongParam & 0xFFFF), (int) (((uint) LongParam >> 16) & 0xFFFF));
+			// Both coordinates are read as signed 16-bit values, so negative screen positions on
+			// a multi-monitor setup are kept.
+			Point pt = new Point(unchecked((short) (LongParam & 0xFFFF)), unchecked((short) ((LongParam >> 16) & 0xFFFF)));
  	
 			// PointToClient
 			pt = ctl.PointToClient(pt);
