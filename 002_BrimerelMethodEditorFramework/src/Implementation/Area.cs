@@ -574,7 +574,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 
 		public Rect ToRect()
 		{
-			return new Rect( (double)this.X, (double)this.Y, (double)this.Width, (double)this.Height );
+			return new Rect( (double)this.Left, (double)this.Top, (double)( this.Right - this.Left ), (double)( this.Bottom - this.Top ) );
 		}
 
 		public override string ToString()
@@ -640,7 +640,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 
 		static public implicit operator Rect( Area area )
 		{
-			return new Rect( (double)area.X, (double)area.Y, (double)area.Width, (double)area.Height );
+			return new Rect( (double)area.Left, (double)area.Top, (double)( area.Right - area.Left ), (double)( area.Bottom - area.Top ) );
 		}
 		#endregion
 
