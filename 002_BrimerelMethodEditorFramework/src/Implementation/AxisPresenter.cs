@@ -89,9 +89,9 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 		{
 			if (this.View != null)
 			{
-				// The horizontal sketch range is passed in both sketch slots, so verticalSketch is
-				// never handed to the view.
-				this.View.GetUsedGuiArea(horizontalSketch, horizontalSketch, horizontalZoomArea, verticalZoomArea);
+				// Each sketch range is passed in its own slot, so verticalSketch is handed to the
+				// view as the vertical sketch.
+				this.View.GetUsedGuiArea(horizontalSketch, verticalSketch, horizontalZoomArea, verticalZoomArea);
 			}
 		}
 
