@@ -115,7 +115,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
                 if( m_delayCount == 0 )
                 {
                     // Pending events fire in dictionary order, not in the order they were raised.
-                    foreach( DelayedEvent de in m_cluster.Events )
+                    foreach( DelayedEvent de in new List<DelayedEvent>(m_cluster.Events) )
                         if( de.Delayed )
                             de.Fire(m_owner);
                 }
