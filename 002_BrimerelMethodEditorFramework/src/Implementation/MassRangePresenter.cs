@@ -64,10 +64,9 @@ namespace Brimerel.MethodEditor.Framework.Implementation
              empty == null ? null : new Link.PropertyGrids.IRangeReplacement[] 
              { new RangeReplacement(empty, StringComparison.CurrentCultureIgnoreCase, 0, minimumDistance, true) }, null, 0, 1)
     {
-      // Both ends start at the ratio and the CenterWidth check widens them. A minimum of zero
-      // throws DivideByZeroException.
-      decimal low = maximum / minimum;
-      decimal high = maximum / minimum;
+      // Both ends start at the limits and the CenterWidth check narrows them to the allowed span.
+      decimal low = minimum;
+      decimal high = maximum;
       Check(ref low, ref high, Link.PropertyGrids.RangeEditBox.CenterWidth);
       this.LowCore = low;
       this.HighCore = high;
@@ -220,10 +219,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation
         case Link.PropertyGrids.RangeEditBox.High:
           high = Adjust(high, Link.PropertyGrids.RangeEditBox.High);
           {
-            // Lowest low the ratio allows. For example, high 1001, factor 3, no decimals and
-            // MinimumDistance 1: 333.67 rounds to 334, 1002 > 1001, so the floor becomes 335.
+            // Lowest low the ratio allows. For example, high 1000, factor 3, no decimals and
+            // MinimumDistance 1: 333.33 rounds to 333, 999 < 1000, so the floor becomes 334.
             decimal min = Math.Round(high / SpanFactor, FractionalDigits);
-            if (min * SpanFactor > high)
+            if (min * SpanFactor < high)
               min += MinimumDistance;
             if (low < min)
               low = min;
@@ -335,7 +334,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
               {
                 high = Adjust(newHigh, Link.PropertyGrids.RangeEditBox.High);
                 decimal min2 = Math.Round(high / SpanFactor, FractionalDigits);
-                if (min2 < min2 / SpanFactor)
+                if (min2 * SpanFactor < high)
                   min2 += MinimumDistance;
                 low = Adjust(Math.Max(min2, high - min), Link.PropertyGrids.RangeEditBox.Low);
               }
