@@ -207,7 +207,7 @@ using System.Threading;
                 StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone();
                 try
                 {
-                    format.FormatFlags &= StringFormatFlags.NoWrap;
+                    format.FormatFlags |= StringFormatFlags.NoWrap;
                     outcome = g.MeasureString(text, font, layoutArea.ToSizeF(), format, out charactersWithin, out linesFilled);
                     // Text must not be null. The text fits only when every character was placed
                     // inside the layout area.
@@ -289,7 +289,7 @@ using System.Threading;
                     {
                         format.Alignment = halign;
                         format.LineAlignment = valign;
-                        format.FormatFlags &= StringFormatFlags.NoWrap;
+                        format.FormatFlags |= StringFormatFlags.NoWrap;
                         // The caller's text and compositing settings are saved here and restored
                         // after drawing.
                         TextRenderingHint hint = g.TextRenderingHint;
