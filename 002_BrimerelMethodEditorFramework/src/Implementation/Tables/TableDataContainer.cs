@@ -1142,13 +1142,17 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Tables
 
         internal override TableColumnInfo Clone()
         {
-            return new TableFragmentationEnergyColumnInfo(Visible, Required, Name, Unit, Header, Tooltip, AcceptedHeaderNames, CoreIndex, VisibleIndex, Converter)
+            var clone = new TableFragmentationEnergyColumnInfo(Visible, Required, Name, Unit, Header, Tooltip, AcceptedHeaderNames, CoreIndex, VisibleIndex, Converter)
             {
                 FractionalDigits = FractionalDigits,
                 DefaultMode = DefaultMode,
-                HtmlNumericFormatSpecifier = HtmlNumericFormatSpecifier,
-                Toolbox = Toolbox
+                HtmlNumericFormatSpecifier = HtmlNumericFormatSpecifier
             };
+            if (Toolbox != null)
+            {
+                clone.Toolbox = Toolbox;
+            }
+            return clone;
         }
 
         public override string GetPiece(CultureInfo culture, ICellData item, ITableColumnHeaderInfo subColumn)
