@@ -90,6 +90,9 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             // The dictionary uses the default case-sensitive comparer, while uniqueness above was
             // checked ignoring case. Lookups must therefore match the exact spelling of a name.
             this.InternalTranslations = Translations.ToDictionary(n => n.Name);
+            int? dummy;
+            bool dummyEng;
+            this.ResolvedFormat = NumericTypeConverter.GetFormat(this.Format, this.FractionalDigits, out dummy, out dummyEng);
             this.Delimiter = delimiter;
             this.IsUnitPrefix = isUnitPrefix;
             this.UppercaseUnit = uppercaseUnit;
