@@ -151,6 +151,10 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
 		protected override void OnDrawItem(DrawItemEventArgs e)
 		{
 			e.DrawBackground();
+			if (e.Index < 0)
+			{
+				return;
+			}
 
 			string item = Items[e.Index].ToString()!;
 			if (m_useCompatibleTextRendering)
