@@ -238,7 +238,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids {
                             if (node.Definition != null) {
                                 definition = node.Definition;
                                 factor = node.Factor;
-                                numberText = input.Substring(0, i);
+                                numberText = input.Substring(0, i + 1);
                                 return true;
                             }
                             break;
@@ -390,6 +390,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids {
             if (!info.TryParse(input, out numberText, out factor, out definition2)) {
                 // The fallback unit comes from the presenter, or from the edited property's
                 // current value when the grid supplies one. So "5" keeps the unit already shown.
+                numberText = input;
                 var unitRead = NumberWithUnit.Unit;
                 // Make the default behaviour: Reading a value without a unit, resolves in the same unit as the main control.
                 if (context != null && context.PropertyDescriptor != null) {
