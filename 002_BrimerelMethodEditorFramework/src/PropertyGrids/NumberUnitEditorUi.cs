@@ -118,11 +118,11 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
 			m_canceled = cancelKey && result;
 
 			// store the current value as default, it is the choice we did.
-			if (enterKey)
+			if (enterKey && !m_radioButtons.Any(rb => rb.Visible && rb.Checked))
 			{
-				// Enter writes the box value and the selected unit to both data objects and puts
-				// it first in the defaults.
-				UpdateDefault(NumericUpDownWithCancelNumber.Value, m_data.Unit, true);
+				// Unless a preset is checked, Enter writes the box value and the selected unit to
+				// both data objects and puts it first in the defaults.
+				UpdateDefault(NumericUpDownWithCancelNumber.Value, ComboBoxUnit.SelectedItem.ToString(), true);
 			}
 
 			return result;
@@ -568,6 +568,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
 			else if (focusedControl != null)
 			{
 				AutoSwitchToNumeric();
+				focusedControl.Select();
 			}
 
 			return true;
@@ -587,6 +588,11 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
 
 		private void NumericEdit_GotFocus(object sender, EventArgs e)
 		{
+			if (m_updating != 0)
+			{
+				return;
+			}
+
 			if (RadioButtonNumber.Visible)
 			{
 				RadioButtonNumber.Checked = true;
@@ -760,9 +766,9 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
 
 		private void RadioButtonNumber_CheckedChanged(object sender, EventArgs e)
 		{
-			// This handler is not gated by m_updating, so checking RadioButtonNumber from code
-			// also commits the box value.
-			if (RadioButtonNumber.Checked)
+			// This handler is gated by m_updating, so checking RadioButtonNumber from code does
+			// not commit the box value.
+			if (m_updating == 0 && RadioButtonNumber.Checked)
 			{
 				string unit = ComboBoxUnit.SelectedItem.ToString();
 				UpdateDefault(NumericUpDownWithCancelNumber.Value, unit, true);
