@@ -146,7 +146,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
         /// Validates the current content of the editing line.
         /// Exponential formats are parsed here, other formats are checked for infinity support.
         /// </summary>
-        /// <exception cref="FormatException">thrown if input format is incorrect.</exception>
+        /// <remarks>Text that cannot be parsed is discarded and the current value is kept.</remarks>
         private void ParseExponentialEditText()
         {
             if (m_exponentialDigits.HasValue)
@@ -174,7 +174,9 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
                 if (!decimal.TryParse(Text, NumberStyles.Float,
                     NumberFormatInfo.CurrentInfo, out value))
                 {
-                    throw new FormatException("Input string was not in a correct format.");
+                    // Unparsable text is dropped, so the last valid value is shown again.
+                    UserEdit = false;
+                    return;
                 }
                 // Out-of-range input is clamped rather than rejected, e.g. Maximum 100 and input
                 // "1e3" give 100.
@@ -239,7 +241,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
 
         public override void UpButton()
 		{
-            // Typed text is parsed first so the step starts from it; a FormatException propagates.
+            // Typed text is parsed first so the step starts from it; unparsable text is discarded.
             if (UserEdit)
             {
                 ParseExponentialEditText();
@@ -317,8 +319,8 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
 
 		protected override void ValidateEditText()
 		{
-            // Parses the typed text and then reformats it; a FormatException from parsing
-            // propagates.
+            // Parses the typed text and then reformats it; unparsable text reverts to the
+            // current value.
             ParseExponentialEditText();
             UpdateEditText();
         }
