@@ -253,7 +253,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
       if ( hasInner )
       {
         if ( hasOuter )
-          AssignCategory( inners, ref insertDepth, "Outer " + m_elementName + " ", ref lastValue );
+          AssignCategory( inners, ref insertDepth, "Inner " + m_elementName + " ", ref lastValue );
         else
           AssignCategory( inners, ref insertDepth, m_elementNameUpper + " ", ref lastValue );
       }
@@ -261,7 +261,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
       if ( hasOuter )
       {
         if ( hasInner )
-          AssignCategory( outers, ref insertDepth, "Inner " + m_elementName + " ", ref lastValue );
+          AssignCategory( outers, ref insertDepth, "Outer " + m_elementName + " ", ref lastValue );
         else
           AssignCategory( outers, ref insertDepth, m_elementNameUpper + " ", ref lastValue );
       }
