@@ -895,8 +895,8 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
             if (!m_hasDefaultValue && !m_hasActiveDefaultValue)
                 return false;
 
-            // This reports whether the current value already equals the default.
-            return ActiveDefaultValue.Equals(GetValue(component));
+            // A reset is possible only while the current value differs from the default.
+            return !object.Equals(ActiveDefaultValue, GetValue(component));
         }
 
         public override Type ComponentType
@@ -1118,7 +1118,8 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
                 {
                     // When a debugger is attached it stops here; otherwise the child is skipped
                     // without its value.
-                    Debugger.Break();
+                    if (Debugger.IsAttached)
+                        Debugger.Break();
                     // That's bad
                     continue;
                 }
