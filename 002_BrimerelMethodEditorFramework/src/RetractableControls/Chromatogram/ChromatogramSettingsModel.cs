@@ -188,7 +188,15 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram
 			bool rfChanging = !EqualRawfile(previous);
 			bool changing = !EqualValues(previous);
 
-			m_loader = new RawfileLoader(previous.Rawfile);
+			if (rfChanging)
+			{
+				RawfileLoader oldLoader = m_loader;
+				m_loader = new RawfileLoader(previous.Rawfile);
+				if (oldLoader != null)
+				{
+					oldLoader.Dispose();
+				}
+			}
 			m_filterString = previous.m_filterString;
 			m_trace = previous.m_trace;
 			m_neutralFragmentMass = previous.m_neutralFragmentMass;
@@ -218,7 +226,12 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram
 				}
 				if (changing)
 				{
+					RawfileLoader oldLoader = m_loader;
 					m_loader = new RawfileLoader(v);
+					if (oldLoader != null)
+					{
+						oldLoader.Dispose();
+					}
 				}
 				FireRawfileChanged(changing);
 			}
