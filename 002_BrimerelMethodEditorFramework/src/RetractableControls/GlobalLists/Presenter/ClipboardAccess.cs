@@ -74,12 +74,12 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presen
 
                 // The plain text formats fall back in order: Text is read only when UnicodeText is
                 // missing, StringFormat only when both are missing.
-                if (!m_formatData.ContainsKey(DataFormats.UnicodeText))
+                if (!m_formatData.ContainsKey(DataFormats.UnicodeText) || m_formatData[DataFormats.UnicodeText] == null)
                 {
                     Data = this.GetTabbedData(ido, DataFormats.Text, System.Globalization.CultureInfo.CurrentCulture);
                     Data = this.BetterOf(Data, GetTabbedData(ido, DataFormats.Text, System.Globalization.CultureInfo.InvariantCulture));
 
-                    if (!m_formatData.ContainsKey(DataFormats.Text))
+                    if (!m_formatData.ContainsKey(DataFormats.Text) || m_formatData[DataFormats.Text] == null)
                     {
                         Data = this.GetTabbedData(ido, DataFormats.StringFormat, System.Globalization.CultureInfo.CurrentCulture);
                         Data = this.BetterOf(Data, GetTabbedData(ido, DataFormats.StringFormat, System.Globalization.CultureInfo.InvariantCulture));
@@ -100,21 +100,21 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presen
 
                 if (Data != null && (Data.VaryingTokens || Data.Quality <= Data.DataSize.Height || Data.DataSize.Width == 1) && string.IsNullOrEmpty(csvData))
                 {
-                    if (m_formatData.ContainsKey(DataFormats.UnicodeText))
+                    if (m_formatData.ContainsKey(DataFormats.UnicodeText) && m_formatData[DataFormats.UnicodeText] != null)
                     {
                         result = this.GetCsvData(ido, DataFormats.UnicodeText, System.Globalization.CultureInfo.CurrentCulture);
                         result = this.BetterOf(result, GetCsvData(ido, DataFormats.UnicodeText, System.Globalization.CultureInfo.InvariantCulture));
 
                         Data = this.BetterOf(Data, result);
                     }
-                    else if (m_formatData.ContainsKey(DataFormats.Text))
+                    else if (m_formatData.ContainsKey(DataFormats.Text) && m_formatData[DataFormats.Text] != null)
                     {
                         result = this.GetCsvData(ido, DataFormats.Text, System.Globalization.CultureInfo.CurrentCulture);
                         result = this.BetterOf(result, GetCsvData(ido, DataFormats.Text, System.Globalization.CultureInfo.InvariantCulture));
 
                         Data = this.BetterOf(Data, result);
                     }
-                    else if (m_formatData.ContainsKey(DataFormats.StringFormat))
+                    else if (m_formatData.ContainsKey(DataFormats.StringFormat) && m_formatData[DataFormats.StringFormat] != null)
                     {
                         result = this.GetCsvData(ido, DataFormats.StringFormat, System.Globalization.CultureInfo.CurrentCulture);
                         result = this.BetterOf(result, GetCsvData(ido, DataFormats.StringFormat, System.Globalization.CultureInfo.InvariantCulture));
@@ -406,7 +406,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presen
             varyingLineTokens = false;
             int maxLength = -1;
             string strDelim = new string(delim, 1);
-            // Between rows a stray delimiter or newline is skipped.
+            // White space other than the delimiter and the newline is skipped; those two end a field.
             string rowEnd = new string(new char[]{delim, '\n' });
 
             ranIntoMaximum = false;
@@ -521,7 +521,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presen
                             }
                             rows.Add(columns.ToArray());
                             columns.Clear();
-                            // Leading delimiters at the start of the next row are skipped.
+                            // White space other than the delimiter is skipped at the start of the next row.
                             stream.JumpOverWhite(strDelim);
                         }
                         else
