@@ -2168,6 +2168,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                     {
                         throw new FormatException( "Column " + column.Header + ": value " + value + " is not valid." );
                     }
+                    return true;
                 }
                 else
                 {
