@@ -615,8 +615,8 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Views
     public void Invalidate( int startingRow, int endingRow )
     {
       int fromRow = 0;
-      // When editable, the upper bound includes the extra new row.
-      int toRow = RowCount + ( this.Editable ? 1 : 0 );
+      // The grid row count already includes the new row, so the upper bound is the last grid row.
+      int toRow = RowCount - 1;
 
       // display part
       int displayFromRow = DataGridViewMain.Rows.GetFirstRow( DataGridViewElementStates.Displayed );
