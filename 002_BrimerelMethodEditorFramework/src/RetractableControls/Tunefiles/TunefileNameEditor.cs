@@ -471,7 +471,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Tunefiles
 				PropertyContainer				propertyContainer			= context.Instance as PropertyContainer;
 
 				//******* just open the file dialog if there is no external tune file manager
-				if(toolbox.InstrumentValues.SelectableTunefileReferences == null)
+				if(toolbox == null || toolbox.InstrumentValues.SelectableTunefileReferences == null)
 					value								= EditLocalTunefiles(value, parent, toolbox, standardDescriptor, propertyContainer);
 				//********* browse the tunefiles if we have a manager...
 				else
