@@ -202,6 +202,7 @@ namespace Brimerel.MethodEditor.Framework.Translator
                 }
                 else
                 {
+                    completedLinesMaximum = Math.Max(completedLinesMaximum, currentLineLength);
                     if (completedLinesMaximum < 1 && currentLineLength < 1)
                     {
                         string s = cell.Content;
@@ -467,7 +468,7 @@ namespace Brimerel.MethodEditor.Framework.Translator
                     // After the emit, the newline character is at the head of the chunk; remove
                     // it. If nothing follows, add an empty cell so a trailing newline still
                     // produces a blank line.
-                    if (rcCan.NewLine || (rcAfter != null && rcAfter.NewLine))
+                    if (chunk.Count > 0 && chunk[0].NewLine)
                     {
                         chunk.RemoveAt(0);
                         if (chunk.Count == 0)
@@ -581,6 +582,7 @@ namespace Brimerel.MethodEditor.Framework.Translator
                 {
                     // A table always starts on its own line, so pending text is flushed first.
                     AutoFlush(lines, used, charactersPerLine, lineStartCell, fill);
+                    used = 0;
                     lineStartCell = null;
                     lineEndCell = null;
                     Layout((Table)cell, lines, charactersPerLine, fill);
@@ -727,6 +729,7 @@ namespace Brimerel.MethodEditor.Framework.Translator
                     if (row.Count <= c)
                     {
                         calcWidths[previous] += w[c] + 1;
+                        calcWidths[c] = -1;
                     }
                     else if (row[c] != null && row[c].WidthSpecifier == WidthSpecifier.ColumnContinuation)
                     {
