@@ -953,7 +953,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
             case DescriptionType.DiaOrTable:
                 StringBuilder sb= new StringBuilder();
                 sb.Append(ExperimentName);
-                if(Children.Count > 0)
+                if(MsMs != null)
                 {
                     sb.Append(" - MS/MS Confirmation");
                 }
