@@ -68,7 +68,7 @@ namespace Brimerel.MethodEditor.MindTheGap
     /// </summary>
     public void PaintTextForAdapter(Graphics g, IArea inner, decimal scale)
     {
-      PaintText(g, inner, scale);
+      base.PaintText(g, inner, scale);
     }
 
     public override void Layout(IPosition upperLeft)
