@@ -81,8 +81,8 @@ namespace Brimerel.MethodEditor.Deukalion
         /// <override/>
         public void PaintTextForAdapter(Graphics g, IArea inner, decimal scale)
         {
-            // PaintText is overridden to draw nothing here, so only a subclass's PaintText draws.
-            PaintText(g, inner, scale);
+            // PaintText is overridden to draw nothing here, so this call goes to the base painting.
+            base.PaintText(g, inner, scale);
         }
 
         /// <override/>
