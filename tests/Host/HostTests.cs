@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Text;
 using Brimerel.MethodEditor.Framework.Editor;
@@ -101,6 +102,30 @@ namespace MethodEditor.Tests.Host
                 Assert.True(kept == xml.Contains(mass), tables[i].Title + " saved");
                 Assert.True(kept == summary.Contains(mass), tables[i].Title + " summarized");
                 Assert.Equal(kept ? 1 : 0, read.Leaves.OfType<TablePresenter>().Where(t => t.GetType() == tables[i].GetType()).Sum(t => t.DataRows));
+            }
+        }
+
+        [Theory]
+        [InlineData("Exactive")]
+        [InlineData("Deukalion")]
+        [InlineData("ExactiveGC")]
+        public void AnExperimentOfEachInstrumentPaintsItsNameOverItsPicture(string instrument)
+        {
+            Editor editor = NewHost(instrument).Editor;
+            var experiment = (IActivityNode)Exactive.ExactiveTests.Add(editor, editor.Templates.First());
+            experiment.Layout(editor.Toolbox.CreateArea().Location);
+            using (var bitmap = new Bitmap(400, 200))
+            using (var g = Graphics.FromImage(bitmap))
+            using (var region = new Region())
+            {
+                g.Clear(Color.White);
+                experiment.Painter.PaintItem(g, experiment, region, 1m);
+                // The pictures are blank placeholders, so only the name is dark.
+                bool dark = false;
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                        dark |= bitmap.GetPixel(x, y).GetBrightness() < 0.4f;
+                Assert.True(dark);
             }
         }
     }
