@@ -218,22 +218,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             // hash. The sum wraps on overflow in the default unchecked context.
             return (Start.GetHashCode() << 3)
                 + (End.GetHashCode() << 2)
-                + (NameHash() << 1)
+                + (Unit.NameHash(Name, NameComparer) << 1)
                 + (NameComparer.GetHashCode()
                 + MatchDistance.GetHashCode());
         }   //GetHashCode()
-        private int NameHash()
-        {
-            switch (NameComparer)
-            {
-                case StringComparison.CurrentCulture: return StringComparer.CurrentCulture.GetHashCode(Name);
-                case StringComparison.CurrentCultureIgnoreCase: return StringComparer.CurrentCultureIgnoreCase.GetHashCode(Name);
-                case StringComparison.InvariantCulture: return StringComparer.InvariantCulture.GetHashCode(Name);
-                case StringComparison.InvariantCultureIgnoreCase: return StringComparer.InvariantCultureIgnoreCase.GetHashCode(Name);
-                case StringComparison.OrdinalIgnoreCase: return StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
-                default: return StringComparer.Ordinal.GetHashCode(Name);
-            }
-        }   //NameHash()
         /// <summary>
         /// equalses the obj
         /// </summary>

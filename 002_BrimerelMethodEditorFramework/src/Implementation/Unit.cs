@@ -103,7 +103,23 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 
 		public override int GetHashCode()
 		{
-			return (Name.GetHashCode() << 2) + (Value.GetHashCode() << 1) + NameComparer.GetHashCode();
+			return (NameHash(Name, NameComparer) << 2) + (Value.GetHashCode() << 1) + NameComparer.GetHashCode();
+		}
+
+		/// <summary>
+		/// The hash of a name under the comparer that tests it, so that names equal under the comparer hash alike.
+		/// </summary>
+		internal static int NameHash(string name, StringComparison comparer)
+		{
+			switch (comparer)
+			{
+				case StringComparison.CurrentCulture: return StringComparer.CurrentCulture.GetHashCode(name);
+				case StringComparison.CurrentCultureIgnoreCase: return StringComparer.CurrentCultureIgnoreCase.GetHashCode(name);
+				case StringComparison.InvariantCulture: return StringComparer.InvariantCulture.GetHashCode(name);
+				case StringComparison.InvariantCultureIgnoreCase: return StringComparer.InvariantCultureIgnoreCase.GetHashCode(name);
+				case StringComparison.OrdinalIgnoreCase: return StringComparer.OrdinalIgnoreCase.GetHashCode(name);
+				default: return StringComparer.Ordinal.GetHashCode(name);
+			}
 		}
 
 		public override bool Equals(Object obj)
