@@ -38,6 +38,27 @@ namespace MethodEditor.Tests.Framework
         }
 
         /// <summary>
+        /// The Exactive's inclusion list has a collision-energy column, whose copy for the file has no toolbox.
+        /// </summary>
+        [Fact]
+        public void AnInclusionListIsExportedWithItsEnergyColumn()
+        {
+            var inclusion = HostTests.NewHost("Exactive").Editor.Method.Leaves.OfType<InclusionListPresenter>().Single();
+            inclusion.CellValuePushed(0, TableField.Mass, 500.1m);
+            string file = Path.Combine(Path.GetTempPath(), "inclusion-" + System.Guid.NewGuid() + ".csv");
+            try
+            {
+                Assert.True(inclusion.Export(file, null));
+                Assert.True(inclusion.Import(file, new List<int>(), 0, TableField.Mass, CopyOperation.Replace, null));
+                Assert.Equal(1, inclusion.DataRows);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
         /// The list view's Import... menu and its paste hand the presenter InsertOverwrite.
         /// </summary>
         [Fact]
