@@ -218,7 +218,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             // hash. The sum wraps on overflow in the default unchecked context.
             return (Start.GetHashCode() << 3)
                 + (End.GetHashCode() << 2)
-                + (Name.GetHashCode() << 1)
+                + (Unit.NameHash(Name, NameComparer) << 1)
                 + (NameComparer.GetHashCode()
                 + MatchDistance.GetHashCode());
         }   //GetHashCode()
