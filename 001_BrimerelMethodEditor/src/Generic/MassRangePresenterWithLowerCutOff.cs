@@ -486,7 +486,7 @@ namespace Brimerel.MethodEditor.Generic
           // * mouse wheel move
           // * Focus lost: such that if not (low|high) not in range. 
 
-          // see Bug 2576: Exchange values if Low is more than High. I consider this as a more UI friendly approach.
+          // Exchange values if Low is more than High. I consider this as a more UI friendly approach.
           if( low > high )
           {
             decimal temp = high;
