@@ -1397,7 +1397,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
         private static bool FillData( TableRowModel row, TableField column, object value, bool returnWhetherChanged )
         {
             bool changed = true;
-            string castle;
+            string text;
             switch ( column )
             {
                 case TableField.Number:
@@ -1427,45 +1427,45 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                     break;
 
                 case TableField.Formula:
-                    castle = ( ( (string)value ) ?? "" ).Trim();
+                    text = ( ( (string)value ) ?? "" ).Trim();
 
-                    if ( string.IsNullOrEmpty( castle ) )
+                    if ( string.IsNullOrEmpty( text ) )
                     {
-                        castle = null;
+                        text = null;
                     }
 
-                    if ( returnWhetherChanged && ( string.Equals( row.Formula, castle ) ) )
+                    if ( returnWhetherChanged && ( string.Equals( row.Formula, text ) ) )
                     {
                         changed = false;
                         break;
                     }
-                    row.Formula = castle;
+                    row.Formula = text;
                     break;
 
                 case TableField.Species:
-                    castle = ( ( (string)value ) ?? "" ).Trim();
+                    text = ( ( (string)value ) ?? "" ).Trim();
 
-                    if ( string.IsNullOrEmpty( castle ) )
+                    if ( string.IsNullOrEmpty( text ) )
                     {
-                        castle = null;
+                        text = null;
                     }
 
-                    if ( returnWhetherChanged && ( string.Equals( row.Species, castle ) ) )
+                    if ( returnWhetherChanged && ( string.Equals( row.Species, text ) ) )
                     {
                         changed = false;
                         break;
                     }
-                    row.Species = castle;
+                    row.Species = text;
                     break;
 
                 case TableField.Cfr21Id:
-                    castle = ( ( (string)value ) ?? "" ).Trim();
+                    text = ( ( (string)value ) ?? "" ).Trim();
 
                     string formula;
 
-                    if ( string.IsNullOrEmpty( castle ) )
+                    if ( string.IsNullOrEmpty( text ) )
                     {
-                        castle = null;
+                        text = null;
                         formula = null;
                     }
                     else
@@ -1473,13 +1473,13 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                         // The combined text is split at the species position. As used here, the
                         // part before the split becomes the formula and the part after it becomes
                         // the species. The local names are swapped relative to their contents.
-                        int position = Brimerel.MassCalculator.MassCalculator.GetSpeciesPosition( castle,CultureInfo.CurrentCulture );
-                        formula = castle.Substring( position ).Trim();
-                        castle = castle.Substring( 0, position ).Trim();
+                        int position = Brimerel.MassCalculator.MassCalculator.GetSpeciesPosition( text,CultureInfo.CurrentCulture );
+                        formula = text.Substring( position ).Trim();
+                        text = text.Substring( 0, position ).Trim();
 
-                        if ( string.IsNullOrEmpty( castle ) )
+                        if ( string.IsNullOrEmpty( text ) )
                         {
-                            castle = null;
+                            text = null;
                         }
                         if ( string.IsNullOrEmpty( formula ) )
                         {
@@ -1490,7 +1490,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                     // it differs, so that only real changes raise model notifications.
                     if ( returnWhetherChanged )
                     {
-                        if ( string.Equals( row.Formula, castle ) )
+                        if ( string.Equals( row.Formula, text ) )
                         {
                             if ( string.Equals( row.Species, formula ) )
                             {
@@ -1501,7 +1501,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                         }
                         else
                         {
-                            row.Formula = castle;
+                            row.Formula = text;
                             if ( !string.Equals( row.Species, formula ) )
                             {
                                 row.Species = formula;
@@ -1510,7 +1510,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                     }
                     else
                     {
-                        row.Formula = castle;
+                        row.Formula = text;
                         row.Species = formula;
                     }
                     break;
@@ -1608,17 +1608,17 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                     break;
 
                 case TableField.Comment:
-                    castle = ( ( (string)value ) ?? "" ).Trim();
-                    if ( string.IsNullOrEmpty( castle ) )
+                    text = ( ( (string)value ) ?? "" ).Trim();
+                    if ( string.IsNullOrEmpty( text ) )
                     {
-                        castle = null;
+                        text = null;
                     }
-                    if ( returnWhetherChanged && ( string.Equals( row.Comment, castle ) ) )
+                    if ( returnWhetherChanged && ( string.Equals( row.Comment, text ) ) )
                     {
                         changed = false;
                         break;
                     }
-                    row.Comment = castle;
+                    row.Comment = text;
                     break;
 
                 default:
@@ -1713,14 +1713,14 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
             {
                 // try to create a valid composition by allowing polarity, charge or
                 // species report
-                IAnalysisResult tolerance;
-                decimal? mass = FormulaToMass( model, out tolerance );
+                IAnalysisResult analysis;
+                decimal? mass = FormulaToMass( model, out analysis );
 
                 // Formula has changed - so that the declaration has changed
                 // 1) try to invest missing information - polarity is never missing
-                if ( ( nonDefault & TableField.Formula ) != 0 && ( tolerance.Code | ( CalculationCodes.NoChargeState | CalculationCodes.NoSpecies ) ) == ( CalculationCodes.NoChargeState | CalculationCodes.NoSpecies ) )
+                if ( ( nonDefault & TableField.Formula ) != 0 && ( analysis.Code | ( CalculationCodes.NoChargeState | CalculationCodes.NoSpecies ) ) == ( CalculationCodes.NoChargeState | CalculationCodes.NoSpecies ) )
                 {
-                    var flag = false;
+                    var defaultsFilled = false;
                     // assume a single charge
                     if ((present & TableField.ChargeState) == 0)
                     {
@@ -1730,7 +1730,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                             // when the user supplied neither. Supplied values, even empty ones,
                             // are kept as given.
                             FillData(model, TableField.ChargeState, 1, false);
-                            flag = true;
+                            defaultsFilled = true;
                         }
                     }
 
@@ -1740,35 +1740,35 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                         {
                             FillData( model, TableField.Species,
                                       ( model.Polarity ?? Polarity.Positive ) == Polarity.Positive ? m_defaultPositive : m_defaultNegative, false );
-                            flag = true;
+                            defaultsFilled = true;
                         }
                     }
 
-                    if ( flag )
+                    if ( defaultsFilled )
                     {
                         // ... and reevaluate for this last time _with_ the fixed mass
-                        mass = FormulaToMass( model, out tolerance );
+                        mass = FormulaToMass( model, out analysis );
                     }
                 }
 
-                if ( ( nonDefault & TableField.Formula ) != 0 && ( tolerance.Code & ( CalculationCodes.NoFormula | CalculationCodes.InvalidFormula ) ) == 0 )
+                if ( ( nonDefault & TableField.Formula ) != 0 && ( analysis.Code & ( CalculationCodes.NoFormula | CalculationCodes.InvalidFormula ) ) == 0 )
                 {
                     // Valid input is written back in the calculator's normalized notation. Species
                     // and combined cells are normalized the same way.
-                    string mend = tolerance.GetFormulaWithDomain( CultureInfo.CurrentCulture );
-                    FillData( model, TableField.Formula, mend, false );
+                    string formula = analysis.GetFormulaWithDomain( CultureInfo.CurrentCulture );
+                    FillData( model, TableField.Formula, formula, false );
                 }
 
-                if ( ( nonDefault & TableField.Species ) != 0 && ( tolerance.Code & CalculationCodes.InvalidSpecies ) == 0 )
+                if ( ( nonDefault & TableField.Species ) != 0 && ( analysis.Code & CalculationCodes.InvalidSpecies ) == 0 )
                 {
-                    string sack = tolerance.GetReducedSpecies( CultureInfo.CurrentCulture );
-                    FillData( model, TableField.Species, sack, false );
+                    string species = analysis.GetReducedSpecies( CultureInfo.CurrentCulture );
+                    FillData( model, TableField.Species, species, false );
                 }
 
-                if ( ( nonDefault & TableField.Cfr21Id ) != 0 && ( tolerance.Code & ( CalculationCodes.NoFormula | CalculationCodes.InvalidFormula | CalculationCodes.InvalidSpecies ) ) == 0 )
+                if ( ( nonDefault & TableField.Cfr21Id ) != 0 && ( analysis.Code & ( CalculationCodes.NoFormula | CalculationCodes.InvalidFormula | CalculationCodes.InvalidSpecies ) ) == 0 )
                 {
-                    string sack = tolerance.GetFormulaWithDomainWithSpecies( CultureInfo.CurrentCulture );
-                    FillData( model, TableField.Cfr21Id, sack, false );
+                    string cfr21Id = analysis.GetFormulaWithDomainWithSpecies( CultureInfo.CurrentCulture );
+                    FillData( model, TableField.Cfr21Id, cfr21Id, false );
                 }
 
                 if ( mass != null )
@@ -1817,8 +1817,8 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
             if ( attemptToReconcileWithFormula )
             {
                 // Is the formula the same as the numeric value -> Otherwise null formula and species
-                IAnalysisResult tolerance;
-                decimal? mass = FormulaToMass( model, out tolerance );
+                IAnalysisResult analysis;
+                decimal? mass = FormulaToMass( model, out analysis );
 
                 decimal? oldValue;
                 if ( ( required & TableField.Number ) != 0 )
@@ -3149,9 +3149,9 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
 
             for ( int row = 0; row < m_lastSaved.Length; row++ )
             {
-                TableRowModel fax = new TableRowModel( Model.Required, Model.Essential, null, InstanceData );
-                Model[ row ].CopyTo( fax );
-                m_lastSaved[ row ] = fax;
+                TableRowModel copy = new TableRowModel( Model.Required, Model.Essential, null, InstanceData );
+                Model[ row ].CopyTo( copy );
+                m_lastSaved[ row ] = copy;
             }
         }
 
