@@ -1461,29 +1461,29 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                 case TableField.Cfr21Id:
                     text = ( ( (string)value ) ?? "" ).Trim();
 
-                    string formula;
+                    string species;
 
                     if ( string.IsNullOrEmpty( text ) )
                     {
                         text = null;
-                        formula = null;
+                        species = null;
                     }
                     else
                     {
-                        // The combined text is split at the species position. As used here, the
-                        // part before the split becomes the formula and the part after it becomes
-                        // the species. The local names are swapped relative to their contents.
+                        // The combined text is split at the species position. The part before
+                        // the split stays in text and becomes the formula, the part after it
+                        // becomes the species.
                         int position = Brimerel.MassCalculator.MassCalculator.GetSpeciesPosition( text,CultureInfo.CurrentCulture );
-                        formula = text.Substring( position ).Trim();
+                        species = text.Substring( position ).Trim();
                         text = text.Substring( 0, position ).Trim();
 
                         if ( string.IsNullOrEmpty( text ) )
                         {
                             text = null;
                         }
-                        if ( string.IsNullOrEmpty( formula ) )
+                        if ( string.IsNullOrEmpty( species ) )
                         {
-                            formula = null;
+                            species = null;
                         }
                     }
                     // The Formula property is written only when it differs, and Species only when
@@ -1492,26 +1492,26 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                     {
                         if ( string.Equals( row.Formula, text ) )
                         {
-                            if ( string.Equals( row.Species, formula ) )
+                            if ( string.Equals( row.Species, species ) )
                             {
                                 changed = false;
                                 break;
                             }
-                            row.Species = formula;
+                            row.Species = species;
                         }
                         else
                         {
                             row.Formula = text;
-                            if ( !string.Equals( row.Species, formula ) )
+                            if ( !string.Equals( row.Species, species ) )
                             {
-                                row.Species = formula;
+                                row.Species = species;
                             }
                         }
                     }
                     else
                     {
                         row.Formula = text;
-                        row.Species = formula;
+                        row.Species = species;
                     }
                     break;
 
