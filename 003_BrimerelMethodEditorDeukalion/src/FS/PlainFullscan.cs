@@ -209,16 +209,16 @@ namespace Brimerel.MethodEditor.Deukalion.FS
         case DescriptionType.Text: // most verbose
         case DescriptionType.Graph: // one line
           {
-            var description2 = new StringBuilder();
-            description2.Append("Full MS or SIM scan without HCD");
-            var additumGoggo = "";
+            var builder = new StringBuilder();
+            builder.Append("Full MS or SIM scan without HCD");
+            var rangeCountSuffix = "";
             // The main scan counts as one range, so two components give "in 3 scan ranges"; only
             // the one-line graph text carries the count.
             if ((DescriptionType.Graph == description) && (0 != CompoundChildren.Count))
-              additumGoggo = string.Format(" in {0} scan ranges",
+              rangeCountSuffix = string.Format(" in {0} scan ranges",
                 CompoundChildren.Count + 1);
-            description2.Append(additumGoggo);
-            return description2.ToString();
+            builder.Append(rangeCountSuffix);
+            return builder.ToString();
           }
         case DescriptionType.Name:
           // Without components the name falls back to the base implementation.
