@@ -139,13 +139,13 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
             
             // Hex is left out, but thousands separators and exponents are accepted, so "1e3" or
             // "1,000" in an invariant culture both give 1000 before the unit factor.
-            NumberStyles ikkeHex = 
+            NumberStyles numberStyles = 
                 NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | 
                 NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent;
 
             if (decimal.TryParse(
                     str, 
-                    ikkeHex, 
+                    numberStyles, 
                     formatProvider, 
                     out value))
             {
