@@ -1018,7 +1018,7 @@ namespace Brimerel.MethodEditor.Generic
                     return -1;
 
                 int upIdx, downIdx;
-                decimal etalon, up, down, number;
+                decimal down, up, number;
                 decimal? bound;
 
                 // An exact match wins first, including a null value matching an entry whose Value
@@ -1070,7 +1070,7 @@ namespace Brimerel.MethodEditor.Generic
                 // unless the lower entry's Bound names a point inside [down, up]. Example: entries
                 // 10 and 20 with no Bound give a split at 15, so 15 maps to 10 and 15.1 maps to
                 // 20.
-                etalon = list[downIdx].Value.Value;
+                down = list[downIdx].Value.Value;
                 up = list[upIdx].Value.Value;
                 number = value.Value;
                 bound = null;
@@ -1080,17 +1080,17 @@ namespace Brimerel.MethodEditor.Generic
                     // A Bound equal to the lower value sends everything above it to the upper
                     // entry, and one equal to the upper value keeps everything up to it on the
                     // lower entry. A Bound outside [down, up] is ignored and the midpoint is used.
-                    if (boundVal == etalon)
+                    if (boundVal == down)
                         return upIdx;
                     if (boundVal == up)
                         return downIdx;
 
-                    if (boundVal >= etalon && boundVal <= up)
+                    if (boundVal >= down && boundVal <= up)
                         bound = boundVal;
                 }
 
                 if (!bound.HasValue)
-                    bound = (up + etalon) / 2m;
+                    bound = (up + down) / 2m;
 
                 if (number <= bound.Value)
                     return downIdx;
