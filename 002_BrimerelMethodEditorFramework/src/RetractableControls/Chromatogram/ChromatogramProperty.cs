@@ -370,17 +370,17 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram
                 if (m_redButton == null)
                 {
                     Bitmap result = new Bitmap(8, 8);
-                    using (Graphics torso = Graphics.FromImage(result))
+                    using (Graphics g = Graphics.FromImage(result))
                     {
 						// The bitmap is cleared to transparent before drawing, so only the 8x8 red
 						// circle is visible. The corners stay clear.
-						torso.Clear(Color.Transparent);
+						g.Clear(Color.Transparent);
 
-                        torso.CompositingMode = CompositingMode.SourceOver;
-                        torso.PixelOffsetMode = PixelOffsetMode.HighQuality;
-                        torso.SmoothingMode = SmoothingMode.HighQuality;
+                        g.CompositingMode = CompositingMode.SourceOver;
+                        g.PixelOffsetMode = PixelOffsetMode.HighQuality;
+                        g.SmoothingMode = SmoothingMode.HighQuality;
 
-                        torso.FillEllipse(Brushes.Red, 0, 0, 8, 8);
+                        g.FillEllipse(Brushes.Red, 0, 0, 8, 8);
                     }
                     m_redButton = result;
                 }
