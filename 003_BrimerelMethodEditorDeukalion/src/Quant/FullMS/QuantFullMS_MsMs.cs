@@ -429,7 +429,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
 		{
 			// Updates are held back until the end of the block so the defaults below do not each
 			// raise a change notification.
-			using (var retarder = GetDelayedUpdate())
+			using (GetDelayedUpdate())
 			{
 				base.New();
 
