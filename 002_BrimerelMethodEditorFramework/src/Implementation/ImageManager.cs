@@ -389,9 +389,9 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             }
             // Canvas is the cursor above the image: as wide as the wider of the two and as tall as
             // both together.
-            using( Bitmap him = new Bitmap(Math.Max(csize.Width,maxSize.Width),csize.Height + maxSize.Height) )
+            using( Bitmap canvas = new Bitmap(Math.Max(csize.Width,maxSize.Width),csize.Height + maxSize.Height) )
             {
-                using( Graphics g = Graphics.FromImage(him) )
+                using( Graphics g = Graphics.FromImage(canvas) )
                 {
                     g.Clear(Color.Transparent);
                     g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -402,12 +402,12 @@ namespace Brimerel.MethodEditor.Framework.Implementation
                     g.DrawImage(image,position,new Rectangle(Point.Empty,image.Size),GraphicsUnit.Pixel);
                     // The cursor is drawn last so it stays on top where the two overlap.
                     cursor.Draw(g,new Rectangle(Point.Empty,csize));
-                    IntPtr          ipdrawing = him.GetHicon();
+                    IntPtr          iconHandle = canvas.GetHicon();
                     IconCleanup     icon = new IconCleanup();
                     icon.Info = new Iconinfo();
                     // GetIconInfo creates copies of the mask and color bitmaps, which IconCleanup
                     // deletes later.
-                    GetIconInfo(ipdrawing,ref icon.Info);
+                    GetIconInfo(iconHandle,ref icon.Info);
                     // False marks the new handle as a cursor, so the hotspot fields are used.
                     icon.Info.Icon = false;
                     icon.Info.XHotspot = cursor.HotSpot.X;
@@ -419,7 +419,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
                     result.Tag = icon;
                     // The temporary icon from GetHicon is no longer needed once the indirect
                     // cursor exists.
-                    DestroyIcon(ipdrawing);
+                    DestroyIcon(iconHandle);
                 }
             }
 
