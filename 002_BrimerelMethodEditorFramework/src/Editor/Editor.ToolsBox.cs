@@ -557,10 +557,10 @@ namespace Brimerel.MethodEditor.Framework.Editor
           // With no icon, the node is painted into a bitmap the size of the image list, 24x24
           // here. The image list takes its own copy on Add, which lets the bitmap be disposed
           // straight away.
-          using (Bitmap poke = new Bitmap(width, height))
+          using (Bitmap bitmap = new Bitmap(width, height))
           {
-            PaintToBitmap(node.Node, poke);
-            AddItemImage(item, poke);
+            PaintToBitmap(node.Node, bitmap);
+            AddItemImage(item, bitmap);
           }
         }
       }
@@ -598,15 +598,15 @@ namespace Brimerel.MethodEditor.Framework.Editor
 
       try
       {
-        foreach (ListViewItem poke in ListViewMain.Items)
+        foreach (ListViewItem item in ListViewMain.Items)
         {
           // Only items with an image key count toward the size, so placeholder or untagged items
           // do not stretch the panel.
-          if ((poke.ImageKey ?? "") != "")
+          if ((item.ImageKey ?? "") != "")
           {
-            h = Math.Max(h, poke.Bounds.Bottom);
+            h = Math.Max(h, item.Bounds.Bottom);
             // Right is exclusive, so one pixel is added to include the last column of the item.
-            w = Math.Max(w, poke.Bounds.Right + 1);
+            w = Math.Max(w, item.Bounds.Right + 1);
           }
         }
       }
