@@ -167,10 +167,10 @@ namespace Brimerel.MethodEditor.Framework.Translator
                     // Measuring "MM\nM" against "M" gives the width of one character and the
                     // height of one line while leaving out the padding that both strings share.
                     SizeF size = g.MeasureString("M", basefont);
-                    SizeF two = g.MeasureString("MM\nM", basefont);
+                    SizeF twoByTwoSize = g.MeasureString("MM\nM", basefont);
                     
-                    float dx = two.Width - size.Width;
-                    float dy = two.Height - size.Height;
+                    float dx = twoByTwoSize.Width - size.Width;
+                    float dy = twoByTwoSize.Height - size.Height;
                     float x = margin.Left, y = margin.Top;
 
                     foreach (Cell line in m_lines)
