@@ -406,13 +406,13 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram
                         && !currentRawfile.InAcquisition
                         && currentRawfile.SelectInstrument(InstrumentType.MassSpec, 1))
                     {
-                        ScanFilter foo = currentRawfile.GetFilterForScanNumber(currentRawfile.FirstSpectrum);
+                        ScanFilter firstFilter = currentRawfile.GetFilterForScanNumber(currentRawfile.FirstSpectrum);
                         double low = currentRawfile.LowMass;
                         double high = currentRawfile.HighMass;
                         // The file is usable only if its first spectrum has a filter and its mass
                         // range is positive and ordered. For example, low 50 and high 2000 passes,
                         // while low 0 fails.
-                        returnValue = foo != null && low > 0.0 && high > low;
+                        returnValue = firstFilter != null && low > 0.0 && high > low;
                     }
                 }
             }
