@@ -959,9 +959,9 @@ namespace Brimerel.MethodEditor.Framework.Editor {
 			// The wheel is passed to the sketch only when the cursor is over it, with the position
 			// translated into the sketch's client coordinates. The event is always marked handled.
 			if (Sketch.RectangleToScreen(Sketch.Bounds).Contains(location)) {
-				Point virtual2 = this.PointToScreen(e.Location);
-				virtual2 = Sketch.PointToClient(virtual2);
-				Sketch.HandleMouseWheel(new MouseEventArgs(e.Button, e.Clicks, virtual2.X, virtual2.Y, e.Delta));
+				Point sketchPoint = this.PointToScreen(e.Location);
+				sketchPoint = Sketch.PointToClient(sketchPoint);
+				Sketch.HandleMouseWheel(new MouseEventArgs(e.Button, e.Clicks, sketchPoint.X, sketchPoint.Y, e.Delta));
 			}
 		}
 		/// <summary>
@@ -973,21 +973,21 @@ namespace Brimerel.MethodEditor.Framework.Editor {
 			if (parent == null) {
 				return null;
 			}
-			List<DependencyObject> dobs = new List<DependencyObject>();
+			List<DependencyObject> hits = new List<DependencyObject>();
 
 			// Every candidate offered to the filter is collected and Continue is returned, so the
 			// walk covers the whole subtree under the point. The result callback only keeps the
 			// test going.
 			System.Windows.Media.VisualTreeHelper.HitTest(parent, candidate => {
-				dobs.Add(candidate);
+				hits.Add(candidate);
 				return System.Windows.Media.HitTestFilterBehavior.Continue;
 			}, result => {
 				return System.Windows.Media.HitTestResultBehavior.Continue;
 			}, new System.Windows.Media.PointHitTestParameters(parent.PointFromScreen(new System.Windows.Point(global.X, global.Y))));
-			foreach (DependencyObject o in dobs) {
-				System.Windows.Forms.Integration.WindowsFormsHost o2 = o as System.Windows.Forms.Integration.WindowsFormsHost;
-				if (o2 != null) {
-					return InnerChildControl(o2.Child, global);
+			foreach (DependencyObject o in hits) {
+				System.Windows.Forms.Integration.WindowsFormsHost host = o as System.Windows.Forms.Integration.WindowsFormsHost;
+				if (host != null) {
+					return InnerChildControl(host.Child, global);
 				}
 			}
 			return null;
