@@ -689,17 +689,17 @@ namespace Brimerel.MethodEditor.Framework.Editor {
 		/// </summary>
 		private void DelayedMethodUpdated() {
 			MethodUpdated(true);
-			PropertyGridMethod.DelayRefresh(true, DelayedMethodUpdated2);
+			PropertyGridMethod.DelayRefresh(true, DelayedMethodUpdatedSecondPass);
 		}
-		private void DelayedMethodUpdated2(bool dummy) {
+		private void DelayedMethodUpdatedSecondPass(bool dummy) {
 			MethodUpdated(true);
 			PropertyGridMethod.DelayRefresh(true, MethodUpdated);
 		}
 		private void DelayedSelectionUpdated() {
 			SelectionList_Changed();
-			PropertyGridScanEvent.DelayRefresh(true, DelayedSelectionUpdated2);
+			PropertyGridScanEvent.DelayRefresh(true, DelayedSelectionUpdatedSecondPass);
 		}
-		private void DelayedSelectionUpdated2(bool dummy) {
+		private void DelayedSelectionUpdatedSecondPass(bool dummy) {
 			SelectionList_Changed();
 			PropertyGridScanEvent.DelayRefresh(true, SelectionUpdated);
 		}
