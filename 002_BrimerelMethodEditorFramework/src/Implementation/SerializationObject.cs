@@ -26,7 +26,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
         /// to the constructors must keep the same order.
         /// </summary>
         internal static readonly String[] TrueFalse = new String[] {"true", "false"};
-        private static CultureInfo m_xchange = CultureInfo.InvariantCulture;
+        private static CultureInfo m_invariant = CultureInfo.InvariantCulture;
         private bool m_present = true;
 
         private SerializationObject()
@@ -296,7 +296,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
 
         private String ToString(int value)
         {
-            return value.ToString(m_xchange);
+            return value.ToString(m_invariant);
         }
 
         private String ToString(int? value)
@@ -308,7 +308,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
         {
             // Writes up to 28 fractional digits with no trailing zeros and an invariant decimal
             // point, e.g. 2.50 becomes "2.5" and 3.0 becomes "3".
-            return value.ToString("0.#############################", m_xchange);
+            return value.ToString("0.#############################", m_invariant);
         }
 
         private String ToString(decimal? value)
@@ -356,7 +356,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
                 
                 {
                     decimal number;
-                    if (Decimal.TryParse(value, NumberStyles.Number, m_xchange, out number))
+                    if (Decimal.TryParse(value, NumberStyles.Number, m_invariant, out number))
                     {
                         if (number == 1)
                         {
@@ -400,7 +400,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             int number;
             // Invariant culture with integer style: leading sign allowed, no thousands separators
             // or decimal point.
-            if (value != null && Int32.TryParse(value, NumberStyles.Integer, m_xchange, out number))
+            if (value != null && Int32.TryParse(value, NumberStyles.Integer, m_invariant, out number))
             {
                 return number;
             }
@@ -434,7 +434,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             decimal number;
             // Number style allows thousands separators and a decimal point in invariant form, e.g.
             // "1,234.5" parses as 1234.5.
-            if (value != null && Decimal.TryParse(value, NumberStyles.Number, m_xchange, out number))
+            if (value != null && Decimal.TryParse(value, NumberStyles.Number, m_invariant, out number))
             {
                 return number;
             }
