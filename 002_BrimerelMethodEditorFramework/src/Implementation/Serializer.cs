@@ -524,7 +524,6 @@ namespace Brimerel.MethodEditor.Framework.Implementation
                 compound.Expanded = values.RetrieveBool("Expanded", out attributes);
         }
 
-        private static CultureInfo m_xchange = CultureInfo.InvariantCulture;
         /// <summary>
         /// The registered instance for FullInternalName serves only as a prototype; each element
         /// gets a fresh instance from CreateNewInstance, which then reads that element.
