@@ -376,9 +376,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Gantt
 
 		private void AutoSetCursor(Point screenPosition)
 		{
-			double tmp;
-			bool bdm;
-			IGanttItem item = GetMovableItem(screenPosition, out tmp, out bdm);
+			IGanttItem item = GetMovableItem(screenPosition, out _, out _);
 			Cursor = (item != null) ? Cursors.SizeWE : Cursors.Default;
 		}
 
