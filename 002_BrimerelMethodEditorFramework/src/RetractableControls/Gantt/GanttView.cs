@@ -412,14 +412,14 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Gantt
 
                 this.m_forDisposal = this.m_contextMenu;
 
-                ContextMenuPlayer tmp = this.m_contextMenu;
+                ContextMenuPlayer menu = this.m_contextMenu;
                 this.m_contextMenu = null;
 
                 try
                 {
-                    if (tmp.Visible)
+                    if (menu.Visible)
                     {
-                        tmp.Close();
+                        menu.Close();
                     }
                 }
                 catch
@@ -531,8 +531,8 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Gantt
                     return;
                 }
 
-                double tmp = m_move.GuiOffset + e.X;
-                decimal current = Math.Max(start, Math.Min(end, Math.Round((decimal)ToWorld(tmp), 2)));
+                double guiX = m_move.GuiOffset + e.X;
+                decimal current = Math.Max(start, Math.Min(end, Math.Round((decimal)ToWorld(guiX), 2)));
 
                 if (m_move.Current != current)
                 {
