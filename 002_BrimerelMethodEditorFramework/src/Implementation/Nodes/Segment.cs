@@ -20,7 +20,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
       internal class Segment : ISegment, IAction, IActivityNode, INode, IDisposable, ICloneable, ISerialization, IDelayedUpdate, IPaintForms, ITemplate, IPropertyLinkHelper, IQuickModificationDetection
       {
             private int m_disposed = 0;
-            private SignallingList<IAction> m_children1 = new SignallingList<IAction>();
+            private SignallingList<IAction> m_children = new SignallingList<IAction>();
             private SignallingList<IAction> m_childrenBackup = new SignallingList<IAction>();
             private decimal m_duration = 1;                           // im minutes
             private decimal m_durationBackup = 1;
@@ -59,7 +59,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                   m_view         = new SegmentView(this);
                   // Subscribing before any child is added means no change to the list goes
                   // unnoticed.
-                  m_children1.Changed += Children_Changed;     // wichtig: dies nach der Erzeugung von m_view vornehmen!
+                  m_children.Changed += Children_Changed;     // wichtig: dies nach der Erzeugung von m_view vornehmen!
 
                   m_instrumentSettingsContent = new SerializationDictionary();
                   if (createInstrumentSettings)
@@ -90,18 +90,18 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 
                   m_imageManager = null;
 
-                  if (m_children1 != null)
+                  if (m_children != null)
                   {
                         // Unsubscribe before Clear, so that clearing neither raises a layout
                         // request nor runs RemovedChildren, which would clone children into the
                         // backup list during disposal.
-                        m_children1.Changed -= Children_Changed;
+                        m_children.Changed -= Children_Changed;
                         // The children are copied out first, so that each child is disposed after
                         // the list is already empty and null.
-                        List<IAction> children1 = new List<IAction>(m_children1);
-                        m_children1.Clear();
-                        m_children1 = null;
-                        foreach (IAction child in children1)
+                        List<IAction> children = new List<IAction>(m_children);
+                        m_children.Clear();
+                        m_children = null;
+                        foreach (IAction child in children)
                               child.Dispose();
                   }
                   if (m_leaves != null)
@@ -114,7 +114,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                   }
                   // The backup list holds the same instances as the children, which are disposed
                   // above.
-                  if (m_childrenBackup != null)       // Don't dispose them, as they are the m_children1!
+                  if (m_childrenBackup != null)       // Don't dispose them, as they are the m_children!
                   {
                         m_childrenBackup.Clear();
                         m_childrenBackup = null;
@@ -195,14 +195,14 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                         // one step.
                         target.m_leaves.AddRange(leaves);
 
-                        List<IAction> children1 = new List<IAction>();
+                        List<IAction> children = new List<IAction>();
                         foreach (var childTemplate in Children)
                         {
                               IAction child = (IAction) ((ICloneable) childTemplate).Clone();
-                              children1.Add(child);
+                              children.Add(child);
                               child.Parent = target;
                         }
-                        target.m_children1.AddRange(children1);
+                        target.m_children.AddRange(children);
 
                         target.m_description        = m_description;
                         if (m_templateType == null)
@@ -438,7 +438,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 
         public virtual ISignallingList<IAction> Children
         {
-            get { return m_children1; }
+            get { return m_children; }
         }
 
         public virtual ICompoundMaster CompoundMaster
@@ -713,10 +713,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                 // The next loop logs the reverse case as added.
                 foreach (IAction child in m_childrenBackup)
                 {
-                    if (!m_children1.Contains(child))
+                    if (!m_children.Contains(child))
                         items.Add(new Cfr21Entry(Cfr21Entry.CauseDeleted, "Segment", child.Get(DescriptionType.UserDefined)));
                 }
-                foreach (IAction child in m_children1)
+                foreach (IAction child in m_children)
                 {
                     if (!m_childrenBackup.Contains(child))
                         items.Add(new Cfr21Entry(Cfr21Entry.CauseAdded, "Segment", child.Get(DescriptionType.UserDefined)));
@@ -736,7 +736,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                 m_durationBackup = m_duration;
                 if (m_childrenBackup != null)
                     m_childrenBackup.Clear();
-                m_childrenBackup = new SignallingList<IAction>(m_children1);
+                m_childrenBackup = new SignallingList<IAction>(m_children);
             }
         }
 
@@ -1002,10 +1002,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 
                   foreach (IAction child in m_childrenBackup)
                   {
-                        if (!m_children1.Contains(child))
+                        if (!m_children.Contains(child))
                               return true;
                   }
-                  foreach (IAction child in m_children1)
+                  foreach (IAction child in m_children)
                   {
                         if (!m_childrenBackup.Contains(child))
                               return true;
