@@ -2435,49 +2435,49 @@ namespace Brimerel.MethodEditor.Generic
 		protected virtual void DeserializeValues(ISerializationDictionary values)
 		{
 			PrometheusElements element = PrometheusElements.Runtime;
-			decimal? value = values.OptRetrieveDecimal("Start", out ISerializationAttributes attributes, UnitsTimeToMinutes);
-			if (value.HasValue && IsRelevant(element))
+			decimal? start = values.OptRetrieveDecimal("Start", out ISerializationAttributes attributes, UnitsTimeToMinutes);
+			if (start.HasValue && IsRelevant(element))
 			{
-				Runtime.Start = (MustCheck(element) ? Math.Max(Decimal.Zero, Math.Min(value.Value, InstrumentValues.MethodTimeMaximum)) : value.Value);
+				Runtime.Start = (MustCheck(element) ? Math.Max(Decimal.Zero, Math.Min(start.Value, InstrumentValues.MethodTimeMaximum)) : start.Value);
 			}
-			decimal? value2 = values.OptRetrieveDecimal("End", out attributes, UnitsTimeToMinutes);
-			if (value2.HasValue && IsRelevant(element))
+			decimal? end = values.OptRetrieveDecimal("End", out attributes, UnitsTimeToMinutes);
+			if (end.HasValue && IsRelevant(element))
 			{
-				Runtime.End = (MustCheck(element) ? Math.Min(InstrumentValues.MethodTimeMaximum, Math.Max(Runtime.Start, value2.Value)) : value2.Value);
+				Runtime.End = (MustCheck(element) ? Math.Min(InstrumentValues.MethodTimeMaximum, Math.Max(Runtime.Start, end.Value)) : end.Value);
 			}
 			element = PrometheusElements.MassRange;
-			decimal? value3 = values.OptRetrieveDecimal("First_mass", out attributes, UnitsMz);
-			if (value3.HasValue && IsRelevant(element))
+			decimal? firstMass = values.OptRetrieveDecimal("First_mass", out attributes, UnitsMz);
+			if (firstMass.HasValue && IsRelevant(element))
 			{
-				MassRange.Start = (MustCheck(element) ? Math.Max(InstrumentValues.MassRangeMinimum, Math.Min(value3.Value, InstrumentValues.MassRangeMaximum)) : value3.Value);
+				MassRange.Start = (MustCheck(element) ? Math.Max(InstrumentValues.MassRangeMinimum, Math.Min(firstMass.Value, InstrumentValues.MassRangeMaximum)) : firstMass.Value);
 			}
-			decimal? value4 = values.OptRetrieveDecimal("Last_mass", out attributes, UnitsMz);
-			if (value4.HasValue && IsRelevant(element))
+			decimal? lastMass = values.OptRetrieveDecimal("Last_mass", out attributes, UnitsMz);
+			if (lastMass.HasValue && IsRelevant(element))
 			{
-				MassRange.End = (MustCheck(element) ? Math.Min(InstrumentValues.MassRangeMaximum, Math.Max(MassRange.Start, value4.Value)) : value4.Value);
+				MassRange.End = (MustCheck(element) ? Math.Min(InstrumentValues.MassRangeMaximum, Math.Max(MassRange.Start, lastMass.Value)) : lastMass.Value);
 			}
 			element = PrometheusElements.IsolationRange;
-			decimal? value5 = values.OptRetrieveDecimal("Isolation_low", out attributes, UnitsMz);
-			if (value5.HasValue && IsRelevant(element))
+			decimal? isolationLow = values.OptRetrieveDecimal("Isolation_low", out attributes, UnitsMz);
+			if (isolationLow.HasValue && IsRelevant(element))
 			{
-				IsolationRange.Start = (MustCheck(element) ? Math.Max(InstrumentValues.MassRangeMinimum, Math.Min(value5.Value, InstrumentValues.MassRangeMaximum)) : value5.Value);
+				IsolationRange.Start = (MustCheck(element) ? Math.Max(InstrumentValues.MassRangeMinimum, Math.Min(isolationLow.Value, InstrumentValues.MassRangeMaximum)) : isolationLow.Value);
 			}
-			decimal? value6 = values.OptRetrieveDecimal("Isolation_high", out attributes, UnitsMz);
-			if (value6.HasValue && IsRelevant(element))
+			decimal? isolationHigh = values.OptRetrieveDecimal("Isolation_high", out attributes, UnitsMz);
+			if (isolationHigh.HasValue && IsRelevant(element))
 			{
-				IsolationRange.End = (MustCheck(element) ? Math.Min(InstrumentValues.MassRangeMaximum, Math.Max(IsolationRange.Start, value6.Value)) : value6.Value);
+				IsolationRange.End = (MustCheck(element) ? Math.Min(InstrumentValues.MassRangeMaximum, Math.Max(IsolationRange.Start, isolationHigh.Value)) : isolationHigh.Value);
 			}
 			element = PrometheusElements.Resolution;
-			int? num = values.OptRetrieveInt("Resolution", out attributes, null);
-			if (num.HasValue && IsRelevant(element))
+			int? number = values.OptRetrieveInt("Resolution", out attributes, null);
+			if (number.HasValue && IsRelevant(element))
 			{
-				Resolution = (MustCheck(element) ? InstrumentValues.ResolutionValues[InstrumentValues.FindResolution(num.Value)] : num.Value);
+				Resolution = (MustCheck(element) ? InstrumentValues.ResolutionValues[InstrumentValues.FindResolution(number.Value)] : number.Value);
 			}
 			element = PrometheusElements.AgcTarget;
-			num = values.OptRetrieveInt("AGC_target", out attributes, null);
-			if (num.HasValue && IsRelevant(element))
+			number = values.OptRetrieveInt("AGC_target", out attributes, null);
+			if (number.HasValue && IsRelevant(element))
 			{
-				AgcTarget = (MustCheck(element) ? InstrumentValues.AgcTargetValues[InstrumentValues.FindAgcTarget(num.Value)] : num.Value);
+				AgcTarget = (MustCheck(element) ? InstrumentValues.AgcTargetValues[InstrumentValues.FindAgcTarget(number.Value)] : number.Value);
 			}
 			element = PrometheusElements.HcdEnergy;
 			// This value is only kept here. It is applied after Stepped_HCD_factors is read
@@ -2487,13 +2487,13 @@ namespace Brimerel.MethodEditor.Generic
 			// a non-fixed default into FixedCe, and any other unit turns it into FixedNce. Without
 			// a unit attribute, Nce and Ce both become Nce. Fixed defaults are never changed.
 			CollisionEnergies.EnergyType energyType = CollisionEnergyConverter.CalculateDefaultEnergyType(InstrumentValues);
-			if (attributes.TryGetValue("unit", out string value7))
+			if (attributes.TryGetValue("unit", out string text))
 			{
 				switch (energyType)
 				{
 				case CollisionEnergies.EnergyType.Nce:
 				case CollisionEnergies.EnergyType.Ce:
-					energyType = ((value7 == "eV") ? CollisionEnergies.EnergyType.FixedCe : CollisionEnergies.EnergyType.FixedNce);
+					energyType = ((text == "eV") ? CollisionEnergies.EnergyType.FixedCe : CollisionEnergies.EnergyType.FixedNce);
 					break;
 				case CollisionEnergies.EnergyType.FixedNce:
 				case CollisionEnergies.EnergyType.FixedCe:
@@ -2514,22 +2514,22 @@ namespace Brimerel.MethodEditor.Generic
 				}
 			}
 			element = PrometheusElements.SourceEnergy;
-			decimal? value8 = values.OptRetrieveDecimal("Fragmentation_Source", out attributes, null);
-			if (value8.HasValue && IsRelevant(element))
+			decimal? sourceEnergy = values.OptRetrieveDecimal("Fragmentation_Source", out attributes, null);
+			if (sourceEnergy.HasValue && IsRelevant(element))
 			{
-				SourceEnergy = (MustCheck(element) ? Math.Min(InstrumentValues.SourceCidSketchMaximum, Math.Max(InstrumentValues.SourceCidSketchMinimum, value8.Value)) : value8.Value);
+				SourceEnergy = (MustCheck(element) ? Math.Min(InstrumentValues.SourceCidSketchMaximum, Math.Max(InstrumentValues.SourceCidSketchMinimum, sourceEnergy.Value)) : sourceEnergy.Value);
 			}
 			else
 			{
 				SourceEnergy = null;
 			}
 			element = PrometheusElements.Polarity;
-			value7 = values.OptRetrieveString("Polarity", out attributes);
-			if (value7 != null && IsRelevant(PrometheusElements.Polarity))
+			text = values.OptRetrieveString("Polarity", out attributes);
+			if (text != null && IsRelevant(PrometheusElements.Polarity))
 			{
 				// Only Positive and Negative are taken from the file. Any other parsed polarity
 				// leaves the current value unchanged.
-				switch (InstrumentValues.ParsePolarity(value7))
+				switch (InstrumentValues.ParsePolarity(text))
 				{
 				case (int)InstrumentPolarity.Positive:
 					Polarity = InstrumentPolarity.Positive;
@@ -2540,15 +2540,15 @@ namespace Brimerel.MethodEditor.Generic
 				}
 			}
 			element = PrometheusElements.MasterId;
-			num = values.OptRetrieveInt("Master_id", out attributes, null);
-			if (num.HasValue && IsRelevant(PrometheusElements.MasterId))
+			number = values.OptRetrieveInt("Master_id", out attributes, null);
+			if (number.HasValue && IsRelevant(PrometheusElements.MasterId))
 			{
-				MasterId = num.Value;
+				MasterId = number.Value;
 			}
 			MaxInjectTime = DeserializeValue(values, PrometheusElements.MaxInjectTime, "Max_inject_time", UnitsTimeToMilliseconds, MaxInjectTimeMinimum, MaxInjectTimeMaximum, MaxInjectTime);
 			Microscans = DeserializeValue(values, PrometheusElements.Microscans, "Microscans", null, 1, InstrumentValues.MicroscansMaximum, Microscans);
 			element = PrometheusElements.SteppedCollisionEnergy;
-			value7 = values.OptRetrieveString("Stepped_HCD_factors", out attributes);
+			text = values.OptRetrieveString("Stepped_HCD_factors", out attributes);
 			// HcdEnergies is rebuilt only when Fragmentation_HCD is present and relevant.
 			// Otherwise it becomes an empty set, so a file without the element clears any previous
 			// energies.
@@ -2556,7 +2556,7 @@ namespace Brimerel.MethodEditor.Generic
 			{
 				if (IsRelevant(element))
 				{
-					HcdEnergies = ParseSteppedCollisionEnergyFactors(value7, energy.Value, energyType);
+					HcdEnergies = ParseSteppedCollisionEnergyFactors(text, energy.Value, energyType);
 				}
 				else
 				{
@@ -2576,18 +2576,18 @@ namespace Brimerel.MethodEditor.Generic
 			IntensityThresholdMinimum = DeserializeValue(values, PrometheusElements.IntensityThresholdMinimum, "Intensity_threshold_min", null, 0m, InstrumentValues.IntensityThresholdUpperMaximum, IntensityThresholdMinimum);
 			IntensityThresholdMaximum = DeserializeValue(values, PrometheusElements.IntensityThresholdMaximum, "Intensity_threshold_max", null, 0m, InstrumentValues.IntensityThresholdUpperMaximum, IntensityThresholdMaximum);
 			element = PrometheusElements.LcHoldoff;
-			decimal? value9 = values.OptRetrieveDecimal("DD_LC_min_holdoff_s", out attributes, UnitsTimeToSeconds);
-			decimal? value10 = values.OptRetrieveDecimal("DD_LC_max_holdoff_s", out attributes, UnitsTimeToSeconds);
-			if (value9.HasValue && value10.HasValue && IsRelevant(element))
+			decimal? minHoldoff = values.OptRetrieveDecimal("DD_LC_min_holdoff_s", out attributes, UnitsTimeToSeconds);
+			decimal? maxHoldoff = values.OptRetrieveDecimal("DD_LC_max_holdoff_s", out attributes, UnitsTimeToSeconds);
+			if (minHoldoff.HasValue && maxHoldoff.HasValue && IsRelevant(element))
 			{
 				if (MustCheck(element))
 				{
-					LcHoldoff.Start = Math.Max(LcHoldoffRangeMinimum, Math.Min(value9.Value, InstrumentValues.LcHoldoffRangeMaximum));
-					LcHoldoff.End = Math.Min(InstrumentValues.LcHoldoffRangeMaximum, Math.Max(LcHoldoff.Start, value10.Value));
+					LcHoldoff.Start = Math.Max(LcHoldoffRangeMinimum, Math.Min(minHoldoff.Value, InstrumentValues.LcHoldoffRangeMaximum));
+					LcHoldoff.End = Math.Min(InstrumentValues.LcHoldoffRangeMaximum, Math.Max(LcHoldoff.Start, maxHoldoff.Value));
 				}
 				else
 				{
-					LcHoldoff.Set(value9.Value, value10.Value);
+					LcHoldoff.Set(minHoldoff.Value, maxHoldoff.Value);
 				}
 			}
 			IsotopicPattern = DeserializeFlag01(values, PrometheusElements.IsotopicPattern, "Isopattern_enable", IsotopicPattern);
@@ -2603,17 +2603,17 @@ namespace Brimerel.MethodEditor.Generic
 			// The match type is clamped to 0..2 when checked, before the cast to PeptideMatchType.
 			RequirePeptideIsodistance = (PeptideMatchType)DeserializeValue(values, PrometheusElements.RequirePeptideIsodistance, "DD_reqire_peptide_isodist", null, 0, 2, (int)RequirePeptideIsodistance);
 			element = PrometheusElements.DdMasterId;
-			num = values.OptRetrieveInt("DD_master_id", out attributes, null);
-			if (num.HasValue && IsRelevant(PrometheusElements.DdMasterId))
+			number = values.OptRetrieveInt("DD_master_id", out attributes, null);
+			if (number.HasValue && IsRelevant(PrometheusElements.DdMasterId))
 			{
-				DdMasterId = num.Value;
+				DdMasterId = number.Value;
 			}
 			MwInsteadOfMz = DeserializeFlag01(values, PrometheusElements.MwInsteadOfMz, "DD_uses_MW_not_mz", MwInsteadOfMz);
 			element = PrometheusElements.DdCompareId;
-			num = values.OptRetrieveInt("DD_compare_id", out attributes, null);
-			if (num.HasValue && IsRelevant(PrometheusElements.DdCompareId))
+			number = values.OptRetrieveInt("DD_compare_id", out attributes, null);
+			if (number.HasValue && IsRelevant(PrometheusElements.DdCompareId))
 			{
-				DdCompareId = num.Value;
+				DdCompareId = number.Value;
 			}
 			NeutralLoss = DeserializeFlag01(values, PrometheusElements.NeutralLoss, "Neutral_loss_enable", NeutralLoss);
 			// The spectrum data type is read as a 0/1 flag, so when checked only the first two
@@ -2621,22 +2621,22 @@ namespace Brimerel.MethodEditor.Generic
 			SpectrumDataType = (SpectrumDataType)DeserializeFlag01(values, PrometheusElements.SpectrumDataType, "Spectrum_data_type", (int)SpectrumDataType);
 			TargetSorting = DeserializeFlag01(values, PrometheusElements.TargetSorting, "Inclusion_list_sorting", TargetSorting);
 			MsxIsochronousInjections = DeserializeFlag01(values, PrometheusElements.MsxIsochronousInjections, "Isochronous_MSX_injections", MsxIsochronousInjections);
-			decimal? opt = values.OptRetrieveDecimal("Isolation_offset", out attributes, UnitsMz);
+			decimal? isolationOffset = values.OptRetrieveDecimal("Isolation_offset", out attributes, UnitsMz);
 			// The isolation offset is read without a relevance check and falls back to zero. This
 			// matches Serialize, which omits the element when the offset is zero.
-			IsolationOffset = (opt.HasValue ? opt.GetValueOrDefault() : Decimal.Zero);
+			IsolationOffset = (isolationOffset.HasValue ? isolationOffset.GetValueOrDefault() : Decimal.Zero);
 			// A missing element yields zero, not the previous value.
 			AutoMsxDetectMassRange = (values.OptRetrieveDecimal("Auto_MSX_DetectMassRange", out attributes, null)).GetValueOrDefault();
 			if (IsRelevant(PrometheusElements.MultipleChargeStates))
 			{
-				value7 = values.OptRetrieveString("DD_multiple_charge_states", out attributes);
-				if (value7 == null)
+				text = values.OptRetrieveString("DD_multiple_charge_states", out attributes);
+				if (text == null)
 				{
 					MultipleChargeStates = MultipleChargeStatesType.All;
 				}
 				else
 				{
-					switch (value7.ToLowerInvariant().Trim())
+					switch (text.ToLowerInvariant().Trim())
 					{
 					case "all":
 						MultipleChargeStates = MultipleChargeStatesType.All;
@@ -2657,14 +2657,14 @@ namespace Brimerel.MethodEditor.Generic
 			}
 			if (IsRelevant(PrometheusElements.ChargeDetectionAlgorithm))
 			{
-				value7 = values.OptRetrieveString("Charge_Detection_Algorithm", out attributes);
-				if (value7 == null)
+				text = values.OptRetrieveString("Charge_Detection_Algorithm", out attributes);
+				if (text == null)
 				{
 					ChargeDetectionAlgorithm = ((!m_instrumentValues.InstrumentProperties.HasIsolation || !m_instrumentValues.InstrumentProperties.HasD20 || !m_instrumentValues.InstrumentProperties.HasLetterbox) ? ChargeDetectionAlgorithmType.Classic : ChargeDetectionAlgorithmType.APD);
 				}
 				else
 				{
-					switch (value7.ToLowerInvariant().Trim())
+					switch (text.ToLowerInvariant().Trim())
 					{
 					case "classic":
 						ChargeDetectionAlgorithm = ChargeDetectionAlgorithmType.Classic;
@@ -2677,9 +2677,9 @@ namespace Brimerel.MethodEditor.Generic
 					}
 				}
 			}
-			decimal? opt2 = values.OptRetrieveDecimal("IST_desolvation_voltage", out attributes, null);
+			decimal? desolvationVoltage = values.OptRetrieveDecimal("IST_desolvation_voltage", out attributes, null);
 			// A missing voltage is treated as zero, again without a relevance check.
-			DesolvationVoltage = (opt2.HasValue ? opt2.GetValueOrDefault() : Decimal.Zero);
+			DesolvationVoltage = (desolvationVoltage.HasValue ? desolvationVoltage.GetValueOrDefault() : Decimal.Zero);
 		}
 
 		public virtual INode Deserialize(XmlNode node)
