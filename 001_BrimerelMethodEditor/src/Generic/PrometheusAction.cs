@@ -2203,22 +2203,22 @@ namespace Brimerel.MethodEditor.Generic
 			decimal min = m_instrumentValues.GetCollisionEnergyMinimum(mode) / hcdEnergy;
 			decimal max = m_instrumentValues.GetCollisionEnergyMaximum(mode) / hcdEnergy;
 			// The literal 28 is passed through to the converter unchanged.
-			CollisionEnergies collisionEnergies = CollisionEnergyConverter.FromInvariantString(optCollisionEnergyFactors, min, max, 28, null, hcdType);
+			CollisionEnergies factors = CollisionEnergyConverter.FromInvariantString(optCollisionEnergyFactors, min, max, 28, null, hcdType);
 			// If no factor survives parsing, a default energy set from InstrumentValues is
 			// returned instead of an empty list.
-			if (collisionEnergies.Count == 0)
+			if (factors.Count == 0)
 			{
 				return new CollisionEnergies(InstrumentValues, null);
 			}
-			CollisionEnergies collisionEnergies2 = new CollisionEnergies(null, collisionEnergies.Type);
-			for (int i = 0; i < collisionEnergies.Count; i++)
+			CollisionEnergies energies = new CollisionEnergies(null, factors.Type);
+			for (int i = 0; i < factors.Count; i++)
 			{
 				// Each factor is turned back into an absolute energy, clamped when HcdEnergy is
 				// checked, and rounded to one decimal. Example: a factor of 1.25 times an energy
 				// of 30 gives 37.5.
-				collisionEnergies2.Add(CheckedHcdEnergy(collisionEnergies[i] * hcdEnergy, mode));
+				energies.Add(CheckedHcdEnergy(factors[i] * hcdEnergy, mode));
 			}
-			return collisionEnergies2;
+			return energies;
 		}
 
 		protected bool? ParseOnOff(string optOnOff, string name)
