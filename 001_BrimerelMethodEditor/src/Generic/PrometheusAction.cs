@@ -2289,8 +2289,8 @@ namespace Brimerel.MethodEditor.Generic
 		{
 			// Each action takes the next counter value as its Id before its children do, so ids
 			// follow a parent-first, depth-first order.
-			int num = counter.GetNext();
-			Id = num.ToString(NumberFormatInfo.InvariantInfo);
+			int id = counter.GetNext();
+			Id = id.ToString(NumberFormatInfo.InvariantInfo);
 			if (InheritParentsMasterId)
 			{
 				PrometheusAction prometheusAction = Parent as PrometheusAction;
@@ -2302,10 +2302,10 @@ namespace Brimerel.MethodEditor.Generic
 				// counter value instead of inheriting.
 				if (prometheusAction != null && prometheusAction.MasterId != -1)
 				{
-					num = prometheusAction.MasterId;
+					id = prometheusAction.MasterId;
 				}
 			}
-			MasterId = num;
+			MasterId = id;
 			foreach (IAction compoundChild in CompoundChildren)
 			{
 				ISerialization serialization = (ISerialization)compoundChild;
