@@ -2742,8 +2742,8 @@ namespace Brimerel.MethodEditor.Generic
 		{
 			IArea area = CoreBounds.Clone();
 			Toolbox.PaintToolbox.Badge(g, area, Color.Black, FillColor, scale, node.State.State, region);
-			float num = Toolbox.PaintToolbox.FeedbackBorder + Toolbox.PaintToolbox.FramePenWidth;
-			area.Inflate(-num, -num);
+			float inset = Toolbox.PaintToolbox.FeedbackBorder + Toolbox.PaintToolbox.FramePenWidth;
+			area.Inflate(-inset, -inset);
 			PaintText(g, area, scale);
 			// The drawn area is removed from the region so later painting does not draw over it.
 			region.Exclude(Toolbox.Scale(CoreBounds, scale).ToRectangeF());
@@ -2758,11 +2758,11 @@ namespace Brimerel.MethodEditor.Generic
 			}
 			else
 			{
-				decimal num = area.Width / area.Height;
-				decimal num2 = ImageManager.SourceSize.Width / ImageManager.SourceSize.Height;
+				decimal targetAspect = area.Width / area.Height;
+				decimal imageAspect = ImageManager.SourceSize.Width / ImageManager.SourceSize.Height;
 				// The icon is rebuilt when the target aspect ratio differs from the cached image
 				// by more than 20%. Example: 2.0 against 1.5 gives about 0.33, so it is rebuilt.
-				if (Math.Abs(num / num2 - Decimal.One) > 0.2m)
+				if (Math.Abs(targetAspect / imageAspect - Decimal.One) > 0.2m)
 				{
 					CreateNewImageManager(area.Span);
 				}
