@@ -2624,7 +2624,7 @@ namespace Brimerel.MethodEditor.Generic
 			decimal? isolationOffset = values.OptRetrieveDecimal("Isolation_offset", out attributes, UnitsMz);
 			// The isolation offset is read without a relevance check and falls back to zero. This
 			// matches Serialize, which omits the element when the offset is zero.
-			IsolationOffset = (isolationOffset.HasValue ? isolationOffset.GetValueOrDefault() : Decimal.Zero);
+			IsolationOffset = isolationOffset.GetValueOrDefault();
 			// A missing element yields zero, not the previous value.
 			AutoMsxDetectMassRange = (values.OptRetrieveDecimal("Auto_MSX_DetectMassRange", out attributes, null)).GetValueOrDefault();
 			if (IsRelevant(PrometheusElements.MultipleChargeStates))
@@ -2679,7 +2679,7 @@ namespace Brimerel.MethodEditor.Generic
 			}
 			decimal? desolvationVoltage = values.OptRetrieveDecimal("IST_desolvation_voltage", out attributes, null);
 			// A missing voltage is treated as zero, again without a relevance check.
-			DesolvationVoltage = (desolvationVoltage.HasValue ? desolvationVoltage.GetValueOrDefault() : Decimal.Zero);
+			DesolvationVoltage = desolvationVoltage.GetValueOrDefault();
 		}
 
 		public virtual INode Deserialize(XmlNode node)
