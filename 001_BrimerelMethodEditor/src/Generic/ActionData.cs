@@ -86,10 +86,10 @@ namespace Brimerel.MethodEditor.Generic
 
 			// Instruments with D20 take their resolution default from a separate setting.
 			if (instrumentValues.InstrumentProperties.HasD20)
-				m_resolution			= (int)instrumentValues.ResolutionD20Default;
+				m_resolution			= instrumentValues.ResolutionD20Default;
 			else
-				m_resolution			= (int)instrumentValues.ResolutionDefault;
-			m_agcTarget					= (int)instrumentValues.AgcTargetDefault;
+				m_resolution			= instrumentValues.ResolutionDefault;
+			m_agcTarget					= instrumentValues.AgcTargetDefault;
 			m_hcdEnergies				= new CollisionEnergies(instrumentValues);
 			m_sourceEnergy				= instrumentValues.SourceCidExperimentDefault;
 			m_polarity					= (instrumentValues.PolarityDefaultIsPositive ? InstrumentPolarity.Positive : InstrumentPolarity.Negative);
@@ -98,14 +98,14 @@ namespace Brimerel.MethodEditor.Generic
 			m_masterId					= -1;
 
 			m_maxInjectTime				= instrumentValues.MaxInjectTimeDefault;
-			m_microscans				= (int)instrumentValues.MicroscansDefault;
-			m_loop_Count				= (int)instrumentValues.Loop_CountDefault;
-			m_msxCount					= (int)instrumentValues.MsxCountDefault;
-			m_msxCountSuggestion		= (int)instrumentValues.MsxCountDefault;
+			m_microscans				= instrumentValues.MicroscansDefault;
+			m_loop_Count				= instrumentValues.Loop_CountDefault;
+			m_msxCount					= instrumentValues.MsxCountDefault;
+			m_msxCountSuggestion		= instrumentValues.MsxCountDefault;
 			// This depends on m_agcTarget already holding its default, so it must stay after the
 			// AGC target assignment above.
 			m_underfillRatio			= PrometheusAction.CalculateUnderfillRatioFromMinimumAgcTarget(instrumentValues.MinimumAgcTargetDefault, m_agcTarget);
-			m_defaultChargeState		= (int)instrumentValues.DefaultChargeStateDefault;
+			m_defaultChargeState		= instrumentValues.DefaultChargeStateDefault;
 
 			m_intensityThresholdMinimum	= instrumentValues.IntensityThresholdMinimumDefault;
 			m_intensityThresholdMaximum	= instrumentValues.IntensityThresholdMaximumDefault;
@@ -119,10 +119,10 @@ namespace Brimerel.MethodEditor.Generic
 			m_dynamicExclusion			= instrumentValues.DynamicExclusionDefault;
 			m_chargeExclusionMask		= instrumentValues.ChargeExclusionMaskDefault;
 			m_ddFirstMass				= instrumentValues.DdFirstMassDefault;
-			m_pickOtherIfIdle			= (int)instrumentValues.PickOtherIfIdleDefault;
+			m_pickOtherIfIdle			= instrumentValues.PickOtherIfIdleDefault;
 			m_requirePeptideIsodistance	= (PeptideMatchType)instrumentValues.RequirePeptideIsodistanceDefault;
 			m_ddMasterId				= -1;
-			m_mwInsteadOfMz				= (int)instrumentValues.MwInsteadOfMzDefault;
+			m_mwInsteadOfMz				= instrumentValues.MwInsteadOfMzDefault;
 			m_ddCompareId				= -1;
 			m_neutralLoss				= 0;
 			// Data-dependent and MSX options not covered by instrument defaults start at zero,

@@ -149,7 +149,7 @@ namespace Brimerel.MethodEditor.Framework.Editor
                // This already runs inside the UiAvailable branch, so p is always taken from
                // InstrumentValues.Visible here.
                EditorElements p = this.Toolbox.UiAvailable
-                  ? (EditorElements)this.Toolbox.InstrumentValues.Visible
+                  ? this.Toolbox.InstrumentValues.Visible
                   : 0;
                // The left panel stays open if either experiment element is visible, and the
                // diagram panel stays open only when NodeSketch is visible.

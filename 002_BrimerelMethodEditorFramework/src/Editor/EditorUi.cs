@@ -323,7 +323,7 @@ namespace Brimerel.MethodEditor.Framework.Editor {
 		public void SelectionListChanged(object sender, System.EventArgs e) {
 			// The handler is re-attached only when the toolbox has a different list, so a repeated
 			// notification does not subscribe twice.
-			if (m_selectionList == (ISignallingList<object>)Toolbox.SelectionList) {
+			if (m_selectionList == Toolbox.SelectionList) {
 				return;
 			}
 			if (m_selectionList != null) {

@@ -73,7 +73,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls
                     bool value = m_view.StartInLow;
                     // States alternate at every point: even indexes take the opposite of
                     // StartInLow, odd indexes take StartInLow itself.
-                    if ((int)m_index % 2 ==  1)
+                    if (m_index % 2 ==  1)
                         value = !value;
                     // Labels is indexed by state, 0 for false and 1 for true.
                     return m_view.Labels[value?1:0];
@@ -95,11 +95,11 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls
                     if (m_index < m_view.SwitchPoints.Count)
                     {
                         if (m_index == 0)
-                            return (decimal)0.01;
+                            return 0.01M;
                         // Each point must sit at least 0.01 min after its predecessor, so with a
                         // predecessor at 2.50 the lowest allowed value is 2.51; the first point
                         // starts at 0.01.
-                        return m_view.SwitchPoints[(int)m_index - 1] + (decimal)0.01;
+                        return m_view.SwitchPoints[m_index - 1] + 0.01M;
                     }
                     else
                         return decimal.Zero;
@@ -116,8 +116,8 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls
                     // The last point stays 0.01 below the end of the view's range; with Range.End
                     // 10 the upper bound is 9.99.
                     if (m_index == m_view.SwitchPoints.Count - 1)
-                        return m_view.Range.End - (decimal)0.01;
-                    return m_view.SwitchPoints[(int)m_index + 1] - (decimal)0.01;
+                        return m_view.Range.End - 0.01M;
+                    return m_view.SwitchPoints[m_index + 1] - 0.01M;
                 }
                 else
                     return decimal.Zero;

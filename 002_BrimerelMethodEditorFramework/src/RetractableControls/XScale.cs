@@ -500,7 +500,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls
 
                             g.DrawString(sLabel, this.LabelFont, Brushes.Black,
                                 new RectangleF(new PointF(labelBound.StartF, yBase + tickHeight), labelSize), textFormat);
-                            int inflation = (int)this.LabelFont.Height;
+                            int inflation = this.LabelFont.Height;
                             labelBound.Inflate(inflation);
                             labelArea.Union(labelBound);
                         }

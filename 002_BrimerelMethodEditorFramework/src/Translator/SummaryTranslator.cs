@@ -574,7 +574,7 @@ namespace Brimerel.MethodEditor.Framework.Translator
                 other.Content = Content;
                 // Clones the rest of the chain deeply, so one Clone call copies every cell after
                 // this one.
-                other.Next = Next == null ? null : (Cell)Next.Clone();
+                other.Next = Next == null ? null : Next.Clone();
             }
 
             public virtual Cell CreateEmbryo()

@@ -114,7 +114,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         {
             get
             {
-                return (IUiRange)m_timeFactory.CreateFrom(m_parent.Runtime);
+                return m_timeFactory.CreateFrom(m_parent.Runtime);
             }
             set
             {
@@ -520,7 +520,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 		{
 			get
 			{
-                return (IUiRange)m_massFactory.CreateFrom(m_parent.MassRange);
+                return m_massFactory.CreateFrom(m_parent.MassRange);
 			}
 			set
 			{
@@ -700,7 +700,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         {
             get
             {
-                return (IUiRange)m_lcHoldoffTimeFactory.CreateFrom(m_parent.LcHoldoff);
+                return m_lcHoldoffTimeFactory.CreateFrom(m_parent.LcHoldoff);
             }
             set
             {

@@ -509,7 +509,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Chromatogram
 						} break;
 						case ToleranceType.Mmu:
 						{
-							tolerance = ((decimal)model.MassTolerance)/1000;
+							tolerance = model.MassTolerance/1000;
 						} break;
 					}
 					end = start + tolerance;

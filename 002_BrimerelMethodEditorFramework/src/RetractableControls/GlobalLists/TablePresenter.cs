@@ -536,7 +536,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
             if ( m_tableInfo == null )
             {
                 m_tableInfo = GetCompleteTableInfo();
-                m_tableInfo = m_tableInfo.Where(n => ( (TableField)n.Field & Model.Essential ) != 0 ).ToList();
+                m_tableInfo = m_tableInfo.Where(n => ( n.Field & Model.Essential ) != 0 ).ToList();
             }
 
             return m_tableInfo;
@@ -1350,7 +1350,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists
                     int warningReport = 0;
                     // Assumes the analyzer exists, which holds only when MsxGroupId is essential,
                     // and so only then can this column be asked for.
-                    MsxGroupInfo group = m_msxIdAnalyzer.GetGroupFor( (TableRowModel)Model[ row ] );
+                    MsxGroupInfo group = m_msxIdAnalyzer.GetGroupFor( Model[ row ] );
                     if ( group != null )
                     {
                         warningReport = group.WarningBits;

@@ -33,7 +33,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presen
 		{
 			// A row without a group id is treated as group 0, the same default used by the range
 			// constructor and its id check.
-			GroupId = (int)(row.MsxGroupId ?? 0);
+			GroupId = row.MsxGroupId ?? 0;
 			WarningBits = 0;
 
 			// A fresh list is owned by this group, so later Add and Remove calls never touch the
@@ -61,9 +61,9 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.GlobalLists.Presen
 
 			// Every row must carry the same id (null counting as 0), otherwise construction fails
 			// after the copy has been made.
-			GroupId = (int)(m_group[0].MsxGroupId ?? 0);
+			GroupId = m_group[0].MsxGroupId ?? 0;
 			for (int i = 1; i < m_group.Count; ++i)
-				if ((int)(m_group[i].MsxGroupId ?? 0) != GroupId)
+				if ((m_group[i].MsxGroupId ?? 0) != GroupId)
 					throw new ArgumentException("Creating MSX group with different MSX Group IDs.");
 		}
 
