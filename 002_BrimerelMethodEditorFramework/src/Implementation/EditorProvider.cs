@@ -22,8 +22,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
         {
             // The host is built from the instrument values alone; callers see only the link
             // interfaces.
-            Editor.EditorHost result = new EditorHost(instrumentValues);
-            return result;
+            return new EditorHost(instrumentValues);
         }
         /// <summary>
         /// Creates a Windows Forms version of the Method Editor

@@ -41,8 +41,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation
             get 
             {
                 // Keys returns a fresh list, so editing it leaves the store unchanged.
-                List<string> theKeys = new List<string>(m_table.Keys.Cast<string>());
-                return theKeys;
+                return new List<string>(m_table.Keys.Cast<string>());
             }
         }
 

@@ -165,8 +165,7 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
         {
           // Once it exists, the local site wraps the real site, so type editors get the overridden
           // services first.
-          ISite ret = m_localSite;
-          return ret;
+          return m_localSite;
         }
 
         return base.Site;

@@ -30,9 +30,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
             // instance.
             FinishDeserialization();
 
-            NlTriggerMsMs target = new NlTriggerMsMs(this);
-
-            return target;
+            return new NlTriggerMsMs(this);
         }
 
 

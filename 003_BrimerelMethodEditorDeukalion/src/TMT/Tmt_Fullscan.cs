@@ -257,8 +257,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
 
         protected override PrometheusAction CreateNewInstance()
         {
-            Tmt_Fullscan fullscan = new Tmt_Fullscan(this.Toolbox, this.InstrumentValues);
-            return fullscan;
+            return new Tmt_Fullscan(this.Toolbox, this.InstrumentValues);
         }
 
         public override bool CanCollapse()

@@ -161,8 +161,7 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Tunefiles
                 {
                     // New entries take the last slots before the range end, e.g. 0.97, 0.98 and
                     // 0.99, and share the reference of the last existing switch.
-                    var value1 = new TunefileData(start - (count - k)*0.01M, reference);
-                    m_switches.Add(value1);
+                    m_switches.Add(new TunefileData(start - (count - k)*0.01M, reference));
                 }
             }
         }
