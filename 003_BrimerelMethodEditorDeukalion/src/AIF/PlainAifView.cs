@@ -280,7 +280,7 @@ namespace Brimerel.MethodEditor.Deukalion.AIF
         {
             // 35 is the collision energy offered as the default through DefaultValueFor. It is
             // looked up by the name "DefaultValueHcd".
-            get { return new decimal(35); }
+            get { return PlainAif.DefaultNce; }
         }
         /// <summary>
         /// The HCD collision energy setting to be applied to the precursor ions inside the HCD multipole.

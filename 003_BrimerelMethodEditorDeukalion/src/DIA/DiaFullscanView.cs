@@ -296,7 +296,7 @@ namespace Brimerel.MethodEditor.Deukalion.DIA
     [Browsable(false)]
     internal decimal DefaultValueHcd
     {
-      get { return 30M; }
+      get { return DiaFullscan.DefaultNce; }
     }
     [Category(DIA)]
     [DisplayName("(N)CE / stepped (N)CE")]

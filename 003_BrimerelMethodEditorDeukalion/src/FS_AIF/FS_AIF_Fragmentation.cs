@@ -207,7 +207,7 @@ namespace Brimerel.MethodEditor.Deukalion.FS_AIF
             // set, and ResetModified makes a new step start out unmodified.
             using(GetDelayedUpdate()) {
                 base.New();
-                HcdEnergies = new CollisionEnergies(InstrumentValues, new[] { (decimal)35 });
+                HcdEnergies = new CollisionEnergies(InstrumentValues, new[] { DefaultNce });
                 AgcTarget = 3000000;
                 MassRange.Set((decimal)80,(decimal)1200);
                 // The isolation range starts equal to the 80 to 1200 scan range; once a master is

@@ -191,7 +191,7 @@ internal class NlTriggerAif : DeukalionAction
         using (GetDelayedUpdate())
         {
             base.New();
-            HcdEnergies = new CollisionEnergies(InstrumentValues, new decimal[] { 35 });
+            HcdEnergies = new CollisionEnergies(InstrumentValues, new decimal[] { DefaultNce });
             
             // 3e6, call it a day
             AgcTarget = 3000000;

@@ -591,7 +591,7 @@ namespace Brimerel.MethodEditor.Deukalion.NlTrigger
 		{
 			get
 			{
-				return new decimal(35);
+				return NlTriggerMsMs.DefaultNce;
 			}
 		}
 

@@ -439,7 +439,7 @@ namespace Brimerel.MethodEditor.Deukalion.QuanQual
         {
             // Used as the default for new energy entries through the indirect DefaultValueFor on
             // both energy properties.
-            get { return 35M; }
+            get { return QuanQualMsMs.DefaultNce; }
         }
 
 

@@ -568,7 +568,7 @@ namespace Brimerel.MethodEditor.Deukalion.TMT
         {
             get
             {
-                return 30m;
+                return Tmt_MsMs.DefaultNce;
             }
         }
 

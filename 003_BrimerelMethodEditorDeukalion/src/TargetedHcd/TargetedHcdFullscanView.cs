@@ -684,7 +684,7 @@ namespace Brimerel.MethodEditor.Deukalion.TargetedHcd
             {
                 // Default collision energy used when a new value is created through the energy
                 // editor.
-                return new Decimal(35);
+                return TargetedHcdFullscan.DefaultNce;
             }
         }
 

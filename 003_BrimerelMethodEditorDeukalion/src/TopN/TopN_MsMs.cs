@@ -259,7 +259,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
 
 				HcdEnergies = new CollisionEnergies(InstrumentValues, new[]
 				{
-					30m
+					DefaultNce
 				});
 
 				//Since Deukalion is the Tune master, keep TopN_MSMS resolution defaults as they are.

@@ -359,7 +359,7 @@ namespace Brimerel.MethodEditor.Deukalion.TopN
         [Browsable(false)]
         internal decimal DefaultValueHcd
         {
-            get { return new decimal(30); }
+            get { return TopN_MsMs.DefaultNce; }
         }
 
         [Category("dd-MS² / dd-SIM"), DisplayName("(N)CE / stepped (N)CE"), DescriptionName("(N)CE / stepped (N)CE_MsMs", typeof(DeukalionDescriptions)), Lend(typeof(TopN_FullscanView), ParentCollect = true), RefreshProperties(RefreshProperties.All), DefaultValueFor(typeof(decimal),"DefaultValueHcd",Indirect=true), Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))

@@ -243,15 +243,15 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
         }
 
         /// <summary>
-        /// 3000000 matches the AGC target that New sets in PlainAif; if that default changes,
-        /// change this value too, or the field stays visible after a reset.
+        /// HmrAif.AgcTargetDefault is the AGC target that New sets, so the field is hidden again
+        /// after a reset.
         /// </summary>
         [Browsable(false)]
         internal bool ShowAgcTarget
         {
             get
             {
-                return (this.AgcTarget != 3000000 || this.m_parent.UserRole == UserRole.Advanced);
+                return (this.AgcTarget != HmrAif.AgcTargetDefault || this.m_parent.UserRole == UserRole.Advanced);
             }
         }
 
@@ -337,15 +337,14 @@ namespace Brimerel.MethodEditor.Deukalion.BioPharmaHmr.Aif
         }
 
         /// <summary>
-        /// Kept equal to PlainAif.DefaultNce so the editor's default matches the value a new
-        /// experiment gets.
+        /// HmrAif.DefaultNce, so the editor's default matches the value a new experiment gets.
         /// </summary>
         [Browsable(false)]
         internal decimal DefaultValueHcd
         {
             get 
             {
-                return 35m;
+                return HmrAif.DefaultNce;
             }
         }
         

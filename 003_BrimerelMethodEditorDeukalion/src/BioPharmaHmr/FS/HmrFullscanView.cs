@@ -187,13 +187,13 @@ internal class HmrFullscanView : PrometheusActionView
 	}
 
 	/// <summary>
-	/// 3000000 matches HmrAif.AgcTargetDefault, so the AGC target only appears for non-Guru users
-	/// once it has been moved off the experiment default.
+	/// HmrFullscan.AgcTargetDefault is the AGC target that New sets, so the AGC target only appears
+	/// for non-Guru users once it has been moved off the experiment default.
 	/// </summary>
 	[Browsable(false)]
 	internal bool ShowAgcTarget
 	{
-		get { return AgcTarget != 3000000 || m_parent.UserRole == UserRole.Advanced; }
+		get { return AgcTarget != HmrFullscan.AgcTargetDefault || m_parent.UserRole == UserRole.Advanced; }
 	}
 
 	[Category(FS)]

@@ -251,7 +251,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.FullMS
         [Browsable(false)]
         internal decimal DefaultValueHcd
         {
-            get { return 30; }
+            get { return QuantFullMS_MsMs.DefaultNce; }
         }
 
         #region HCD collision energies

@@ -217,7 +217,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.Sim
         /// </summary>
         [Browsable(false)]
         internal decimal DefaultValueHcd
-            => 30m;
+            => QuantSim_MsMs.DefaultNce;
 
         /// <summary>
         /// This property and HcdEnergyMsMsLow edit the same energies. HasLabileCompoundSupport

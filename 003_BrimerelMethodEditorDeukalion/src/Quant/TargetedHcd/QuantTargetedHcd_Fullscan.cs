@@ -414,7 +414,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
 			{
 				base.New();
 				// parameter defaults set the desired default values
-				HcdEnergies = new CollisionEnergies(InstrumentValues, new decimal[] { 30 });
+				HcdEnergies = new CollisionEnergies(InstrumentValues, new decimal[] { DefaultNce });
 				Loop_Count = 1;
 				MassRange.Set(150, 2500);
 				if (HasD20)

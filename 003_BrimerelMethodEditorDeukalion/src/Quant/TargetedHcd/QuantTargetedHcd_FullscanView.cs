@@ -237,7 +237,7 @@ namespace Brimerel.MethodEditor.Deukalion.Quant.TargetedHcd
             {
                 // Default value for the collision energy editors, read indirectly through
                 // DefaultValueFor.
-                return 30m;
+                return QuantTargetedHcd_Fullscan.DefaultNce;
             }
         }
 
