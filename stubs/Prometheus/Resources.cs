@@ -1,5 +1,5 @@
 // Stand-in for the instrument software's images (Brimerel.Prometheus): each image is the one blank placeholder of the
-// framework (002's Properties/Placeholder.ico, embedded in Stubs.dll).
+// framework (BrimerelMethodEditorFramework/src/Properties/Placeholder.ico, embedded in Stubs.dll).
 namespace Brimerel.Prometheus
 {
     using System.Drawing;
