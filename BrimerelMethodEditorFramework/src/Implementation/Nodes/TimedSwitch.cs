@@ -270,14 +270,14 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
 
         #region Synchronization with data
         /// <summary>
-        /// Provide fields from the view into the data.
-        /// </summary>
-        protected abstract void SyncToModel();
-
-        /// <summary>
         /// Provide fields from the data into the view.
         /// </summary>
         protected abstract void SyncToView();
+
+        /// <summary>
+        /// Provide fields from the view into the data.
+        /// </summary>
+        protected abstract void SyncToModel();
 
         /// <summary>
         /// Makes the target list hold the source's items, in one delayed update; an equal list is left alone.
@@ -325,9 +325,9 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected void View_ContentChanged(Object sender, EventArgs e)
         {
-            // Without a UI there is no view to update, so the change is ignored.
+            // Without a UI there is no view to read, so the change is ignored.
             if (Toolbox.UiAvailable)
-                SyncToView();
+                SyncToModel();
         }
 
         #region Axis stuff - converts method to shell interface
@@ -517,10 +517,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
             // With no UI, neither ContentChanged nor RefreshNeeded is raised.
             if (Toolbox.UiAvailable)
             {
-                // The view is copied into the data before anyone is notified, so ContentChanged
-                // listeners see the new values. The refresh comes last, so the redraw uses those
-                // same values.
-                SyncToModel();
+                // The data is copied into the view before anyone is notified, so ContentChanged
+                // listeners see the view hold the new values. The refresh comes last, so the redraw
+                // uses those same values.
+                SyncToView();
                 m_events.Fire("ContentChanged");
                 FireRefreshNeeded();
             }

@@ -157,7 +157,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
           View.Labels = this.Labels;
           
           if(Toolbox.UiAvailable)
-            SyncToModel();
+            SyncToView();
         }
       }
     }

@@ -162,7 +162,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
     /// <summary>
     /// Copies the model into the view. Nothing happens while no view is attached.
     /// </summary>
-    protected override	void SyncToModel()
+    protected override	void SyncToView()
     {
       ISyringeView v = (ISyringeView)View;
       if (v != null)
@@ -174,7 +174,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
           v.FlowRate = FlowRate;
           v.InnerDiameter	= InnerDiameter;
           v.SyringeType =	SyringeType;
-          base.SyncToModel();
+          base.SyncToView();
         }
       }
     }
@@ -183,7 +183,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
     /// Reads the view back into the model. This requires a view to be set, because v is used
     /// without a null check.
     /// </summary>
-    protected override void SyncToView()
+    protected override void SyncToModel()
     {
       ISyringeView v = (ISyringeView)View;
       using (GetDelayedUpdate())
@@ -192,7 +192,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
         FlowRate = v.FlowRate;
         InnerDiameter = v.InnerDiameter;
         SyringeType = v.SyringeType;
-        base.SyncToView();
+        base.SyncToModel();
       }
     }
     public override TimedSwitchData Model
@@ -387,7 +387,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
           // keeps its own values.
           if(Toolbox.UiAvailable)
           {
-            SyncToModel();
+            SyncToView();
           }
         }
       }

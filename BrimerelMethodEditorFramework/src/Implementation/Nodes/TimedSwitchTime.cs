@@ -52,7 +52,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                 // The view is synced only when a UI exists; without one the model alone holds the
                 // state.
                 if (Toolbox.UiAvailable)
-                    target.SyncToModel();
+                    target.SyncToView();
             }
         }
 
@@ -72,7 +72,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                 Model.StartInLow = true;
                 Model.SwitchPoints.Clear();
                 if (Toolbox.UiAvailable)
-                    SyncToModel();
+                    SyncToView();
             }
         }
 
@@ -80,7 +80,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
         /// The view's updates are delayed so its three values change together and ContentChanged
         /// sees a complete state.
         /// </summary>
-        protected override void SyncToModel()
+        protected override void SyncToView()
         {
             if (View != null)
             {
@@ -96,7 +96,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
         /// <summary>
         /// This reads the view unchecked, so it must only run while a view is set.
         /// </summary>
-        protected override void SyncToView()
+        protected override void SyncToModel()
         {
             using (GetDelayedUpdate())
             {

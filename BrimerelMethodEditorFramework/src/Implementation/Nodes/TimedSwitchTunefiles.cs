@@ -141,10 +141,10 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
         #endregion
 
         /// <summary>
-        /// Wrapped in the view's delayed update so the copy into the model raises change
+        /// Wrapped in the view's delayed update so the copy into the view raises change
         /// notifications once rather than per item.
         /// </summary>
-        protected override void SyncToModel()
+        protected override void SyncToView()
         {
             if (View != null)
             {
@@ -155,7 +155,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
             }
         }
 
-        protected override void SyncToView()
+        protected override void SyncToModel()
         {
             using (GetDelayedUpdate())
             {
@@ -198,7 +198,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
                 // A null view or a missing UI leaves the model as it is.
                 if (value != null && Toolbox.UiAvailable)
                 {
-                    SyncToModel();
+                    SyncToView();
                 }
             }
         }

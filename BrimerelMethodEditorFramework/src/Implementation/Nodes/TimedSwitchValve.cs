@@ -179,7 +179,7 @@ namespace Brimerel.MethodEditor.Framework.Implementation.Nodes
           View.Labels = this.Labels;
           // Labels are set before the model sync so the view already knows its state texts when
           // values arrive.
-          SyncToModel();
+          SyncToView();
         }
       }
     }
