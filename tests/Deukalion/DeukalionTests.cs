@@ -1,11 +1,14 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Brimerel.Exactive.Licensing;
 using Brimerel.MethodEditor.Deukalion;
 using Brimerel.MethodEditor.Framework.Editor;
+using Brimerel.MethodEditor.Host;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Management;
+using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.Prometheus.Data;
 using MethodEditor.Tests.Exactive;
 using Xunit;
@@ -95,6 +98,34 @@ namespace MethodEditor.Tests.Deukalion
                 IMethod read = ExactiveTests.Read(editor, older);
 
                 Assert.Equal(added.GetType(), read.Children[0].Children.Single().GetType());
+            }
+        }
+
+        /// <summary>
+        /// The program that loaded the editor releases its values, also after the base tune file had set the APCI flag,
+        /// which drops back with the tune files.
+        /// </summary>
+        [Fact]
+        public void TheValuesAreReleasedAfterAnApciTuneFile()
+        {
+            SetupPreparationDelegate factories;
+            Editor editor = new Editor(Program.Prepare("Deukalion", out factories), factories, true);
+            var values = (DeukalionValues)editor.Toolbox.InstrumentValues;
+            string path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, "InstrumentType = Exactive\nApci = true\n");
+                editor.Method.Leaves.OfType<ITimedSwitchTunefiles>().Single().Switches[0].Reference = new TrivialTuneInformation(path);
+                Assert.True(values.HasApci);
+
+                values.Dispose();
+
+                Assert.False(values.HasApci);
+                Assert.Null(values.SelectableLicenses);
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
 

@@ -546,7 +546,7 @@ namespace Brimerel.MethodEditor.Generic
         /// <summary>
         /// Derives the APCI and APPI flags from the first switch only, the base tunefile. Both
         /// flags reset to false when there is no switch or no readable file data. Any exception
-        /// during reading leaves them false. The toolbox is told to refresh only when a flag
+        /// during reading leaves them false. The toolbox, if set, is told to refresh only when a flag
         /// actually flipped.
         /// </summary>
         private void Tunefiles_ContentChanged()
@@ -579,7 +579,10 @@ namespace Brimerel.MethodEditor.Generic
             {
                 this.m_appi = appi;
                 this.m_apci = apci;
-                this.Toolbox.SelectionUpdated(true);
+                if (this.Toolbox != null)
+                {
+                    this.Toolbox.SelectionUpdated(true);
+                }
             }
         }
 
