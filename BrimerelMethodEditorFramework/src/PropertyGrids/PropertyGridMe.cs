@@ -434,8 +434,8 @@ namespace Brimerel.MethodEditor.Framework.PropertyGrids
             FieldInfo userSizedFlag = BaseField( m_descriptionPane, "userSized" );
             if ( userSizedFlag != null )
             {
-              m_descriptionPane.Height = value;
               userSizedFlag.SetValue( m_descriptionPane, true );
+              m_descriptionPane.Height = value;
             }
           }
         }
