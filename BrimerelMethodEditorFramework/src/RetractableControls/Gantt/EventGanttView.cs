@@ -484,9 +484,9 @@ namespace Brimerel.MethodEditor.Framework.RetractableControls.Gantt
                     m_method = Method;
 
                     LinkMethod(m_method, added);
-
-                    OnGanttChanged(added, removed);
                 }
+
+                OnGanttChanged(added, removed);
             }
 
             base.Method_ContentChanged();
