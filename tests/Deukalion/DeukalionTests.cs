@@ -5,12 +5,12 @@ using System.Text.RegularExpressions;
 using Brimerel.Exactive.Licensing;
 using Brimerel.MethodEditor.Deukalion;
 using Brimerel.MethodEditor.Framework.Editor;
-using Brimerel.MethodEditor.Host;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Management;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.Prometheus.Data;
 using MethodEditor.Tests.Exactive;
+using MethodEditor.Tests.Framework;
 using Xunit;
 using Selection = Brimerel.Prometheus.Data.Experiment.Selection;
 
@@ -108,8 +108,7 @@ namespace MethodEditor.Tests.Deukalion
         [Fact]
         public void TheValuesAreReleasedAfterAnApciTuneFile()
         {
-            SetupPreparationDelegate factories;
-            Editor editor = new Editor(Program.Prepare("Deukalion", out factories), factories, true);
+            Editor editor = BuildingTests.NewEditor("Deukalion");
             var values = (DeukalionValues)editor.Toolbox.InstrumentValues;
             string path = Path.GetTempFileName();
             try

@@ -22,7 +22,7 @@ namespace MethodEditor.Tests.Framework
         /// <summary>
         /// The editor of the instrument as EditorHostBase.Instantiate builds it for a user interface, up to EditorUi.
         /// </summary>
-        private static Editor NewEditor(string instrument)
+        internal static Editor NewEditor(string instrument)
         {
             SetupPreparationDelegate factories;
             IInstrumentValues values = Program.Prepare(instrument, out factories);

@@ -546,8 +546,8 @@ namespace Brimerel.MethodEditor.Generic
         /// <summary>
         /// Derives the APCI and APPI flags from the first switch only, the base tunefile. Both
         /// flags reset to false when there is no switch or no readable file data. Any exception
-        /// during reading leaves them false. The toolbox, if set, is told to refresh only when a flag
-        /// actually flipped.
+        /// during reading leaves them false. The toolbox, if set, is told to refresh only when a
+        /// flag actually flipped.
         /// </summary>
         private void Tunefiles_ContentChanged()
         {
